@@ -1,0 +1,8 @@
+using System;
+
+namespace Core.Battle.Message {
+	[Serializable]
+	public class ChangeTargetInfo : BattleMessage {
+		public int target_id;
+	}
+}

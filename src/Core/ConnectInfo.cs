@@ -1,0 +1,9 @@
+using System;
+
+namespace Core {
+	[Serializable]
+	public class ConnectInfo {
+		public string serverURL;
+		public string password;
+	}
+}

@@ -1,0 +1,41 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Shared;
+
+namespace Core
+{
+    /// <summary>
+    /// Show and Hide drive the Animator states named "Show" and "Hide", which the controller must
+    /// contain.
+    /// </summary>
+    [RequireComponent(typeof(Animator))]
+    public class DescriptionWindow : BaseScript
+    {
+        public void Show()
+        {
+            GetComponent<Animator>().Play("Show");
+        }
+
+        public void Hide(System.Action<DescriptionWindow> onFinish)
+        {
+            StartCoroutine(HideInternal(onFinish));
+        }
+
+        private IEnumerator HideInternal(System.Action<DescriptionWindow> onFinish)
+        {
+            var animator = GetComponent<Animator>();
+            animator.Play("Hide");
+
+            // Waits one frame so the Animator has entered "Hide" before its completion is checked.
+            yield return null;
+            yield return new WaitForAnimation(animator, 0, 1);
+
+            // The callback is optional; without it the window stays active after hiding.
+            if (onFinish != null)
+            {
+                onFinish(this);
+            }
+        }
+    }
+}

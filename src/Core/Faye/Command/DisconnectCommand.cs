@@ -1,0 +1,14 @@
+using System;
+
+namespace Core.Faye.Command {
+	using Faye;
+	
+	[Serializable]
+	public class DisconnectCommand : FayeCommand {
+		public string clientId;
+
+		public DisconnectCommand( string clientId ) {
+			this.clientId = clientId;
+		}
+	}
+}

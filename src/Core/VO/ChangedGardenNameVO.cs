@@ -1,0 +1,8 @@
+namespace Core.VO
+{
+    [System.Serializable]
+    public class ChangedGardenNameVO : BaseVO
+    {
+        public string new_name;
+    }
+}

@@ -1,0 +1,7 @@
+namespace Faye
+{
+	/// <summary>
+	/// Invoked with no arguments when a client event fires.
+	/// </summary>
+	public delegate void FayeCallback();
+}
