@@ -99,10 +99,10 @@ namespace Core
             Application.targetFrameRate = 60;
             layer.outSideArea.HideUpperAndLowerArea();
 
-            yield return BaseScene.UnloadAllScene(BaseScene.Key.Start);
+            yield return BaseScene.UnloadAllScene(SceneName.Start);
 
             // Start
-            var scene = BaseScene.GetBaseScene(BaseScene.Key.Start) as StartScene;
+            var scene = BaseScene.GetBaseScene(SceneName.Start) as StartScene;
             FitCameraSize();
             scene.Init();
             

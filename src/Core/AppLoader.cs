@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 using Scenes.Title;
-using Shared.Converter;
 using UnityEngine.Networking;
 using Core.VO;
-using Core.View;
 using Proxies;
 using Scenes;
 
@@ -348,7 +346,7 @@ namespace Core
     public Shared.Promise<Texture2D> GetTexturePromise(string path)
     {
       Shared.Promise<Texture2D> ret = new Shared.Promise<Texture2D>();
-      StartCoroutine(GetTexture(path, ret.Resolve, ret.Reject));
+      StartCoroutine(GetTexture(path, ret.Resolve, message => ret.Reject(new Exception(message))));
       return ret;
     }
 

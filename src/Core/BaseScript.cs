@@ -14,6 +14,12 @@ namespace Core
       gameObject.SetActive(b);
     }
 
+    // 表示する
+    public void SetActive()
+    {
+      SetActive(true);
+    }
+
     public RectTransform rectTransform
     {
       get { return transform as RectTransform; }

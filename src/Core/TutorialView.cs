@@ -85,7 +85,7 @@ namespace Core
     IEnumerator LoadAssets(Action onFinish)
     {
       // Loads paths from the player's tutorial, which Show also stored in vo.
-      yield return sceneAssets.Load(App.core.player.tutorial.graphic_paths);
+      yield return sceneAssets.Load(App.core.player.tutorial.graphic_paths, typeof(Sprite));
       sprites = vo.graphic_paths.Select(path => sceneAssets.Find<Sprite>(path)).ToList();
       onFinish();
     }
@@ -93,7 +93,7 @@ namespace Core
     // ヘルプ表示版
     IEnumerator LoadAssets(SceneHelpsVO vo, Action onFinish)
     {
-      yield return sceneAssets.Load(vo.graphic_paths);
+      yield return sceneAssets.Load(vo.graphic_paths, typeof(Sprite));
       sprites = vo.graphic_paths.Select(path => sceneAssets.Find<Sprite>(path)).ToList();
       onFinish();
     }

@@ -56,6 +56,12 @@ namespace Shared
     public const uint sp_damage = 0xF0F0F0FF;
     public const uint curse_damage = 0xF0F0F0FF;
 
+    // 色のパターン(SetNumの色に渡す)
+    public static class Pattern
+    {
+      public const uint Default = white;
+    }
+
     // 数字を設定する
     // @return 数字の桁数
     public int SetNum(int num, uint uColor = white, int startIndex = 0)
@@ -92,6 +98,12 @@ namespace Shared
       }
 
       return numCharLength;
+    }
+
+    // 色をColor32で指定する(0xRRGGBBAAにしてSetNumへ)
+    public int SetNum(int num, Color32 color, int startIndex = 0)
+    {
+      return SetNum(num, (uint)(color.r << 24 | color.g << 16 | color.b << 8 | color.a), startIndex);
     }
 
     // 時間表記の場合（"0"の表示が必ず行われる）

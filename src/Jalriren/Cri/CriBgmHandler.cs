@@ -79,7 +79,7 @@ namespace Jalriren.Cri {
             }
         }
         
-        public void CueSheetPlay(string cueSheet, bool autoPlay) {
+        public void CueSheetPlay(string cueSheet, bool autoPlay = true) {
             if (string.IsNullOrEmpty(cueSheet)) {
                 return;
             }

@@ -1,5 +1,4 @@
 using Core.Battle;
-using Scenes.Home.Menu;
 using Shared;
 using UnityEngine;
 using UnityEngine.UI;

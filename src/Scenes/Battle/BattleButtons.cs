@@ -4,7 +4,6 @@ using Core.Battle;
 using Core.Battle.Message;
 using Core.VO;
 using Proxies;
-using UI.Dialog;
 using UnityEngine;
 using UnityEngine.UI;
 using BattleSpeedType = Proxies.PlayerProxy.BattleSpeedType;

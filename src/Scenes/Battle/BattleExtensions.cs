@@ -10,7 +10,7 @@ namespace Scenes.Battle {
         /// Core.BuffType later, falls through to an empty string, so the label renders blank rather
         /// than throwing.
         /// </summary>
-        public static string GetBuffInfo(Core.BuffType buff_type) {
+        public static string GetBuffInfo(this Core.BuffType buff_type) {
             switch (buff_type) {
                 case Core.BuffType.AttackUp: {
                     return "攻撃力増加";
@@ -73,7 +73,7 @@ namespace Scenes.Battle {
         /// GetBuffInfo, so a new buff type must be added to both switches or its label and detail
         /// will disagree.
         /// </summary>
-        public static string GetBuffDetail(Core.BuffType buff_type) {
+        public static string GetBuffDetail(this Core.BuffType buff_type) {
             switch (buff_type) {
                 case Core.BuffType.AttackUp: {
                     return "攻撃力が増加します";
@@ -135,7 +135,7 @@ namespace Scenes.Battle {
         /// Core.DebuffType declares them, so renaming a member there requires matching edits in
         /// this switch and in GetDebuffDetail.
         /// </summary>
-        public static string GetDebuffInfo(Core.DebuffType debuff_type) {
+        public static string GetDebuffInfo(this Core.DebuffType debuff_type) {
             switch (debuff_type) {
                 case Core.DebuffType.AttackDown: {
                     return "攻撃力低下";
@@ -201,7 +201,7 @@ namespace Scenes.Battle {
         /// <summary>
         /// Returns the explanatory sentence for a debuff, using the same cases as GetDebuffInfo.
         /// </summary>
-        public static string GetDebuffDetail(Core.DebuffType debuff_type) {
+        public static string GetDebuffDetail(this Core.DebuffType debuff_type) {
             switch (debuff_type) {
                 case Core.DebuffType.AttackDown: {
                     return "攻撃力が減少します";

@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Core;
-using Core.Utility;
 using Core.VO;
-using Game;
-using Message.Hunt;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Button = UnityEngine.UI.Button;
-using LanguageLabel = Game.LanguageLabel;
 
 namespace Scenes.Battle {
     //********************************************************************************

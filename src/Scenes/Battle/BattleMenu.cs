@@ -2,14 +2,9 @@ using System.Linq;
 using Core;
 using Core.Battle;
 using Core.Battle.Message;
-using Core.Utility;
 using Core.VO;
-using Game;
-using Game.Combine;
-using SceneModel.Hunt;
 using UnityEngine;
 using UnityEngine.UI;
-using Button = Game.Button;
 using Text = UnityEngine.UI.Text;
 
 namespace Scenes.Battle {

@@ -3,14 +3,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using DG.Tweening;
 using Core;
 using Core.Battle.Command;
 using Core.Battle.Message;
 using Core.Battle;
-using Core.Master;
 using Jalriren.Cri;
-using System.Runtime.Remoting.Contexts;
 
 namespace Scenes.Battle
 {

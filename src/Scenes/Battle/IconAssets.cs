@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Core;
-using Core.UnitProfile.Data;
 
 namespace Scenes.Battle
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using Core.VO;
 using Scenes.Unit;
 using Shared;
-using Core.Master;
 
 namespace Scenes.BattleResult
 {

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Scenes.Common;
 using Shared;
-using Core.Master;
 using Core.VO;
 using Scenes.Unit;
 using Core;

@@ -1,6 +1,5 @@
 using Core;
 using Core.VO;
-using LL;
 using Shared;
 using UnityEngine.Events;
 using UnityEngine.UI;

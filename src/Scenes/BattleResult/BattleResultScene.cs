@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Core.VO;
-using LL;
 using Scenes.Dungeon;
 using Scenes.Home;
 using Scenes.Story;

@@ -94,7 +94,7 @@ namespace Scenes.Catalog
 
     IEnumerator Animstart(int nextPage, int nextUnitCode)
     {
-      scene.criSource.Play((int)SeLabel.Common007_PageFlip);
+      scene.criSource.Play((int)Jalriren.Cri.CriConsts.SeSystem.Page);
 
       App.layer.modal.ShowBlankModal();
       // アニメーション中(一旦タップ中は操作できないように)

@@ -1,6 +1,5 @@
 using Core;
 using Core.VO;
-using RSG;
 using Shared;
 using UnityEngine;
 using UnityEngine.Events;

@@ -56,7 +56,7 @@ namespace Scenes.Chat {
     /// </summary>
     private void OnClickToggle(int id) {
         scene.SelectChatGroup(id);
-        scene.cri.Play(CueName.Decide);
+        scene.cri.Play((int)Jalriren.Cri.CriConsts.SeSystem.Decide);
     }
 
     public void Show() {

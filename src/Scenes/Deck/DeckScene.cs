@@ -71,7 +71,7 @@ namespace Scenes.Deck
         public static void LoadWithInit(DecksVO vo, bool deckSelectMode = false, bool supportSelect = true, System.Action onFinishLoad = null, System.Action onSelect = null, System.Action onBack = null, int dungeon_skip_ticket_num = 0, bool showSkipButton = false, bool canSkipDungeon = false, System.Action<int> onSkip = null)
         {
             Debug.Log(vo.json);
-            LoadScene(SceneNames.Deck, baseScene =>
+            LoadScene(SceneName.Deck, baseScene =>
             {
                 var scene = baseScene as DeckScene;
                 scene.SetCommonCamera();
@@ -87,7 +87,7 @@ namespace Scenes.Deck
                 scene.StartCoroutine(
                     scene.LoadDeckAssets(vo)
                 );
-            }, deckSelectMode ? SceneMode.Modal : SceneMode.Window);
+            }, deckSelectMode ? SceneMode.Additional : SceneMode.RemoveAllScenes);
         }
 
         public IEnumerator LoadDeckAssets(DecksVO vo)
@@ -283,7 +283,7 @@ namespace Scenes.Deck
                         App.proxy.deck.Select(deckView.currentDeck.id)
                             .Done(_ =>
                             {
-                             StartCoroutine(DeckScene.Unload(SceneNames.Deck));
+                             StartCoroutine(DeckScene.Unload(SceneName.Deck));
                                 onSelect();
                             })
                             .Catch(ShowError);
@@ -371,7 +371,7 @@ namespace Scenes.Deck
             {
                 if (deckSelectMode)
                 {
-                    StartCoroutine(DeckScene.Unload(SceneNames.Deck));
+                    StartCoroutine(DeckScene.Unload(SceneName.Deck));
                     onBack();
                 }
                 else

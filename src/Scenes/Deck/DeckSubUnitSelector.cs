@@ -2,7 +2,6 @@ using UnityEngine;
 using Scenes.Unit;
 using Core;
 using Core.VO;
-using Core.Localization;
 using System.Linq;
 
 namespace Scenes.Deck

@@ -3,7 +3,6 @@ using Shared;
 using Core;
 using Core.VO;
 using UnityEngine.UI;
-using Scenes.Common;
 
 namespace Scenes.Deck
 {

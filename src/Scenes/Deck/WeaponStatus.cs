@@ -4,7 +4,6 @@ using Shared;
 using Core;
 using Core.VO;
 using UnityEngine.UI;
-using Scenes.Common;
 using Scenes.Unit;
 
 namespace Scenes.Deck

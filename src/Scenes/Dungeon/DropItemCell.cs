@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Spine;
 using Core.VO;
 using Core;
 

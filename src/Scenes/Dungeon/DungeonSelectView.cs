@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Core.VO;
-using Network.API;
 
 namespace Scenes.Dungeon
 {

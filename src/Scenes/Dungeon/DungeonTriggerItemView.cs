@@ -28,7 +28,7 @@ namespace Scenes.Dungeon
             // Shows held count in red over required count, e.g. 2/5.
             this.itemNums.text =  string.Format("<color=#f13333>{0}</color>/{1}", itemVO.num, dungeon.require_item.num);
             Sprite sprite = sceneAssets.Find<Sprite>(itemVO.icon_path);
-            this.itemCell.SetData(itemVO, sprite);
+            this.itemCell.SetData(itemVO, sprite, false);
             this.itemCell.ShowIcon();
         }
 

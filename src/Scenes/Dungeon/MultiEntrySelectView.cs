@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Spine;
 using System;
 using Core.VO;
 using Core;

@@ -4,7 +4,6 @@ using Core.VO;
 using UnityEngine.Events;
 using System;
 using Core;
-using TitleTypes = Masters.MTitle.TypesEnum;
 
 namespace Scenes.Dungeon
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core;
 using Core.VO;
-using Cute.UI;
 using Shared;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using Core;
 using Core.VO;
-using CriMW;
 using Shared;
 using Scenes.Home;
 using Scenes.Garden;

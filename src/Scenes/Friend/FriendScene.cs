@@ -1,6 +1,5 @@
 using Core;
 using Core.VO;
-using CriMW;
 using Shared;
 using System;
 using System.Collections;
@@ -9,9 +8,7 @@ using System.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityTweenPlayable;
 using System.Diagnostics;
-using Scenes.Present;
 using Scenes.Profile;
 
 namespace Scenes.Friend {

@@ -90,17 +90,17 @@ namespace Scenes.Gacha {
           // none.
           if (reward.rarity_type == RarityType.Normal || reward.rarity_type == RarityType.Common) {
             Debug.Log("Jingle: Summon01");
-            _scene.jingle.Play((int)JingleType.SummonNr);
+            _scene.jingle.Play(Jalriren.Cri.CriConsts.Jingle.Summon01);
           } else if (reward.rarity_type == RarityType.Rare) {
             Debug.Log("Jingle: Summon02");
-            _scene.jingle.Play((int)JingleType.SummonR);
+            _scene.jingle.Play(Jalriren.Cri.CriConsts.Jingle.Summon02);
           } else if (reward.rarity_type == RarityType.SRare || reward.rarity_type == RarityType.SSRare) {
             Debug.Log("Jingle: Summon03");
-            _scene.jingle.Play((int)JingleType.SummonSr_Ssr);
+            _scene.jingle.Play(Jalriren.Cri.CriConsts.Jingle.Summon03);
           }
           break;
         default:
-          _scene.jingle.Play((int)JingleType.SummonItem);
+          _scene.jingle.Play(Jalriren.Cri.CriConsts.Jingle.SummonAppear);
           break;
       }
     }

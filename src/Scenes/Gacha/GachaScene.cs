@@ -105,11 +105,11 @@ namespace Scenes.Gacha {
 
     void ShowMenu() {
       Core.App.layer.header.Show(
-          showStore: false,
-          showClass: false,
-          showPower: true,
-          showPointShop: false,
-          menuAlign: TextAnchor.UpperRight
+          stamina: false,
+          raidPoint: false,
+          power: true,
+          eventItem: false,
+          anchor: TextAnchor.UpperRight
           );
       Core.App.layer.menu.ShowMenuButton("Gacha");
     }

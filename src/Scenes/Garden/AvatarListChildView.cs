@@ -2,7 +2,6 @@ using System.Linq;
 using Shared;
 using System.Collections.Generic;
 using Core.VO;
-using Core.Master;
 
 namespace Scenes.Garden
 {

@@ -1,7 +1,6 @@
 using Core.VO;
 using System;
 using System.Collections.Generic;
-using Core.Master;
 
 namespace Scenes.Garden
 {

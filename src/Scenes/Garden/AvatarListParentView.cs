@@ -4,7 +4,6 @@ using System.Linq;
 using Shared;
 using Core.VO;
 using UnityEngine;
-using Core.Master;
 
 namespace Scenes.Garden
 {

@@ -5,8 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using Core;
-using Core.EX;
-using Core.Master;
 
 namespace Scenes.Garden
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
-using Common;
 using Core;
 using Core.VO;
 using UI = UnityEngine.UI;

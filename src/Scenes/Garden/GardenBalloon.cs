@@ -9,7 +9,7 @@ namespace Scenes.Garden
 		[SerializeField]
 		private SpriteRenderer emotion;
 
-		public void SetBalloon(Sprite sprite)
+		public void SetBalloon(Sprite sprite = null)
 		{
 			balloon.sprite = sprite;
 		}

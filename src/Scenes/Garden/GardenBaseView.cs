@@ -1,6 +1,5 @@
 using Core;
 using Core.VO;
-using Core.Wrappers;
 using UnityEngine;
 
 namespace Scenes.Garden

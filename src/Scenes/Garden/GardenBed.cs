@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Linq;
-using Common;
 using Core;
 using Core.VO;
 using Faye;

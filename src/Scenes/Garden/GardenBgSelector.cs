@@ -1,6 +1,5 @@
 using System.Linq;
 using Jalriren.Cri;
-using Jalriren.Cri.Service;
 using Core.VO;
 
 namespace Scenes.Garden

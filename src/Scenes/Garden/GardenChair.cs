@@ -4,7 +4,6 @@ using Core.VO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Common;
 using Core;
 using Shared.Modal;
 using Faye;

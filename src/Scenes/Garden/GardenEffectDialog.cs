@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Core;
-using Core.Manager;
 using Core.VO;
 using Shared;
 using Scenes.Story;

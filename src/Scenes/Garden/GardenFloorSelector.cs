@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
 using Core.VO;
-using Core.API.Garden;
 using Core;
 using Shared.Modal;
 

@@ -1,9 +1,7 @@
 using UnityEngine;
 using Core;
-using Core.Manager;
 using Core.VO;
 using Shared;
-using Net.Api;
 using Scenes.Home;
 using UniRx;
 

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
 using Core.VO;
-using Core.API.Garden;
 using Core;
 using Shared.Modal;
 using System.Collections;
@@ -107,7 +106,7 @@ namespace Scenes.Garden
 				        // The toggle's GameObject name must be a key of filterNames, or the
 				        // dictionary lookup throws.
 				        GardenFilterType type = GardenItemVO.filterNames[toggle.name];
-				        if (type == GardenFilterType.ALL) {
+				        if (type == GardenFilterType.None) {
                             return true;
                         }
                         if (vo.object_sort == type) {

@@ -9,7 +9,6 @@ using Proxies;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using Fader;
 using UniRx;
 using Consts = Jalriren.Cri.CriConsts;
 

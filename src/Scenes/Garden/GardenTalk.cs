@@ -241,11 +241,11 @@ public class GardenTalk : MonoBehaviour {
         yield return new WaitForSeconds(1.5f);
         my_unit.chip.Play(
             (my_side == MotionDir.Left) ? UnitMotion.wait_l : UnitMotion.wait_r,
-            isFall: true
+            rotate: true
         );
         o_unit.chip.Play(
             (o_side == MotionDir.Left) ? UnitMotion.wait_l : UnitMotion.wait_r,
-            isFall: true
+            rotate: true
         );
 
         my_unit.balloon.Hide();

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using Jalriren.Cri;
-using Jalriren.Cri.Service;
 using Core;
-using Core.Master;
 using Core.VO;
 using UnityEngine;
 

@@ -71,7 +71,7 @@ namespace Scenes.Garden
 				return;
 			}
 
-			scene.source.Play((int)SEPlayerType.OPEN_SMALL_WINDOW);
+			scene.source.Play((int)Jalriren.Cri.CriConsts.SeSystem.Dialogue);
 
 			var itemDungeonListWindow = BaseWindow.BuildFromPrefab<ItemDungeonListWindow>(itemDungeonListPrefab);
 			itemDungeonListWindow.Open(cell.itemVO, itemIcon, scene.source);

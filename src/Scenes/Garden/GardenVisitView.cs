@@ -1,8 +1,3 @@
-using ShogunApi;
-using ShogunApi.Assets;
-using ShogunApi.Dialog;
-using ShogunApi.Scene;
-using ShogunCore.ModelRoot.Base;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;

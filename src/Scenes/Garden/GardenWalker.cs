@@ -7,7 +7,6 @@ using Core.VO;
 using UnityEngine;
 using UnityEngine.AI;
 using Scenes.Garden;
-using Library_SpriteStudio;
 
 namespace Scenes.Garden
 {

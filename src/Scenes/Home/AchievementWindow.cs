@@ -1,7 +1,6 @@
 using Core;
 using Core.VO;
 using Proxies;
-using Shared.Loader;
 using Shared.Modal;
 using System;
 using System.Collections;

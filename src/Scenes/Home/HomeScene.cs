@@ -10,7 +10,6 @@ using Scenes.Profile;
 using Scenes.Dungeon;
 using Shared;
 using Shared.Modal;
-using Shared.Modal.FullScreen;
 using Shared.Utils;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -362,7 +361,7 @@ namespace Scenes.Home
                 yield return loginBonusReceiver.ReceiveIfNeeded(sceneAssets);
             }
             App.layer.menu.ShowHomeMenu();
-            App.layer.header.Show(battleButton: true);
+            App.layer.header.Show(true, true, true, true);
             if (App.core.player.story.achievement_button)
             {
                 nextAchievementBalloon.Show(vo.player.next_achievement);

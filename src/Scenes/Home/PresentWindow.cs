@@ -1,5 +1,5 @@
+using Core;
 using Core.VO;
-using Shared.Loader;
 using Shared.Modal;
 using System;
 using System.Collections;

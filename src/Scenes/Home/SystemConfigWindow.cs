@@ -5,6 +5,7 @@ using UnityEngine.Events;
 
 using Core;
 using Core.VO;
+using Shared;
 using Shared.Modal;
 using Shared.Utils;
 using Scenes.Profile;

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Core;
 using Core.VO;
-using Core.Definition;
 using Shared;
 using Shared.Modal;
 using Scenes.Home;
@@ -34,7 +33,7 @@ namespace Scenes.Item
       this.scene = scene;
       itemName.text = itemVO.name;
       description.text = itemVO.description;
-      itemCell.SetData(itemVO, icon);
+      itemCell.SetData(itemVO, icon, false);
       itemCell.HideAttrIcon();
       itemCell.HideName();
 

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Core;
 using Shared;
-using TableView;
 
 namespace Scenes.Shop
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using TableView;
 using Core.VO;
 
 namespace Scenes.Shop

@@ -9,7 +9,6 @@ using Shared.Modal;
 using AssetBundles;
 using Core;
 using Core.VO;
-using Core.Data;
 using UniRx;
 using Scenes.Home;
 
@@ -177,7 +176,7 @@ namespace Scenes.Shop
 		/// </summary>
 		void OnShopClick(ShopVO vo)
         {
-			cri.Play((int)SEName.select);
+			cri.Play((int)Jalriren.Cri.CriConsts.SeSystem.Select);
 			App.layer.modal.ShowLoading();
 
 			if (vo.currency_type == ShopVO.CurrencyType.DailyShop){
@@ -374,7 +373,7 @@ namespace Scenes.Shop
 
 		public IEnumerator LoadUnitPrefab(Action onFinish)
 		{
-			var names = VO.UnitVO.IllustrationPath(itemData.shopItem.avatar_code).ToList();
+			var names = Core.VO.UnitVO.IllustrationPath(itemData.shopItem.avatar_code).ToList();
 
 			yield return sceneAssets.LoadAsync(names, typeof(GameObject), _ => {
 				itemData.assets = sceneAssets;
@@ -385,7 +384,7 @@ namespace Scenes.Shop
 
 		public IEnumerator LoadAvatarPrefab(Action onFinish)
 		{
-			var names = VO.UnitVO.IllustrationPath(itemData.shopItem.code).ToList();
+			var names = Core.VO.UnitVO.IllustrationPath(itemData.shopItem.code).ToList();
 
 			yield return sceneAssets.LoadAsync(names, typeof(GameObject), _ => {
 				itemData.assets = sceneAssets;
@@ -419,7 +418,7 @@ namespace Scenes.Shop
 					})
 					.Catch(ShowError);
 				}else{
-					cri.Play((int)SEName.decide);
+					cri.Play((int)Jalriren.Cri.CriConsts.SeSystem.Decide);
 
 					App.proxy.shop.ShopItem(this.itemData.shopItem.shop_code, this.itemData.shopItem.shop_item_code)
 					.Done((ShopItemResVO vo) => { 

@@ -1,4 +1,5 @@
 using System;
+using Core;
 using Core.VO;
 using UnityEngine;
 using UnityEngine.UI;

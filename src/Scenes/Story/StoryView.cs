@@ -219,7 +219,7 @@ namespace Scenes.Story
             }
             else
             {
-                App.cri.bgm.CueSheetPlay(this.sceneVO.content, loop: true);
+                App.cri.bgm.CueSheetPlay(this.sceneVO.content, autoPlay: true);
                 yield return null;
             }
 
@@ -595,7 +595,7 @@ namespace Scenes.Story
 
                 yield return null;
 
-                if (sceneVO.effect_play_type == SceneVO.EffectPlayType.Wait)
+                if (sceneVO.effect_play_type == SceneVO.EffectPlayType.NormalPlay)
                 {
                     yield return new WaitForAnimation(anim, 0, 1.0f);
                 }
@@ -604,7 +604,7 @@ namespace Scenes.Story
 
                 // Only Wait animations are removed here. Other types stay under animBase until a
                 // later End scene finds them by name.
-                if (sceneVO.effect_play_type == SceneVO.EffectPlayType.Wait)
+                if (sceneVO.effect_play_type == SceneVO.EffectPlayType.NormalPlay)
                 {
                     prefab.SetActive(false);
                     Destroy(prefab);

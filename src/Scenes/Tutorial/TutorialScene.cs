@@ -7,7 +7,6 @@ using Core;
 using Core.VO;
 using Scenes.Battle;
 using Scenes.Home;
-using Scenes.Scenario;
 using Scenes.Story;
 using Shared;
 using Shared.Modal;

@@ -60,7 +60,7 @@ namespace Scenes.Unit
     public void Show(Sprite faceIcon, int num, int currentLevel)
     {
       itemCellView.SetActive(true);
-      itemCellView.SetData(itemVO, faceIcon);
+      itemCellView.SetData(itemVO, faceIcon, false);
       itemName.text = itemVO.name;
       itemNum.SetNum(num, 0x323232FFu, 0);
       fromLevel.SetNum(unitVO.level, 0xFFFFFFFFu, 0);

@@ -1,4 +1,3 @@
-using Jalriren.Geass;
 using Core;
 using Core.VO;
 using Scenes.Item;

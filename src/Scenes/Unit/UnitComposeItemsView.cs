@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using Jalriren.Geass;
 using Core;
-using Core.Model;
 using Core.VO;
 using Scenes.Item;
 using UnityEngine;

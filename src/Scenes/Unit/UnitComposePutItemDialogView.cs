@@ -86,7 +86,7 @@ namespace Scenes.Unit
             this.itemVO = itemVO;
 
             itemCellView.SetActive(true);
-            itemCellView.SetData(itemVO, assets.Find<Sprite>(itemVO.icon_path));
+            itemCellView.SetData(itemVO, assets.Find<Sprite>(itemVO.icon_path), false);
 
             if (unitVO.attribute_type == itemVO.attribute_type)
             {

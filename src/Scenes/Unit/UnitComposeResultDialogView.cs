@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Core;
 using Core.VO;
-using Jalriren.Cri.CriConsts;
+using static Jalriren.Cri.CriConsts;
 
 namespace Scenes.Unit
 {

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 using Core;
 using Core.VO;
-using Core.Utils;
 using Shared;
 
 namespace Scenes.Unit

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Core;
-using Core.Modal;
 using Core.VO;
 using Shared.Modal;
 using UniRx;
@@ -69,7 +68,7 @@ namespace Scenes.Unit
     public void OnClickCustomIcon(UnitCustomMasterVO vo)
     {
       this.customVO = vo;
-      scene.cri.Play((int)SE.SelectYesNo);
+      scene.cri.Play((int)Jalriren.Cri.CriConsts.SeSystem.Select);
       scene.canSwipe = false;
       // An entry that is shown but not yet owned opens the spend dialog; every other case only
       // shows its conditions.
@@ -90,7 +89,7 @@ namespace Scenes.Unit
 
     private void OnClickCustomButton()
     {
-      scene.cri.Play((int)SE.DecideBtn1);
+      scene.cri.Play((int)Jalriren.Cri.CriConsts.SeSystem.Decide);
 
       scene.canSwipe = false;
 

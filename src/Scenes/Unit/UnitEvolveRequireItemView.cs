@@ -61,7 +61,7 @@ namespace Scenes.Unit
       else
       {
         itemCellView.Activate(false);
-        itemNum.SetNum(evolveItemVO.num, (uint)ConstantColor.Red);
+        itemNum.SetNum(evolveItemVO.num, AppConst.ColorRed);
       }
       requireItemNum.SetNum(evolveItemVO.required_num);
     }
@@ -72,7 +72,7 @@ namespace Scenes.Unit
       if (!cell.itemVO.is_dungeon_item)
         return;
 
-      scene.cri.Play((int)SE.OpenWindow);
+      scene.cri.Play((int)Jalriren.Cri.CriConsts.SeSystem.Dialogue);
       ItemDungeonListWindow window = BaseWindow.BuildFromPrefab<ItemDungeonListWindow>(itemDungeonListPrefab);
       window.Open(cell.itemVO, itemIcon, scene.cri);
     }

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Jalriren.Cri;
 using Core;
-using Core.Modal;
 using Core.VO;
 using Scenes.Gacha;
 using Shared.Modal;
@@ -143,7 +142,7 @@ namespace Scenes.Unit
       App.layer.menu.HideMenuButton();
       evolveCutIn.SetLevel(unitVO.max_level, vo.unit.after_evolve_max_level);
 
-      unitScene.jingle.Play((int)BGM.SummonEvolve);
+      unitScene.jingle.Play(CriConsts.Jingle.Limitbrake);
 
       evolveCutIn.effectPlayer.Play(() => {
         Destroy(evolveCutIn.gameObject);

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Core;
-using Core.Models.Definition;
 using Core.VO;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using Core;
-using Core.Models.Definition;
-using Core.Network;
-using Core.UI;
 using Core.VO;
 using UnityEngine;
 using UnityEngine.UI;

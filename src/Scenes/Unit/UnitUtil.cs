@@ -47,7 +47,7 @@ namespace Scenes.Unit
 			List<Image> targets,
 			int evolvedNum,
 			int maxEvolveNum,
-			bool showGlow)
+			bool showGlow = false)
 		{
 			foreach (var eT in targets)
 			{

@@ -135,7 +135,7 @@ namespace Scenes.Weapon
             listParentView.Init(weaponVOs, ColNum, assets);
             // The list display uses the shared list-condition info from App.core, not a value
             // passed in by the caller.
-            listParentView.Show(App.core.weaponCombineSourceListConditionInfo);
+            listParentView.Show(App.core.weaponCombineSourceListConditionInfo, true);
 
             // 選択武器描画
             selectedWeaponNumText.text = "選択した武器" + weaponVOs.Count() + "個を交換します。";

@@ -3,7 +3,6 @@ using Core;
 using Core.VO;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.Extensions;
 using UnityEngine.UI;
 using UnityEngine.UI.Extensions;
 using Shared;

@@ -7,7 +7,6 @@ using UnityEngine.UI;
 using Shared;
 using Core;
 using Core.VO;
-using Core.UIParts;
 
 
 namespace Scenes.Weapon

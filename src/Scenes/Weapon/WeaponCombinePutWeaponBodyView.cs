@@ -4,8 +4,6 @@ using UniRx.Triggers;
 using UnityEngine.UI;
 using Core;
 using Core.VO;
-using Core.UIParts;
-using Constant;
 using Shared;
 using System.Collections.Generic;
 

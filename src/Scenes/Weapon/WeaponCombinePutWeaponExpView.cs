@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using Core;
 using Core.VO;
 using Shared;
-using Constant;
 
 namespace Scenes.Weapon
 {

@@ -325,7 +325,7 @@ namespace Scenes.Weapon
 			materialWeapon.gameObject.SetActive(true);
 			// BackUp saves the picks on entry, so that Back can restore them through Rollback.
 			materialsView.BackUp();
-			materialsView.UpdateList();
+			materialsView.UpdateList(true);
 			putExpView.PutSourceWeapon();
 			topUi.SetActive(true);
 			rightPanelAnimator.Play("StartWeaponExp");

@@ -142,7 +142,8 @@ namespace Scenes.Weapon
 					weaponCell.SetActive(true);
 					weaponCell.SetData(
 						materialWeaponVOs[i],
-						icons[i]
+						icons[i],
+						SortType.None
 					);
 					weaponCell.HideName();
 

@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Shared;
 using Core;
 using Core.VO;
-using Core.Client;
 
 namespace Scenes.Weapon {
 	/// <summary>

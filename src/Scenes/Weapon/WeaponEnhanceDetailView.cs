@@ -34,7 +34,8 @@ namespace Scenes.Weapon
 			cellView.SetActive(true);
 			cellView.SetData(
 				weaponVO,
-				icon
+				icon,
+				SortType.None
 			);
 			cellView.HideEnhanceRank();
 			cellView.Activate(true, string.Empty);

@@ -1,6 +1,5 @@
 using Shared;
 using System;
-using Helper;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Linq;

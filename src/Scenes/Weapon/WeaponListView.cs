@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Core;
 using Core.VO;
-using Core.Client;
 
 namespace Scenes.Weapon {
 	public class WeaponListView : BaseScript {

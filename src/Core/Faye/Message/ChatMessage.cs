@@ -152,7 +152,9 @@ public class WebSocketClient : Core.BaseScript
             OnError(sender, new MessageEventArgs(e.Message));
         };
 
-        _socket.ConnectAsync();
+        // The served websocket-sharp's ConnectAsync uses delegate BeginInvoke, which .NET does not
+        // support, so the same connect runs on a pool thread.
+        System.Threading.Tasks.Task.Run(() => _socket.Connect());
     }
 
     public void Send(string message)

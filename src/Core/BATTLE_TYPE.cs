@@ -1,0 +1,8 @@
+namespace Core
+{
+    public enum BATTLE_TYPE
+    {
+        SOLO,
+        RAID,
+    }
+}

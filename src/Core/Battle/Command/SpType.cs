@@ -1,0 +1,6 @@
+namespace Core.Battle.Command {
+	public enum SpType {
+		Shuffle,
+		DrawOne,
+	}
+}

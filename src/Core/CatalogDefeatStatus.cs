@@ -1,0 +1,9 @@
+namespace Core
+{
+    public enum CatalogDefeatStatus
+    {
+        UnAchieve,
+        Achieve,
+        Complete,
+    }
+}

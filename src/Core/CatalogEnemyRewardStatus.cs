@@ -1,0 +1,9 @@
+namespace Core
+{
+    public enum CatalogEnemyRewardStatus
+    {
+        UnAchieve,
+        Achieve,
+        Complete,
+    }
+}

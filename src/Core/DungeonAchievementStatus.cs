@@ -1,0 +1,9 @@
+namespace Core
+{
+    public enum DungeonAchievementStatus
+    {
+        NotComplete,
+        Complete,
+        AlreadyCompleted,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core
+{
+    public enum RarityColorType
+    {
+        Bronze,
+        Silver,
+        Gold,
+    }
+}

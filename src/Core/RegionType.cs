@@ -1,0 +1,9 @@
+namespace Core
+{
+    public enum RegionType
+    {
+        Main,
+        Shikihime,
+        Event,
+    }
+}

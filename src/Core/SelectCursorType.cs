@@ -1,0 +1,9 @@
+namespace Core
+{
+    public enum SelectCursorType
+    {
+        None,
+        Circle,
+        FixCircle,
+    }
+}

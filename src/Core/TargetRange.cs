@@ -1,0 +1,10 @@
+namespace Core
+{
+    public enum TargetRange
+    {
+        Solo,
+        Self,
+        Multi,
+        All,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Core
+{
+    public enum TargetType
+    {
+        Player,
+        Enemy,
+    }
+}

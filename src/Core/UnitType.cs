@@ -1,0 +1,9 @@
+namespace Core
+{
+    public enum UnitType
+    {
+        None,
+        Ally,
+        Enemy,
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace Core.VO
+{
+	[Serializable]
+	public class CatalogStoryResVO : BaseVO
+	{
+		public List<RegionVO> regions;
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Core.VO
+{
+	[Serializable]
+	public class ExistBattleResultResVO : BaseVO
+	{
+		public bool exists;
+	}
+}

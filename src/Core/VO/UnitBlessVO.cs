@@ -1,0 +1,10 @@
+using System;
+
+namespace Core.VO
+{
+	[Serializable]
+	public class UnitBlessVO : BaseVO
+	{
+		public int shihou_point;
+	}
+}

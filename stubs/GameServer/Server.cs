@@ -1,0 +1,184 @@
+// Stand-in for the game's server: a plain HTTP server on 127.0.0.1 that answers the access point and
+// the API paths from the seed JSON files beside it, in the head/body form that the client's
+// AppLoader reads. No game rules; it keeps only the state that a later reply must show.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        public const int StatusSuccess = 0;
+        public const int StatusError = 1;
+        public const int StatusInvalidPlayer = 4;
+
+        private WebApplication app;
+
+        /// <summary>The server's own address, e.g. http://127.0.0.1:5080.</summary>
+        public string Url { get; private set; }
+
+        /// <summary>The access point's address, which the client's App.ApUrl is set to.</summary>
+        public string AccessPointUrl
+        {
+            get { return Url + "/access_point.json"; }
+        }
+
+        /// <summary>The seed files, by name, as read at start; a test may change them.</summary>
+        public readonly Dictionary<string, JsonNode> seed = new Dictionary<string, JsonNode>();
+
+        /// <summary>Users by uuid.</summary>
+        public readonly Dictionary<string, User> users = new Dictionary<string, User>();
+
+        public static Server Start(string url)
+        {
+            var server = new Server();
+            server.Run(url);
+            return server;
+        }
+
+        public static void Main(string[] args)
+        {
+            var url = args.Length > 0 ? args[0] : "http://127.0.0.1:5080";
+            var server = Start(url);
+            Console.WriteLine("game server stand-in on " + server.Url + "; access point " + server.AccessPointUrl);
+            server.app.WaitForShutdown();
+        }
+
+        public void Stop()
+        {
+            app.StopAsync().Wait();
+        }
+
+        private void Run(string url)
+        {
+            var seedDir = Path.Combine(AppContext.BaseDirectory, "seed");
+            foreach (var file in Directory.GetFiles(seedDir, "*.json"))
+            {
+                seed[Path.GetFileNameWithoutExtension(file)] = JsonNode.Parse(File.ReadAllText(file));
+            }
+
+            var builder = WebApplication.CreateSlimBuilder();
+            builder.Logging.ClearProviders();
+            builder.WebHost.UseUrls(url);
+            app = builder.Build();
+            app.UseWebSockets();
+            MapStart();
+            MapFaye();
+            MapAssets();
+            app.StartAsync().Wait();
+            Url = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First().TrimEnd('/');
+        }
+
+        private void Get(string path, Func<HttpContext, Task<string>> handler)
+        {
+            app.MapGet(path, handler);
+        }
+
+        private void Post(string path, Func<HttpContext, Task<string>> handler)
+        {
+            app.MapPost(path, handler);
+        }
+
+        /// <summary>The request's JSON body, as the client posts it.</summary>
+        internal static async Task<JsonObject> Body(HttpContext ctx)
+        {
+            using var reader = new StreamReader(ctx.Request.Body, Encoding.UTF8);
+            var text = await reader.ReadToEndAsync();
+            return string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text).AsObject();
+        }
+
+        /// <summary>A deep copy of a seed file, or of one of its members.</summary>
+        internal JsonNode Seed(string name, string member = null)
+        {
+            var node = seed[name];
+            return (member == null ? node : node[member]).DeepClone();
+        }
+
+        /// <summary>The user that the session cookie names, or null.</summary>
+        internal User CurrentUser(HttpContext ctx)
+        {
+            var uuid = ctx.Request.Cookies["session"];
+            return uuid != null && users.TryGetValue(uuid, out var user) ? user : null;
+        }
+
+        internal string AssetsVersion
+        {
+            get { return (string)seed["access_point"]["assets_version"]; }
+        }
+
+        /// <summary>A success reply; the body is encrypted with the key when the seed says so.</summary>
+        internal string Ok(JsonNode body, string key = null)
+        {
+            var crypt = (bool)seed["server"]["crypt"];
+            var json = body.ToJsonString();
+            var head = new JsonObject { ["status"] = StatusSuccess, ["message"] = "", ["crypt"] = crypt };
+            var bodyText = crypt ? "\"" + Encrypt(json, key ?? AssetsVersion) + "\"" : json;
+            return "{\"head\":" + head.ToJsonString() + ",\"body\":" + bodyText + "}";
+        }
+
+        /// <summary>An error reply: AppLoader hands the message to the caller.</summary>
+        internal static string Error(string message, int status = StatusError)
+        {
+            var head = new JsonObject { ["status"] = status, ["message"] = message, ["crypt"] = false };
+            return "{\"head\":" + head.ToJsonString() + ",\"body\":{}}";
+        }
+
+        /// <summary>
+        /// Deflate (zlib) then AES-128-CBC, base64: the scheme that the client's Decrypter reverses.
+        /// Key and IV are cut from the hex SHA-256 of the pass as the client cuts them.
+        /// </summary>
+        public static string Encrypt(string json, string pass)
+        {
+            var hex = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(pass))).ToLowerInvariant();
+            using var aes = Aes.Create();
+            aes.Key = Encoding.UTF8.GetBytes(hex.Substring(3, 16));
+            aes.IV = Encoding.UTF8.GetBytes(hex.Substring(hex.Length - 16, 16));
+            var packed = new MemoryStream();
+            using (var z = new ZLibStream(packed, CompressionLevel.Optimal, true))
+            {
+                var bytes = Encoding.UTF8.GetBytes(json);
+                z.Write(bytes, 0, bytes.Length);
+            }
+            return Convert.ToBase64String(aes.EncryptCbc(packed.ToArray(), aes.IV, PaddingMode.PKCS7));
+        }
+
+        /// <summary>The asset files (asset bundles, CRI data) under assets/, as a CDN would serve them.</summary>
+        private void MapAssets()
+        {
+            var root = Path.Combine(AppContext.BaseDirectory, "assets");
+            app.MapGet("/assets/{**path}", (string path) =>
+            {
+                var file = Path.GetFullPath(Path.Combine(root, path));
+                if (!file.StartsWith(root) || !File.Exists(file))
+                {
+                    return Results.NotFound();
+                }
+                return Results.Bytes(File.ReadAllBytes(file), "application/octet-stream");
+            });
+        }
+    }
+
+    public class User
+    {
+        public string uuid;
+        public JsonObject player;
+        public string transfer_code;
+        public string transfer_password;
+    }
+}
