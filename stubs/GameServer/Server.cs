@@ -81,18 +81,87 @@ namespace GameServer
             MapStart();
             MapFaye();
             MapAssets();
+            MapHome();
+            MapUnits();
+            MapWeapons();
+            MapDecksAndItems();
+            MapDungeons();
+            MapBattle();
+            MapStories();
+            MapCatalog();
+            MapShop();
+            MapSocial();
+            MapGarden();
+            MapDevelopment();
             app.StartAsync().Wait();
             Url = app.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>().Addresses.First().TrimEnd('/');
         }
 
+        // The paths of each job, in a file of their own.
+        partial void MapHome();
+        partial void MapUnits();
+        partial void MapWeapons();
+        partial void MapDecksAndItems();
+        partial void MapDungeons();
+        partial void MapBattle();
+        partial void MapStories();
+        partial void MapCatalog();
+        partial void MapShop();
+        partial void MapSocial();
+        partial void MapGarden();
+        partial void MapDevelopment();
+
+        /// <summary>What the client sent, in order: method, path with query, and the JSON body.</summary>
+        public readonly List<Request> requests = new List<Request>();
+
         private void Get(string path, Func<HttpContext, Task<string>> handler)
         {
-            app.MapGet(path, handler);
+            app.MapGet(path, Logged(handler));
         }
 
         private void Post(string path, Func<HttpContext, Task<string>> handler)
         {
-            app.MapPost(path, handler);
+            app.MapPost(path, Logged(handler));
+        }
+
+        private Func<HttpContext, Task<string>> Logged(Func<HttpContext, Task<string>> handler)
+        {
+            return async ctx =>
+            {
+                var reply = await handler(ctx);
+                lock (requests)
+                {
+                    requests.Add(new Request
+                    {
+                        method = ctx.Request.Method,
+                        path = ctx.Request.Path + ctx.Request.QueryString,
+                        body = ctx.Items["body"] as JsonObject
+                    });
+                }
+                return reply;
+            };
+        }
+
+        /// <summary>The last request whose path starts with this one.</summary>
+        public Request LastRequest(string path)
+        {
+            lock (requests)
+            {
+                return requests.LastOrDefault(r => r.path.StartsWith(path));
+            }
+        }
+
+        /// <summary>
+        /// A user's own copy of a seed file, made on first use: the state that later replies show.
+        /// </summary>
+        internal JsonNode State(User user, string name)
+        {
+            if (!user.state.TryGetValue(name, out var node))
+            {
+                node = Seed(name);
+                user.state[name] = node;
+            }
+            return node;
         }
 
         /// <summary>The request's JSON body, as the client posts it.</summary>
@@ -100,7 +169,9 @@ namespace GameServer
         {
             using var reader = new StreamReader(ctx.Request.Body, Encoding.UTF8);
             var text = await reader.ReadToEndAsync();
-            return string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text).AsObject();
+            var body = string.IsNullOrWhiteSpace(text) ? new JsonObject() : JsonNode.Parse(text).AsObject();
+            ctx.Items["body"] = body.DeepClone();
+            return body;
         }
 
         /// <summary>A deep copy of a seed file, or of one of its members.</summary>
@@ -180,5 +251,13 @@ namespace GameServer
         public JsonObject player;
         public string transfer_code;
         public string transfer_password;
+        public readonly Dictionary<string, JsonNode> state = new Dictionary<string, JsonNode>();
+    }
+
+    public class Request
+    {
+        public string method;
+        public string path;
+        public JsonObject body;
     }
 }

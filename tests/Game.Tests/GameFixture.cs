@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using Core;
 using Example;
 using GameServer;
 using Shared;
@@ -27,6 +28,21 @@ namespace Game.Tests
         public void Dispose()
         {
             server.Stop();
+        }
+
+        /// <summary>The server's user of the saved uuid.</summary>
+        public User User
+        {
+            get { return server.users[Uuid.Instance.uuid]; }
+        }
+
+        /// <summary>Signs in as the example does, unless a player of a user the server knows is signed in.</summary>
+        public void SignIn()
+        {
+            if (App.core.player == null || !server.users.ContainsKey(Uuid.Instance.uuid))
+            {
+                Assert.Null(Run(Player.SignIn));
+            }
         }
 
         /// <summary>Pumps frames until the promise settles; returns its value or throws its error.</summary>
