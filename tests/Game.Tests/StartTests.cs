@@ -1,4 +1,7 @@
+using System;
 using System.IO;
+using System.Linq;
+using AssetBundles;
 using Core;
 using Core.VO;
 using Example;
@@ -7,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 1: start and sign-in.</summary>
+    /// <summary>Jobs 1 to 4: start and sign-in, account transfer, tutorial, asset download.</summary>
     [Collection("game")]
     public class StartTests
     {
@@ -77,6 +80,85 @@ namespace Game.Tests
             var body = GameServer.Server.Encrypt(json, "20261201");
 
             Assert.Equal("あいう-123", Decrypter.Decrypt(body, "20261201").From<UserCreateResVO>().uuid);
+        }
+
+        [Fact]
+        public void AnAccountMovesToAnotherDeviceWithItsTransferCode()
+        {
+            game.SignIn();
+            var playerId = App.core.player.id;
+            Assert.ThrowsAny<Exception>(() => GameFixture.Await(App.proxy.user.CreateTransferCode("abcd", "abce")));
+            var code = GameFixture.Await(App.proxy.user.CreateTransferCode("abcd", "abcd")).transfer_code;
+            Assert.Equal("abcd", (string)game.server.LastRequest("/api/users/publish_transfer_code").body["password_confirm"]);
+
+            Uuid.Instance.Reset();
+            game.SignIn();
+            Assert.NotEqual(playerId, App.core.player.id);
+            Assert.ThrowsAny<Exception>(() => GameFixture.Await(App.proxy.user.Transfer(code, "wrong", false)));
+            Assert.Equal(playerId, GameFixture.Await(App.proxy.user.Transfer(code, "abcd", false)).new_player_id);
+            Assert.Equal(code, (string)game.server.LastRequest("/api/users/transfer_player").body["transfer_code"]);
+
+            Assert.Null(GameFixture.Run(p => App.proxy.player.Init(p)));
+            Assert.Equal(playerId, App.core.player.id);
+        }
+
+        [Fact]
+        public void TheTutorialRegistersTheNameAndTitleThenStepsToTheEnd()
+        {
+            Uuid.Instance.Reset();
+            game.SignIn();
+            var titles = GameFixture.Await(App.proxy.player.InitialTitles()).titles;
+            Assert.Equal(new[] { 1, 2, 3 }, titles.Select(t => t.code));
+
+            Exception error = null;
+            Assert.True(Player.Run(App.proxy.player.Create("ゆうしゃ", 99, () => { }, e => error = e)));
+            Assert.NotNull(error);
+            Assert.True(Player.Run(App.proxy.player.Create("ゆうしゃ", 2, () => { }, e => error = e)));
+            Assert.Equal("ゆうしゃ", App.core.player.name);
+            Assert.Equal(2, App.core.player.title.code);
+            Assert.Equal(PlayerVO.REGISTER_STATUS.FINISH, App.core.player.register_status);
+
+            var step = GameFixture.Await(App.proxy.player.CurrentTutorial());
+            Assert.Equal(1, step.code);
+            while (step.code != 0)
+            {
+                App.core.player.tutorial = step;
+                Assert.False(App.core.player.IsTutorialFinished);
+                step = GameFixture.Await(App.proxy.player.GoNextTutorial(step.code));
+                Assert.Equal(App.core.player.tutorial.code, (int)game.server.LastRequest("/api/players/go_next_tutorial").body["tutorial_code"]);
+            }
+            App.core.player.tutorial = step;
+            Assert.True(App.core.player.IsTutorialFinished);
+
+            Assert.Null(GameFixture.Run(p => App.Instance.LoginUser(p)));
+            Assert.True(AgreeToTerms.Instance.agreeToTerms);
+        }
+
+        [Fact]
+        public void TheAssetDataIsInstalledAndADownloadIsNeededOnlyForANewAssetsVersion()
+        {
+            game.SignIn();
+            Assert.NotNull(AssetBundleManager.AssetBundleManifestObject);
+            var cri = Path.Combine(Application.persistentDataPath, "cridata", "smartphone");
+            Assert.True(File.Exists(Path.Combine(cri, "manifest.json")));
+            Assert.True(File.Exists(Path.Combine(cri, "jalriren.acf")));
+
+            var player = App.core.player;
+            try
+            {
+                App.core.player = new PlayerVO { register_status = PlayerVO.REGISTER_STATUS.FINISH };
+                AssetsVersion.Instance.Reset();
+                Assert.True(App.Instance.NeedToDownload("20261201"));
+                App.Instance.SaveAssetsVersion("20261201");
+                Assert.False(App.Instance.NeedToDownload("20261201"));
+                Assert.True(App.Instance.NeedToDownload("20261202"));
+                App.core.player.register_status = PlayerVO.REGISTER_STATUS.NONE;
+                Assert.False(App.Instance.NeedToDownload("20261202"));
+            }
+            finally
+            {
+                App.core.player = player;
+            }
         }
     }
 }
