@@ -1,0 +1,197 @@
+// Stand-in for the game's server: weapons (list, combine, enhance, enhance guard, exchange, lock).
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        partial void MapWeapons()
+        {
+            Get("/api/weapons.json", ctx =>
+            {
+                var user = CurrentUser(ctx);
+                if (user == null)
+                {
+                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
+                }
+                return Task.FromResult(Ok(new JsonObject
+                {
+                    ["weapons"] = State(user, "weapons")["weapons"].DeepClone(),
+                    ["exp_masters"] = Seed("weapons", "exp_masters"),
+                    ["max_weapon_num"] = (int)seed["weapons"]["max_weapon_num"]
+                }));
+            });
+
+            // Every weapon the user holds is offered as material; the client leaves out the base.
+            Get("/api/weapons/{id}/show_combine", ctx =>
+            {
+                var user = CurrentUser(ctx);
+                if (user == null)
+                {
+                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
+                }
+                var weapon = FindWeapon(user, ctx.Request.RouteValues["id"]);
+                if (weapon == null)
+                {
+                    return Task.FromResult(Error("武器が見つかりません。"));
+                }
+                return Task.FromResult(Ok(new JsonObject
+                {
+                    ["weapon"] = weapon.DeepClone(),
+                    ["material_weapons"] = State(user, "weapons")["weapons"].DeepClone(),
+                    ["exp_masters"] = Seed("weapons", "exp_masters")
+                }));
+            });
+
+            // The base weapon as it is; add_exp is what the materials' exp_to_combine add up to.
+            Post("/api/weapons/combine", async ctx =>
+            {
+                var user = CurrentUser(ctx);
+                var p = await Body(ctx);
+                if (user == null)
+                {
+                    return Error("ログインしてください。", StatusInvalidPlayer);
+                }
+                var weapon = FindWeapon(user, p["base_weapon_id"]);
+                var materials = p["material_weapon_ids"]?.AsArray().Select(id => FindWeapon(user, id)).ToList() ?? new List<JsonNode>();
+                if (weapon == null || materials.Count == 0 || materials.Contains(null))
+                {
+                    return Error("武器が見つかりません。");
+                }
+                return Ok(new JsonObject
+                {
+                    ["weapon"] = weapon.DeepClone(),
+                    ["add_exp"] = materials.Sum(m => (int)m["exp_to_combine"])
+                });
+            });
+
+            // The lock flag is kept per user, so the next list shows it.
+            Post("/api/weapons/{id}/toggle_lock", ctx =>
+            {
+                var user = CurrentUser(ctx);
+                if (user == null)
+                {
+                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
+                }
+                var weapon = FindWeapon(user, ctx.Request.RouteValues["id"]);
+                if (weapon == null)
+                {
+                    return Task.FromResult(Error("武器が見つかりません。"));
+                }
+                weapon["locked"] = !(bool)weapon["locked"];
+                return Task.FromResult(Ok(new JsonObject { ["weapon"] = weapon.DeepClone() }));
+            });
+
+            Get("/api/weapons/{id}/show_enhance.json", ctx =>
+            {
+                var user = CurrentUser(ctx);
+                if (user == null)
+                {
+                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
+                }
+                var weapon = FindWeapon(user, ctx.Request.RouteValues["id"]);
+                if (weapon == null)
+                {
+                    return Task.FromResult(Error("武器が見つかりません。"));
+                }
+                return Task.FromResult(Ok(new JsonObject
+                {
+                    ["weapon"] = weapon.DeepClone(),
+                    ["currency"] = Seed("weapons", "currency"),
+                    ["enhance_master"] = Seed("weapons", "enhance_master"),
+                    ["items"] = Seed("weapons", "items")
+                }));
+            });
+
+            // No draw here: the outcome is the seed's.
+            Post("/api/weapons/{id}/enhance", async ctx =>
+            {
+                var user = CurrentUser(ctx);
+                await Body(ctx);
+                if (user == null)
+                {
+                    return Error("ログインしてください。", StatusInvalidPlayer);
+                }
+                var weapon = FindWeapon(user, ctx.Request.RouteValues["id"]);
+                if (weapon == null)
+                {
+                    return Error("武器が見つかりません。");
+                }
+                return Ok(new JsonObject
+                {
+                    ["succeeded"] = (bool)seed["weapons"]["enhance_succeeded"],
+                    ["weapon"] = weapon.DeepClone()
+                });
+            });
+
+            // Only the guard item comes back with the player's charge points.
+            Post("/api/players/buy_enhance_guard", async ctx =>
+            {
+                var user = CurrentUser(ctx);
+                var p = await Body(ctx);
+                if (user == null)
+                {
+                    return Error("ログインしてください。", StatusInvalidPlayer);
+                }
+                var guard = Seed("weapons", "items").AsArray().Where(i => (int)i["code"] == (int)p["item_code"] && (int)i["item_type"] == 8).ToList();
+                if (guard.Count == 0)
+                {
+                    return Error("アイテムが見つかりません。");
+                }
+                return Ok(new JsonObject
+                {
+                    ["charge_point"] = user.player["charge_point"].DeepClone(),
+                    ["items"] = new JsonArray(guard.Select(i => i.DeepClone()).ToArray())
+                });
+            });
+
+            Get("/api/weapons/exchange_list.json", ctx =>
+            {
+                return Task.FromResult(Ok(Seed("weapons", "currency")));
+            });
+
+            // The weapons sent are left out of the list in the reply and their exchange values
+            // added to the currency.
+            Post("/api/weapons/exchange", async ctx =>
+            {
+                var user = CurrentUser(ctx);
+                var p = await Body(ctx);
+                if (user == null)
+                {
+                    return Error("ログインしてください。", StatusInvalidPlayer);
+                }
+                var exchanged = p["weapon_ids"]?.AsArray().Select(id => FindWeapon(user, id)).ToList() ?? new List<JsonNode>();
+                if (exchanged.Count == 0 || exchanged.Contains(null))
+                {
+                    return Error("武器が見つかりません。");
+                }
+                var before = Seed("weapons", "currency");
+                var after = new JsonObject
+                {
+                    ["gold"] = (int)before["gold"] + exchanged.Sum(w => (int)w["exchange_gold"]),
+                    ["silver"] = (int)before["silver"] + exchanged.Sum(w => (int)w["exchange_silver"]),
+                    ["bronze"] = (int)before["bronze"] + exchanged.Sum(w => (int)w["exchange_bronze"])
+                };
+                var weapons = State(user, "weapons")["weapons"].AsArray().Where(w => !exchanged.Contains(w)).Select(w => w.DeepClone()).ToArray();
+                return Ok(new JsonObject
+                {
+                    ["before_currency"] = before,
+                    ["after_currency"] = after,
+                    ["exchange_num"] = exchanged.Count,
+                    ["weapons"] = new JsonArray(weapons),
+                    ["max_weapon_num"] = (int)seed["weapons"]["max_weapon_num"]
+                });
+            });
+        }
+
+        /// <summary>The user's weapon of this id (a route value or a JSON number), or null.</summary>
+        private JsonNode FindWeapon(User user, object id)
+        {
+            return State(user, "weapons")["weapons"].AsArray().FirstOrDefault(w => ((int)w["id"]).ToString() == id?.ToString());
+        }
+    }
+}
