@@ -45,9 +45,13 @@ namespace GameServer
         /// <summary>Users by uuid.</summary>
         public readonly Dictionary<string, User> users = new Dictionary<string, User>();
 
-        public static Server Start(string url)
+        /// <summary>The file that keeps the users between starts; with none they live in memory only.</summary>
+        private string usersFile;
+
+        public static Server Start(string url, string usersFile = null)
         {
-            var server = new Server();
+            var server = new Server { usersFile = usersFile };
+            server.LoadUsers();
             server.Run(url);
             return server;
         }
@@ -55,9 +59,59 @@ namespace GameServer
         public static void Main(string[] args)
         {
             var url = args.Length > 0 ? args[0] : "http://127.0.0.1:5080";
-            var server = Start(url);
+            var file = args.Length > 1 ? args[1] : Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "game-server-standin", "users.json");
+            var server = Start(url, file);
             Console.WriteLine("game server stand-in on " + server.Url + "; access point " + server.AccessPointUrl);
             server.app.WaitForShutdown();
+        }
+
+        private void LoadUsers()
+        {
+            if (usersFile == null || !File.Exists(usersFile))
+            {
+                return;
+            }
+            foreach (var entry in JsonNode.Parse(File.ReadAllText(usersFile)).AsObject())
+            {
+                var user = new User
+                {
+                    uuid = entry.Key,
+                    player = entry.Value["player"].DeepClone().AsObject(),
+                    transfer_code = (string)entry.Value["transfer_code"],
+                    transfer_password = (string)entry.Value["transfer_password"]
+                };
+                foreach (var state in entry.Value["state"].AsObject())
+                {
+                    user.state[state.Key] = state.Value?.DeepClone();
+                }
+                users[user.uuid] = user;
+            }
+        }
+
+        private void SaveUsers()
+        {
+            if (usersFile == null)
+            {
+                return;
+            }
+            var root = new JsonObject();
+            foreach (var user in users.Values)
+            {
+                var state = new JsonObject();
+                foreach (var entry in user.state)
+                {
+                    state[entry.Key] = entry.Value?.DeepClone();
+                }
+                root[user.uuid] = new JsonObject
+                {
+                    ["player"] = user.player.DeepClone(),
+                    ["transfer_code"] = user.transfer_code,
+                    ["transfer_password"] = user.transfer_password,
+                    ["state"] = state
+                };
+            }
+            Directory.CreateDirectory(Path.GetDirectoryName(usersFile));
+            File.WriteAllText(usersFile, root.ToJsonString());
         }
 
         public void Stop()
@@ -131,6 +185,7 @@ namespace GameServer
                 var reply = await handler(ctx);
                 lock (requests)
                 {
+                    SaveUsers();
                     requests.Add(new Request
                     {
                         method = ctx.Request.Method,
