@@ -19,7 +19,7 @@ namespace Core
         private static AppLoader _appLoader;
         private static CriJalrirenManager _criManager;
 
-        private string ApUrl = "https://ap.game.example/access_point.json";
+        [SerializeField] private string ApUrl = "https://ap.game.example/access_point.json";
 
         protected override void Awake()
         {
