@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
+using System.Net.WebSockets;
+using System.Text;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
+using System.Threading;
 using Core;
 using Core.Faye.Message;
 using Core.VO;
@@ -96,8 +98,6 @@ namespace Game.Tests
             var me = App.core.player.id;
             var other = NewPlayer("メンバー");
             var otherId = (int)other.player["id"];
-            var notifier = new Faye.Notifier();
-            string channel = null;
             try
             {
                 var group = GameFixture.Await(App.proxy.chat.CreateChatGroup()).chat_group;
@@ -108,30 +108,57 @@ namespace Game.Tests
                 Assert.Equal("[" + otherId + "]", game.server.LastRequest("/api/chat_groups/" + group.id + "/invite_players").body["player_ids"].ToJsonString());
                 Assert.Contains(invited.members, m => m.id == otherId);
 
-                // The game subscribes to the group's channel as ChatScene does; the other member sends.
-                channel = "/chat/group/" + group.id;
-                var subscribed = false;
-                App.proxy.faye.client.Subscribe(channel, notifier.Enqueue, () => subscribed = true);
-                Assert.True(Player.PumpUntil(() => subscribed));
-                PostAs(other, "/api/chat_groups/" + group.id + "/send_message", "{\"body\":\"こんにちは\"}");
-                Assert.True(Player.PumpUntil(() => notifier.Count > 0));
+                // The other member listens on the group's channel, as its ChatScene would; the game sends.
+                var channel = "/chat/group/" + group.id;
+                using var socket = Subscribe(channel);
+                GameFixture.Await(App.proxy.chat.SendMessage(group.id, "こんにちは"));
+                Assert.Equal("こんにちは", (string)game.server.LastRequest("/api/chat_groups/" + group.id + "/send_message").body["body"]);
 
-                var received = notifier.Dequeue();
-                Assert.Equal(channel, (string)received["channel"]);
-                var message = Regex.Unescape(received["data"].ToJson()).From<ChatMessage>();
+                var message = Receive(socket, channel)["data"].ToJsonString().From<ChatMessage>();
                 Assert.Equal("message", message.type);
                 Assert.Equal(ChatMessageVO.MessageType.Text, message.chat_message.message_type);
                 Assert.Equal("こんにちは", message.chat_message.body);
-                Assert.Equal(otherId, message.chat_message.player.id);
-                Assert.Equal("メンバー", message.chat_message.player.name);
+                Assert.Equal(me, message.chat_message.player.id);
             }
             finally
             {
-                if (channel != null)
-                {
-                    App.proxy.faye.client.Unsubscribe(channel, _ => { });
-                }
                 game.server.users.Remove(other.uuid);
+            }
+        }
+
+        /// <summary>Another client's subscription, in raw Bayeux over WebSocket: handshake, subscribe, connect.</summary>
+        private ClientWebSocket Subscribe(string channel)
+        {
+            var socket = new ClientWebSocket();
+            socket.ConnectAsync(new Uri(game.server.Url.Replace("http", "ws") + "/faye"), CancellationToken.None).Wait();
+            Send(socket, new JsonObject { ["channel"] = "/meta/handshake", ["version"] = "1.0", ["supportedConnectionTypes"] = new JsonArray("websocket"), ["id"] = "1" });
+            var clientId = (string)Receive(socket, "/meta/handshake")["clientId"];
+            Send(socket, new JsonObject { ["channel"] = "/meta/subscribe", ["clientId"] = clientId, ["subscription"] = channel, ["id"] = "2" });
+            Assert.True((bool)Receive(socket, "/meta/subscribe")["successful"]);
+            Send(socket, new JsonObject { ["channel"] = "/meta/connect", ["clientId"] = clientId, ["connectionType"] = "websocket", ["id"] = "3" });
+            return socket;
+        }
+
+        private static void Send(ClientWebSocket socket, JsonObject message)
+        {
+            socket.SendAsync(Encoding.UTF8.GetBytes(new JsonArray(message).ToJsonString()), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+        }
+
+        /// <summary>The next message on the channel, within ten seconds.</summary>
+        private static JsonNode Receive(ClientWebSocket socket, string channel)
+        {
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            var buffer = new byte[65536];
+            while (true)
+            {
+                var result = socket.ReceiveAsync(buffer, timeout.Token).Result;
+                foreach (var message in JsonNode.Parse(Encoding.UTF8.GetString(buffer, 0, result.Count)).AsArray())
+                {
+                    if ((string)message["channel"] == channel)
+                    {
+                        return message;
+                    }
+                }
             }
         }
 
