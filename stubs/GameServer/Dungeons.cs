@@ -29,9 +29,9 @@ namespace GameServer
         partial void MapDungeons()
         {
             // Maps: every region, and the dungeons of one region.
-            DungeonGet("/api/maps.json", (ctx, user) => Ok(new JsonObject { ["regions"] = Seed("dungeons", "regions") }));
+            UserGet("/api/maps.json", (ctx, user) => Ok(new JsonObject { ["regions"] = Seed("dungeons", "regions") }));
 
-            DungeonGet("/api/maps/dungeons.json", (ctx, user) =>
+            UserGet("/api/maps/dungeons.json", (ctx, user) =>
             {
                 var region = QueryInt(ctx, "region_code");
                 var list = DungeonLists().FirstOrDefault(l => (int)l["region_code"] == region && region != 0);
@@ -39,7 +39,7 @@ namespace GameServer
             });
 
             // The tab list, solo or (with multi) multi-play, with the first tab's regions or dungeons.
-            DungeonGet("/api/dungeons", (ctx, user) =>
+            UserGet("/api/dungeons", (ctx, user) =>
             {
                 var multi = ctx.Request.Query.ContainsKey("multi");
                 var tabs = DungeonTabs(multi);
@@ -53,13 +53,13 @@ namespace GameServer
                 return Ok(WithPlayerAndItems(body, user));
             });
 
-            DungeonGet("/api/dungeons/{code:int}", (ctx, user) =>
+            UserGet("/api/dungeons/{code:int}", (ctx, user) =>
             {
                 var dungeon = FindDungeon(RouteInt(ctx, "code"));
                 return dungeon == null ? Error("ダンジョンが見つかりません。") : Ok(dungeon);
             });
 
-            DungeonGet("/api/dungeons/region_list", (ctx, user) =>
+            UserGet("/api/dungeons/region_list", (ctx, user) =>
             {
                 var tab = QueryInt(ctx, "dungeon_tab_code");
                 if (!DungeonLists().Any(l => (int)l["dungeon_tab_code"] == tab))
@@ -69,7 +69,7 @@ namespace GameServer
                 return Ok(new JsonObject { ["regions"] = RegionsOf(tab), ["shikihime_dungeons_num"] = 0 });
             });
 
-            DungeonGet("/api/dungeons/dungeon_list", (ctx, user) =>
+            UserGet("/api/dungeons/dungeon_list", (ctx, user) =>
             {
                 var tab = QueryInt(ctx, "dungeon_tab_code");
                 var region = QueryInt(ctx, "region_code");
@@ -77,7 +77,7 @@ namespace GameServer
                 return list == null ? Error("ダンジョンが見つかりません。") : Ok(new JsonObject { ["dungeons"] = DungeonsOf(list) });
             });
 
-            DungeonGet("/api/dungeons/{code:int}/detail", (ctx, user) =>
+            UserGet("/api/dungeons/{code:int}/detail", (ctx, user) =>
             {
                 var code = RouteInt(ctx, "code");
                 var dungeon = FindDungeon(code);
@@ -95,10 +95,10 @@ namespace GameServer
             });
 
             // The list that a dungeon is in (show_dungeons) or the region list of its tab (show_regions).
-            DungeonGet("/api/dungeons/show_dungeons", (ctx, user) => ShowDungeons(ctx, user, true));
-            DungeonGet("/api/dungeons/show_regions", (ctx, user) => ShowDungeons(ctx, user, false));
+            UserGet("/api/dungeons/show_dungeons", (ctx, user) => ShowDungeons(ctx, user, true));
+            UserGet("/api/dungeons/show_regions", (ctx, user) => ShowDungeons(ctx, user, false));
 
-            DungeonGet("/api/dungeons/{code:int}/supports", (ctx, user) =>
+            UserGet("/api/dungeons/{code:int}/supports", (ctx, user) =>
             {
                 if (FindDungeon(RouteInt(ctx, "code")) == null)
                 {
@@ -107,7 +107,7 @@ namespace GameServer
                 return Ok(new JsonObject { ["supports"] = Seed("dungeons", "supports"), ["npcs"] = Seed("dungeons", "npcs") });
             });
 
-            DungeonGet("/api/dungeons/tips", (ctx, user) =>
+            UserGet("/api/dungeons/tips", (ctx, user) =>
             {
                 if (ctx.Request.Query.ContainsKey("dungeon_code") && FindDungeon(QueryInt(ctx, "dungeon_code")) == null)
                 {
@@ -116,14 +116,14 @@ namespace GameServer
                 return Ok(new JsonObject { ["tips"] = Seed("dungeons", "tips") });
             });
 
-            DungeonPost("/api/dungeons/{code:int}/delegate_clear", (ctx, user, p) =>
+            UserPost("/api/dungeons/{code:int}/delegate_clear", (ctx, user, p) =>
             {
                 var dungeon = FindDungeon(RouteInt(ctx, "code"));
                 return dungeon == null ? Error("ダンジョンが見つかりません。") : Ok(Result(user, dungeon, (int?)p["deck_id"] ?? 0));
             });
 
             // A story dungeon: the result carries the story to play, the dungeon's before_story_code.
-            DungeonPost("/api/dungeons/start_story", (ctx, user, p) =>
+            UserPost("/api/dungeons/start_story", (ctx, user, p) =>
             {
                 var dungeon = FindDungeon((int?)p["dungeon_code"] ?? 0);
                 if (dungeon == null)
@@ -136,21 +136,21 @@ namespace GameServer
             });
 
             // Solo battles: the battle server to connect to is the battle stand-in on this server.
-            DungeonPost("/api/solo_battles/start.json", (ctx, user, p) => StartSolo(p));
-            DungeonPost("/api/dungeons/start_battle", (ctx, user, p) => StartSolo(p));
+            UserPost("/api/solo_battles/start.json", (ctx, user, p) => StartSolo(p));
+            UserPost("/api/dungeons/start_battle", (ctx, user, p) => StartSolo(p));
 
             // Stamina and raid points: the player's gauges and the items as they are (no recovery rules here).
-            DungeonPost("/api/items/use_stamina_item", (ctx, user, p) => Gauges(user, p));
-            DungeonPost("/api/items/use_raid_point_item", (ctx, user, p) => Gauges(user, p));
-            DungeonPost("/api/players/buy_stamina", (ctx, user, p) => Gauges(user, p));
-            DungeonPost("/api/players/buy_raid_point", (ctx, user, p) => Gauges(user, p));
+            UserPost("/api/items/use_stamina_item", (ctx, user, p) => Gauges(user, p));
+            UserPost("/api/items/use_raid_point_item", (ctx, user, p) => Gauges(user, p));
+            UserPost("/api/players/buy_stamina", (ctx, user, p) => Gauges(user, p));
+            UserPost("/api/players/buy_raid_point", (ctx, user, p) => Gauges(user, p));
 
             MapRooms();
         }
 
         private void MapRooms()
         {
-            DungeonGet("/api/dungeon_entries", (ctx, user) =>
+            UserGet("/api/dungeon_entries", (ctx, user) =>
             {
                 lock (rooms)
                 {
@@ -159,7 +159,7 @@ namespace GameServer
                 }
             });
 
-            DungeonPost("/api/dungeon_entries/{id:int}", (ctx, user, p) =>
+            UserPost("/api/dungeon_entries/{id:int}", (ctx, user, p) =>
             {
                 lock (rooms)
                 {
@@ -168,7 +168,7 @@ namespace GameServer
                 }
             });
 
-            DungeonGet("/api/dungeon_entries/new", (ctx, user) =>
+            UserGet("/api/dungeon_entries/new", (ctx, user) =>
             {
                 var dungeon = FindDungeon(QueryInt(ctx, "dungeon_code"));
                 if (dungeon == null)
@@ -179,7 +179,7 @@ namespace GameServer
             });
 
             // A new room: the owner's seat taken, the settings as sent.
-            DungeonPost("/api/dungeon_entries", (ctx, user, p) =>
+            UserPost("/api/dungeon_entries", (ctx, user, p) =>
             {
                 var dungeon = FindDungeon((int?)p["dungeon_code"] ?? 0);
                 if (dungeon == null)
@@ -212,7 +212,7 @@ namespace GameServer
             });
 
             // Joins a public room of the dungeon, or the room of the number or id; the change is published.
-            DungeonPost("/api/dungeon_entries/join", (ctx, user, p) =>
+            UserPost("/api/dungeon_entries/join", (ctx, user, p) =>
             {
                 lock (rooms)
                 {
@@ -249,7 +249,7 @@ namespace GameServer
                 }
             });
 
-            DungeonGet("/api/dungeon_entries/check", (ctx, user) =>
+            UserGet("/api/dungeon_entries/check", (ctx, user) =>
             {
                 var p = new JsonObject();
                 foreach (var key in new[] { "room_num", "id" }.Where(k => ctx.Request.Query.ContainsKey(k)))
@@ -262,13 +262,13 @@ namespace GameServer
                 }
             });
 
-            DungeonPost("/api/dungeon_entries/make_public", (ctx, user, p) => InRoom(user, room =>
+            UserPost("/api/dungeon_entries/make_public", (ctx, user, p) => InRoom(user, room =>
             {
                 room.entry["public_flg"] = true;
                 PublishRoom(room);
             }));
 
-            DungeonPost("/api/dungeon_entries/notify_chat_groups", (ctx, user, p) => InRoom(user, room =>
+            UserPost("/api/dungeon_entries/notify_chat_groups", (ctx, user, p) => InRoom(user, room =>
             {
                 var sent = room.entry["sent_chat_group_ids"].AsArray();
                 foreach (var id in (p["chat_group_ids"]?.AsArray() ?? new JsonArray()).Select(i => (int)i).Where(i => !sent.Any(s => (int)s == i)))
@@ -278,7 +278,7 @@ namespace GameServer
                 PublishRoom(room);
             }));
 
-            DungeonGet("/api/dungeon_entries/status", (ctx, user) =>
+            UserGet("/api/dungeon_entries/status", (ctx, user) =>
             {
                 var player = user.player.DeepClone().AsObject();
                 lock (rooms)
@@ -294,7 +294,7 @@ namespace GameServer
             });
 
             // The player's seat is freed and the others move up; an empty room is closed.
-            DungeonPost("/api/dungeon_entries/leave", (ctx, user, p) => InRoom(user, room =>
+            UserPost("/api/dungeon_entries/leave", (ctx, user, p) => InRoom(user, room =>
             {
                 var seats = new[] { "owner", "member1", "member2", "member3" };
                 var left = seats.Select(s => room.entry[s]).Where(s => (int)s["id"] != 0 && (int)s["id"] != (int)user.player["id"]).Select(s => s.DeepClone()).ToList();
@@ -312,26 +312,7 @@ namespace GameServer
                 }
             }));
 
-            DungeonPost("/api/dungeon_entries/start_battle", (ctx, user, p) => InRoom(user, StartRoom));
-        }
-
-        private void DungeonGet(string path, Func<HttpContext, User, string> handler)
-        {
-            Get(path, ctx =>
-            {
-                var user = CurrentUser(ctx);
-                return Task.FromResult(user == null ? Error("ログインしてください。", StatusInvalidPlayer) : handler(ctx, user));
-            });
-        }
-
-        private void DungeonPost(string path, Func<HttpContext, User, JsonObject, string> handler)
-        {
-            Post(path, async ctx =>
-            {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                return user == null ? Error("ログインしてください。", StatusInvalidPlayer) : handler(ctx, user, p);
-            });
+            UserPost("/api/dungeon_entries/start_battle", (ctx, user, p) => InRoom(user, StartRoom));
         }
 
         private static int QueryInt(HttpContext ctx, string key)

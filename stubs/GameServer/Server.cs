@@ -178,6 +178,27 @@ namespace GameServer
             app.MapPost(path, Logged(handler));
         }
 
+        /// <summary>A GET path for a signed-in user; without a session it answers the invalid-player status.</summary>
+        private void UserGet(string path, Func<HttpContext, User, string> handler)
+        {
+            Get(path, ctx =>
+            {
+                var user = CurrentUser(ctx);
+                return Task.FromResult(user == null ? Error("ログインしてください。", StatusInvalidPlayer) : handler(ctx, user));
+            });
+        }
+
+        /// <summary>A POST path for a signed-in user, with the posted JSON.</summary>
+        private void UserPost(string path, Func<HttpContext, User, JsonObject, string> handler)
+        {
+            Post(path, async ctx =>
+            {
+                var user = CurrentUser(ctx);
+                var p = await Body(ctx);
+                return user == null ? Error("ログインしてください。", StatusInvalidPlayer) : handler(ctx, user, p);
+            });
+        }
+
         private Func<HttpContext, Task<string>> Logged(Func<HttpContext, Task<string>> handler)
         {
             return async ctx =>

@@ -15,14 +15,14 @@ namespace GameServer
 
         partial void MapShop()
         {
-            ShopGet("/api/gachas.json", (ctx, user) => Ok(new JsonObject
+            UserGet("/api/gachas.json", (ctx, user) => Ok(new JsonObject
             {
                 ["charge_point"] = user.player["charge_point"]?.DeepClone(),
                 ["gachas"] = Seed("gachas", "gachas")
             }));
 
             // No draw odds: every draw answers the seed's results, with the button drawn with.
-            ShopPost("/api/gachas/draw.json", (ctx, user, p) =>
+            UserPost("/api/gachas/draw.json", (ctx, user, p) =>
             {
                 var gacha = seed["gachas"]["gachas"].AsArray().FirstOrDefault(g => (int)g["code"] == (int)p["gacha_code"]);
                 var button = gacha?["buttons"].AsArray().FirstOrDefault(b => (int)b["position"] == (int)p["position"]);
@@ -39,25 +39,25 @@ namespace GameServer
                 });
             });
 
-            ShopGet("/api/shops.json", (ctx, user) => Ok(new JsonObject
+            UserGet("/api/shops.json", (ctx, user) => Ok(new JsonObject
             {
                 ["shops"] = new JsonArray(seed["shops"]["shops"].AsArray().Select(s => ShopOf(user, s)).ToArray()),
                 ["navi"] = Seed("shops", "navi")
             }));
 
-            ShopGet("/api/shops/shop_item.json", (ctx, user) =>
+            UserGet("/api/shops/shop_item.json", (ctx, user) =>
             {
                 var item = FindShopItem(seed["shops"]["shops"].AsArray().FirstOrDefault(s => (int)s["code"] == ShopQuery(ctx, "shop_code")), ShopQuery(ctx, "shop_item_code"));
                 return item == null ? Error("商品が見つかりません。") : Ok(ShopItemDetail(item));
             });
 
-            ShopGet("/api/shops/{code:int}.json", (ctx, user) =>
+            UserGet("/api/shops/{code:int}.json", (ctx, user) =>
             {
                 var shop = seed["shops"]["shops"].AsArray().FirstOrDefault(s => ((int)s["code"]).ToString() == (string)ctx.Request.RouteValues["code"]);
                 return shop == null ? Error("ショップが見つかりません。") : Ok(new JsonObject { ["shop"] = ShopOf(user, shop) });
             });
 
-            ShopPost("/api/shops/buy.json", (ctx, user, p) =>
+            UserPost("/api/shops/buy.json", (ctx, user, p) =>
             {
                 var shop = seed["shops"]["shops"].AsArray().FirstOrDefault(s => (int)s["code"] == (int)p["shop_code"]);
                 var item = FindShopItem(shop, (int)p["shop_item_code"]);
@@ -68,15 +68,15 @@ namespace GameServer
                 return Ok(new JsonObject { ["shop"] = ShopOf(user, shop), ["shop_item"] = item.DeepClone() });
             });
 
-            ShopGet("/api/daily_shops/show.json", (ctx, user) => Ok(ShopOf(user, seed["shops"]["daily_shop"])));
+            UserGet("/api/daily_shops/show.json", (ctx, user) => Ok(ShopOf(user, seed["shops"]["daily_shop"])));
 
-            ShopGet("/api/daily_shops/shop_item.json", (ctx, user) =>
+            UserGet("/api/daily_shops/shop_item.json", (ctx, user) =>
             {
                 var item = FindShopItem(seed["shops"]["daily_shop"], ShopQuery(ctx, "shop_item_code"));
                 return item == null ? Error("商品が見つかりません。") : Ok(ShopItemDetail(item));
             });
 
-            ShopPost("/api/daily_shops/buy.json", (ctx, user, p) =>
+            UserPost("/api/daily_shops/buy.json", (ctx, user, p) =>
             {
                 var item = FindShopItem(seed["shops"]["daily_shop"], (int)p["shop_item_code"]);
                 if (item == null)
@@ -86,7 +86,7 @@ namespace GameServer
                 return Ok(new JsonObject { ["shop"] = ShopOf(user, seed["shops"]["daily_shop"]), ["shop_item"] = item.DeepClone() });
             });
 
-            ShopGet("/api/iaps.json", (ctx, user) =>
+            UserGet("/api/iaps.json", (ctx, user) =>
             {
                 var iap = State(user, "iaps");
                 return Ok(new JsonObject
@@ -98,7 +98,7 @@ namespace GameServer
                 });
             });
 
-            ShopPost("/api/iaps/check_product", (ctx, user, p) =>
+            UserPost("/api/iaps/check_product", (ctx, user, p) =>
             {
                 return FindPackage((string)p["product_id"]) == null
                     ? Error("商品が見つかりません。")
@@ -106,7 +106,7 @@ namespace GameServer
             });
 
             // The seed's answer; the player's later package lists show it as checked.
-            ShopPost("/api/iaps/age_verification", (ctx, user, p) =>
+            UserPost("/api/iaps/age_verification", (ctx, user, p) =>
             {
                 var iap = State(user, "iaps");
                 var answer = Seed("iaps", "age_verification");
@@ -118,7 +118,7 @@ namespace GameServer
 
             // A store transaction is distributed once (the package's points are given) and waits
             // for its completion; one already completed answers Complete.
-            ShopPost("/api/iaps/purchase.json", (ctx, user, p) =>
+            UserPost("/api/iaps/purchase.json", (ctx, user, p) =>
             {
                 var package = FindPackage((string)p["product_id"]);
                 var transactionId = (string)p["transaction_id"];
@@ -144,7 +144,7 @@ namespace GameServer
                 });
             });
 
-            ShopPost("/api/iaps/complete.json", (ctx, user, p) =>
+            UserPost("/api/iaps/complete.json", (ctx, user, p) =>
             {
                 var iap = State(user, "iaps");
                 var transaction = iap["transactions"][(string)p["store_transaction_id"] ?? ""];
@@ -166,26 +166,7 @@ namespace GameServer
                 return Ok(new JsonObject { ["player"] = user.player.DeepClone(), ["package"] = package.DeepClone() });
             });
 
-            ShopGet("/api/iaps/histories", (ctx, user) => Ok(new JsonObject { ["histories"] = State(user, "iaps")["histories"].DeepClone() }));
-        }
-
-        private void ShopGet(string path, Func<HttpContext, User, string> handler)
-        {
-            Get(path, ctx =>
-            {
-                var user = CurrentUser(ctx);
-                return Task.FromResult(user == null ? Error("ログインしてください。", StatusInvalidPlayer) : handler(ctx, user));
-            });
-        }
-
-        private void ShopPost(string path, Func<HttpContext, User, JsonObject, string> handler)
-        {
-            Post(path, async ctx =>
-            {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                return user == null ? Error("ログインしてください。", StatusInvalidPlayer) : handler(ctx, user, p);
-            });
+            UserGet("/api/iaps/histories", (ctx, user) => Ok(new JsonObject { ["histories"] = State(user, "iaps")["histories"].DeepClone() }));
         }
 
         private static int ShopQuery(HttpContext ctx, string key)

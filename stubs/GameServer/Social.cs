@@ -17,9 +17,9 @@ namespace GameServer
         partial void MapSocial()
         {
             // Friends: each player's state holds the player ids of its three lists; replies show the players.
-            SocialGet("/api/friends", (ctx, user) => Ok(FriendsReply(user)));
+            UserGet("/api/friends", (ctx, user) => Ok(FriendsReply(user)));
 
-            SocialGet("/api/friends/search_by_profile_id", (ctx, user) =>
+            UserGet("/api/friends/search_by_profile_id", (ctx, user) =>
             {
                 var profileId = ctx.Request.Query["profile_id"].ToString();
                 var found = users.Values.FirstOrDefault(u => (string)u.player["profile_id"] == profileId);
@@ -76,7 +76,7 @@ namespace GameServer
             });
 
             // Chat groups.
-            SocialGet("/api/chat_groups", (ctx, user) =>
+            UserGet("/api/chat_groups", (ctx, user) =>
             {
                 var body = Seed("chat").AsObject();
                 body.Remove("new_group_name");
@@ -90,13 +90,13 @@ namespace GameServer
                 return Ok(body);
             });
 
-            SocialGet("/api/chat_groups/{id:int}", (ctx, user) =>
+            UserGet("/api/chat_groups/{id:int}", (ctx, user) =>
             {
                 var group = MemberGroup(ctx, user);
                 return group == null ? Error("チャットグループが見つかりません。") : Ok(new JsonObject { ["chat_group"] = ChatGroupReply(user, group) });
             });
 
-            SocialPost("/api/chat_groups", (ctx, user, p) =>
+            UserPost("/api/chat_groups", (ctx, user, p) =>
             {
                 var group = new JsonObject
                 {
@@ -110,7 +110,7 @@ namespace GameServer
                 return Ok(new JsonObject { ["chat_group"] = ChatGroupReply(user, group) });
             });
 
-            SocialPost("/api/chat_groups/{id:int}/invite_players", (ctx, user, p) =>
+            UserPost("/api/chat_groups/{id:int}/invite_players", (ctx, user, p) =>
             {
                 var group = MemberGroup(ctx, user);
                 var invited = p["player_ids"]?.AsArray().Select(id => SocialUser((int)id)).ToList() ?? new List<User>();
@@ -125,7 +125,7 @@ namespace GameServer
                 return Ok(new JsonObject { ["chat_group"] = ChatGroupReply(user, group) });
             });
 
-            SocialPost("/api/chat_groups/{id:int}/change_name", (ctx, user, p) =>
+            UserPost("/api/chat_groups/{id:int}/change_name", (ctx, user, p) =>
             {
                 var group = MemberGroup(ctx, user);
                 if (group == null)
@@ -136,7 +136,7 @@ namespace GameServer
                 return Ok(new JsonObject { ["chat_group"] = ChatGroupReply(user, group) });
             });
 
-            SocialPost("/api/chat_groups/{id:int}/leave", (ctx, user, p) =>
+            UserPost("/api/chat_groups/{id:int}/leave", (ctx, user, p) =>
             {
                 var group = MemberGroup(ctx, user);
                 if (group == null)
@@ -149,7 +149,7 @@ namespace GameServer
             });
 
             // ChatScene marks group 0 read when it closes with no group selected.
-            SocialPost("/api/chat_groups/{id:int}/read", (ctx, user, p) =>
+            UserPost("/api/chat_groups/{id:int}/read", (ctx, user, p) =>
             {
                 var group = MemberGroup(ctx, user);
                 if (group == null && ctx.Request.RouteValues["id"].ToString() != "0")
@@ -163,7 +163,7 @@ namespace GameServer
                 return Ok(new JsonObject());
             });
 
-            SocialPost("/api/chat_groups/{id:int}/send_message", (ctx, user, p) =>
+            UserPost("/api/chat_groups/{id:int}/send_message", (ctx, user, p) =>
             {
                 var group = MemberGroup(ctx, user);
                 if (group == null)
@@ -173,7 +173,7 @@ namespace GameServer
                 return SendChatMessage(user, group, new JsonObject { ["message_type"] = 0, ["body"] = (string)p["body"], ["stamp"] = null });
             });
 
-            SocialPost("/api/chat_groups/{id:int}/send_stamp", (ctx, user, p) =>
+            UserPost("/api/chat_groups/{id:int}/send_stamp", (ctx, user, p) =>
             {
                 var group = MemberGroup(ctx, user);
                 var stamp = SocialStamp((int?)p["stamp_code"] ?? 0);
@@ -185,7 +185,7 @@ namespace GameServer
             });
 
             // Profiles: name, comment and title are kept in the player; greetings in the profile owner's state.
-            SocialGet("/api/players/{id:int}/profile", (ctx, user) =>
+            UserGet("/api/players/{id:int}/profile", (ctx, user) =>
             {
                 var target = SocialUser(int.Parse(ctx.Request.RouteValues["id"].ToString()));
                 if (target == null)
@@ -208,24 +208,24 @@ namespace GameServer
                 });
             });
 
-            SocialPost("/api/players/change_name", (ctx, user, p) =>
+            UserPost("/api/players/change_name", (ctx, user, p) =>
             {
                 user.player["name"] = (string)p["new_name"];
                 return Ok(new JsonObject { ["new_name"] = (string)p["new_name"] });
             });
 
-            SocialPost("/api/players/change_comment", (ctx, user, p) =>
+            UserPost("/api/players/change_comment", (ctx, user, p) =>
             {
                 user.player["comment"] = (string)p["comment"];
                 return Ok(new JsonObject { ["comment"] = (string)p["comment"] });
             });
 
-            SocialPost("/api/greetings/send_text", (ctx, user, p) =>
+            UserPost("/api/greetings/send_text", (ctx, user, p) =>
             {
                 return SendGreeting(user, p, new JsonObject { ["message_type"] = 1, ["body"] = (string)p["body"], ["stamp"] = null });
             });
 
-            SocialPost("/api/greetings/send_stamp", (ctx, user, p) =>
+            UserPost("/api/greetings/send_stamp", (ctx, user, p) =>
             {
                 var stamp = SocialStamp((int?)p["stamp_code"] ?? 0);
                 if (stamp == null)
@@ -236,7 +236,7 @@ namespace GameServer
             });
 
             // The profile owner or the sender may delete a greeting.
-            SocialPost("/api/greetings/delete", (ctx, user, p) =>
+            UserPost("/api/greetings/delete", (ctx, user, p) =>
             {
                 var id = (int?)p["greeting_id"] ?? 0;
                 foreach (var owner in users.Values.Where(u => u.state.ContainsKey("profile")))
@@ -252,12 +252,12 @@ namespace GameServer
                 return Error("あいさつが見つかりません。");
             });
 
-            SocialGet("/api/titles", (ctx, user) =>
+            UserGet("/api/titles", (ctx, user) =>
             {
                 return Ok(new JsonObject { ["title"] = user.player["title"]?.DeepClone(), ["titles"] = Seed("titles", "titles") });
             });
 
-            SocialPost("/api/titles/change", (ctx, user, p) =>
+            UserPost("/api/titles/change", (ctx, user, p) =>
             {
                 var title = seed["titles"]["titles"].AsArray().FirstOrDefault(t => (int)t["id"] == ((int?)p["id"] ?? 0));
                 if (title == null)
@@ -268,10 +268,10 @@ namespace GameServer
                 return Ok(new JsonObject { ["id"] = (int)title["id"] });
             });
 
-            SocialGet("/api/stamps", (ctx, user) => Ok(State(user, "stamps").DeepClone()));
+            UserGet("/api/stamps", (ctx, user) => Ok(State(user, "stamps").DeepClone()));
 
             // The two set stamps change places.
-            SocialPost("/api/stamps/{id:int}/swap_stamps", (ctx, user, p) =>
+            UserPost("/api/stamps/{id:int}/swap_stamps", (ctx, user, p) =>
             {
                 var stamps = State(user, "stamps")["stamps"].AsArray();
                 var a = stamps.FirstOrDefault(s => (int)s["id"] == int.Parse(ctx.Request.RouteValues["id"].ToString()));
@@ -292,29 +292,10 @@ namespace GameServer
             });
         }
 
-        private void SocialGet(string path, Func<HttpContext, User, string> handler)
-        {
-            Get(path, ctx =>
-            {
-                var user = CurrentUser(ctx);
-                return Task.FromResult(user == null ? Error("ログインしてください。", StatusInvalidPlayer) : handler(ctx, user));
-            });
-        }
-
-        private void SocialPost(string path, Func<HttpContext, User, JsonObject, string> handler)
-        {
-            Post(path, async ctx =>
-            {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                return user == null ? Error("ログインしてください。", StatusInvalidPlayer) : handler(ctx, user, p);
-            });
-        }
-
         /// <summary>A friend action on target_player_id; the action answers an error message or null, the reply the caller's lists.</summary>
         private void FriendAction(string path, Func<User, User, string> action)
         {
-            SocialPost(path, (ctx, user, p) =>
+            UserPost(path, (ctx, user, p) =>
             {
                 var target = SocialUser((int?)p["target_player_id"] ?? 0);
                 var error = target == null ? "プレイヤーが見つかりません。" : action(user, target);
