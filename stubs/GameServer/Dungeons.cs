@@ -140,8 +140,6 @@ namespace GameServer
             UserPost("/api/dungeons/start_battle", (ctx, user, p) => StartSolo(p));
 
             // Stamina and raid points: the player's gauges and the items as they are (no recovery rules here).
-            UserPost("/api/items/use_stamina_item", (ctx, user, p) => Gauges(user, p));
-            UserPost("/api/items/use_raid_point_item", (ctx, user, p) => Gauges(user, p));
             UserPost("/api/players/buy_stamina", (ctx, user, p) => Gauges(user, p));
             UserPost("/api/players/buy_raid_point", (ctx, user, p) => Gauges(user, p));
 

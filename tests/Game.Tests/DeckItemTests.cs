@@ -1,0 +1,302 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Core;
+using Core.VO;
+using Example;
+using Scenes;
+using Scenes.Deck;
+using Scenes.Item;
+using Scenes.Unit;
+using Shared;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Jobs 8 and 9: decks and auto organise, items and item dungeons.</summary>
+    [Collection("game")]
+    public class DeckItemTests
+    {
+        private readonly GameFixture game;
+
+        public DeckItemTests(GameFixture game)
+        {
+            this.game = game;
+        }
+
+        [Fact]
+        public void ADeckIsChangedAndRenamedAndTheNextGetShowsIt()
+        {
+            game.SignIn();
+            var deck = GameFixture.Await(App.proxy.deck.Get()).decks.Single(d => d.id == 2);
+            try
+            {
+                // As DeckScene saves on leaving: the name, then the slots in order, then the selection.
+                var renamed = GameFixture.Await(App.proxy.deck.ChangeName(deck.id, "遊撃隊"));
+                Assert.Equal("遊撃隊", (string)game.server.LastRequest("/api/decks/2/change_name").body["new_name"]);
+                Assert.Equal("遊撃隊", renamed.deck.name);
+
+                var slots = deck.deck_units.Select(u => new UpdateDeckUnitVO(u.unit_id, u.sub_unit_id, u.weapon_id)).ToList();
+                slots[0] = new UpdateDeckUnitVO(7, 8, 6);
+                slots[7] = new UpdateDeckUnitVO(0, 0, 0);
+                var saved = GameFixture.Await(App.proxy.deck.Update(deck.id, slots));
+                var sent = game.server.LastRequest("/api/decks/2/update").body["deck_units"].AsArray();
+                Assert.Equal(8, sent.Count);
+                Assert.Equal(new[] { 7, 8, 6 }, new[] { (int)sent[0]["unit_id"], (int)sent[0]["sub_unit_id"], (int)sent[0]["weapon_id"] });
+                Assert.Equal(7, saved.deck_units[0].unit_id);
+
+                GameFixture.Await(App.proxy.deck.Select(deck.id));
+                Assert.Equal("/api/decks/2/select", game.server.LastRequest("/api/decks/2/select").path);
+
+                var next = GameFixture.Await(App.proxy.deck.Get());
+                Assert.Equal(2, next.currentDeck.id);
+                Assert.Equal("遊撃隊", next.currentDeck.name);
+                Assert.Equal(new[] { 7, 10, 11, 1, 2, 3, 4 }, next.curDeckUnits.Select(u => u.id));
+                Assert.Equal(8, next.currentDeck.deck_units[0].sub_unit_id);
+                Assert.Equal(6, next.currentDeck.deck_units[0].weapon_id);
+                Assert.Equal("第一部隊", next.decks.Single(d => d.id == 1).name);
+
+                // A unit the player doesn't hold is refused, and the deck stays as saved.
+                slots[1] = new UpdateDeckUnitVO(99, 0, 0);
+                Assert.ThrowsAny<Exception>(() => GameFixture.Await(App.proxy.deck.Update(deck.id, slots)));
+                Assert.Equal(10, GameFixture.Await(App.proxy.deck.Get()).currentDeck.deck_units[1].unit_id);
+            }
+            finally
+            {
+                game.User.state.Remove("decks");
+            }
+        }
+
+        [Fact]
+        public void AStaminaAndARaidPointItemAreUsedAndTheNextItemListShowsTheCounts()
+        {
+            game.SignIn();
+            try
+            {
+                var stamina = GameFixture.Await(App.proxy.dungeon.UseStaminaItem(101, 2));
+                var sent = game.server.LastRequest("/api/items/use_stamina_item").body;
+                Assert.Equal(new[] { 101, 2 }, new[] { (int)sent["item_code"], (int)sent["num"] });
+                Assert.Equal(1, stamina.items.Single(i => i.code == 101).num);
+                Assert.Equal((int)game.User.player["stamina"]["stamina"], stamina.stamina.stamina);
+
+                var raidPoint = GameFixture.Await(App.proxy.dungeon.UseRPItem(102, 1));
+                Assert.Equal(102, (int)game.server.LastRequest("/api/items/use_raid_point_item").body["item_code"]);
+                Assert.Equal(new[] { 1, 1 }, raidPoint.items.Select(i => i.num));
+                Assert.Equal((int)game.User.player["raid_point"]["raid_point"], raidPoint.raid_point.raid_point);
+
+                var items = GameFixture.Await(App.proxy.item.GetItems()).items;
+                Assert.Equal(1, items.Single(i => i.code == 101).num);
+                Assert.Equal(1, items.Single(i => i.code == 102).num);
+                Assert.Equal(10, items.Single(i => i.code == 201).num);
+                Assert.Equal(new[] { ItemType.Ap, ItemType.Rp }, GameFixture.Await(App.proxy.item.GetStaminaItems()).items.Select(i => i.item_type));
+            }
+            finally
+            {
+                game.User.state.Remove("items");
+            }
+        }
+
+        [Fact]
+        public void UsingAnItemThePlayerDoesNotHoldReachesTheCallerAsAnError()
+        {
+            game.SignIn();
+
+            var error = Assert.ThrowsAny<Exception>(() => GameFixture.Await(App.proxy.dungeon.UseStaminaItem(999, 1)));
+
+            Assert.Equal(999, (int)game.server.LastRequest("/api/items/use_stamina_item").body["item_code"]);
+            Assert.Equal("アイテムが足りません。", error.Message);
+        }
+
+        [Fact]
+        public void TheItemDungeonListLoads()
+        {
+            game.SignIn();
+            var item = GameFixture.Await(App.proxy.item.GetItems()).items.Single(i => i.is_dungeon_item);
+
+            var dungeons = GameFixture.Await(App.proxy.item.DungeonList(item.code));
+
+            Assert.Equal("/api/items/dungeon_list.json?item_code=301", game.server.LastRequest("/api/items/dungeon_list.json").path);
+            Assert.Equal(new[] { 401, 402 }, dungeons.Select(d => d.code));
+            Assert.Equal(DungeonVO.DungeonType.Main, dungeons[0].dungeon_type);
+            Assert.Equal(AttrType.Green, dungeons[1].enemy_attribute_type);
+            Assert.Equal(15, dungeons[1].stamina);
+        }
+
+        [Fact]
+        public void TheConditionInfoHidesTheExpItemsOfEachAttributeTurnedOff()
+        {
+            game.SignIn();
+            var items = GameFixture.Await(App.proxy.item.GetItems()).items;
+            var condition = App.core.itemListConditionInfo;
+            var go = new GameObject("ItemList");
+            var row = new GameObject("Row");
+            try
+            {
+                // The grid and its row prefab, as the scene holds them.
+                var content = new GameObject("Content");
+                content.transform.SetParent(go.transform, false);
+                go.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
+                SetField(typeof(ItemListChildView), row.AddComponent<ItemListChildView>(), "cells", new List<ItemCellView>());
+                SetField(typeof(TableViewController<ItemListInfo>), go.AddComponent<ItemListParentView>(), "cellBase", row);
+                var view = go.AddComponent<ItemListView>();
+                var parent = go.GetComponent<ItemListParentView>();
+                App.core.itemListConditionInfo = null;
+
+                // As ItemScene's consumables tab: all three attributes on at first.
+                view.Init(new SceneAssets(), _ => { });
+                view.SetItemVOs(items.Where(i => i.IsConsumeType()).ToList());
+                view.UpdateList();
+                Func<IEnumerable<int>> shown = () => items.Where(parent.IsDisplay).Select(i => i.code);
+                Assert.Equal(new[] { 101, 102, 201, 202, 203, 204 }, shown());
+
+                App.core.itemListConditionInfo.attrTypes[0] = false;
+                App.core.itemListConditionInfo.attrTypes[2] = false;
+                view.UpdateList();
+                Assert.Equal(new[] { 101, 102, 201, 203 }, shown());
+            }
+            finally
+            {
+                App.core.itemListConditionInfo = condition;
+                UnityEngine.Object.Destroy(go);
+                UnityEngine.Object.Destroy(row);
+            }
+        }
+
+        [Fact]
+        public void TheDeckPowerAndTheAutoOrganiseChoiceOverSeveralUnits()
+        {
+            game.SignIn();
+            var decks = GameFixture.Await(App.proxy.deck.Get());
+            var scene = new GameObject("Deck").AddComponent<DeckScene>();
+            var go = Prefab(typeof(DeckView), typeof(DeckAssets), typeof(UnitIconAssets));
+            try
+            {
+                var view = go.GetComponent<DeckView>();
+                view.Init(decks, scene);
+                var power = view.FindDeep<DeckPowerView>("topDeckPowerView");
+                Func<string, string> shown = name => Shown(power.FindDeep<ComparedNumber>(name));
+
+                // Deck 1: the main units' hp 8500, a tenth of the sub units' 1050 and 600, the weapons' 100 and 80.
+                Assert.Equal("8845", shown("deckHp"));
+                Assert.Equal("3540", shown("deckPower"));
+                Assert.Equal("12385", shown("deckTotalPower"));
+
+                var dialog = view.FindDeep<AutoOrganizeDialog>("autoOrganizeDialog");
+                Action<bool, bool, bool> organise = (hp, weapons, blue) =>
+                {
+                    view.FindDeep<Button>("autoOrganizeButton").onClick.Invoke();
+                    dialog.FindDeep<Toggle>("hp").isOn = hp;
+                    dialog.FindDeep<Toggle>("mainUnits").isOn = true;
+                    dialog.FindDeep<Toggle>("weapons").isOn = weapons;
+                    dialog.FindDeep<Toggle>("attrs2").isOn = blue;
+                    dialog.FindDeep<Button>("decideButton").onClick.Invoke();
+                };
+                Func<IEnumerable<int>> units = () => view.currentDeck.deck_units.Select(u => u.unit_id);
+                Func<IEnumerable<int>> weaponIds = () => view.currentDeck.deck_units.Select(u => u.weapon_id);
+
+                // By hp with blue first: the blue units, then the rest, each by hp; each slot takes the
+                // best weapon of its unit's type, else the best left, until none is left.
+                organise(true, true, true);
+                Assert.Equal(new[] { 3, 8, 11, 4, 9, 1, 6, 5 }, units());
+                Assert.Equal(new[] { 1, 3, 5, 4, 2, 6, 0, 0 }, weaponIds());
+                Assert.Equal(11, view.currentDeck.deck_units[0].sub_unit_id);
+                Assert.True(Player.PumpUntil(() => shown("deckTotalPower") == "13345"));
+                Assert.Equal("10015", shown("deckHp"));
+                Assert.Equal("3330", shown("deckPower"));
+
+                // By power with no attribute first, the weapons left as they are.
+                organise(false, false, false);
+                Assert.Equal(new[] { 7, 4, 10, 2, 5, 11, 6, 1 }, units());
+                Assert.Equal(new[] { 1, 3, 5, 4, 2, 6, 0, 0 }, weaponIds());
+                Assert.Equal("第一部隊", view.currentDeck.name);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+                UnityEngine.Object.Destroy(scene.gameObject);
+            }
+        }
+
+        /// <summary>The digits a number view shows: its active digit images, by their sprites' names.</summary>
+        private static string Shown(Component number)
+        {
+            return string.Concat(number.GetComponentsInChildren<Image>().Where(i => i.sprite != null).Select(i => i.sprite.name));
+        }
+
+        /// <summary>
+        /// A view as its prefab holds it (the prefabs are not in the source): on an inactive object,
+        /// each empty serialized field of the game's own components that takes a component or an
+        /// object gets a child of that name (its component filled in turn), a list of them ten, a
+        /// list of sprites ten named "0" to "9"; then the object wakes.
+        /// </summary>
+        private static GameObject Prefab(params Type[] components)
+        {
+            var go = new GameObject(components[0].Name);
+            go.SetActive(false);
+            foreach (var type in components)
+            {
+                Fill(go.AddComponent(type), 0);
+            }
+            go.SetActive(true);
+            return go;
+        }
+
+        private static void Fill(Component component, int depth)
+        {
+            for (var type = component.GetType(); depth < 8 && type.Assembly == typeof(App).Assembly; type = type.BaseType)
+            {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)))
+                    {
+                        continue;
+                    }
+                    var fieldType = field.FieldType;
+                    if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) && typeof(UnityEngine.Object).IsAssignableFrom(fieldType.GetGenericArguments()[0]))
+                    {
+                        var list = (IList)(field.GetValue(component) ?? Activator.CreateInstance(fieldType));
+                        for (var i = list.Count; i < 10; i++)
+                        {
+                            list.Add(Part(fieldType.GetGenericArguments()[0], field.Name + i, i.ToString(), component, depth));
+                        }
+                        field.SetValue(component, list);
+                    }
+                    else if (field.GetValue(component) == null)
+                    {
+                        field.SetValue(component, Part(fieldType, field.Name, field.Name, component, depth));
+                    }
+                }
+            }
+        }
+
+        private static object Part(Type type, string name, string spriteName, Component owner, int depth)
+        {
+            if (type == typeof(Sprite))
+            {
+                return new Sprite { name = spriteName };
+            }
+            if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract))
+            {
+                return null;
+            }
+            var child = new GameObject(name);
+            child.transform.SetParent(owner.transform, false);
+            if (type == typeof(GameObject) || typeof(Transform).IsAssignableFrom(type))
+            {
+                return type == typeof(GameObject) ? child : child.transform;
+            }
+            var part = child.AddComponent(type);
+            Fill(part, depth + 1);
+            return part;
+        }
+
+        private static void SetField(Type type, object target, string name, object value)
+        {
+            type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        }
+    }
+}
