@@ -692,6 +692,7 @@ namespace UnityEngine
         internal float resumeAt;
         internal bool stopped;
         internal bool done;
+        internal int startFrame;
     }
 
     public abstract class CustomYieldInstruction : IEnumerator
@@ -873,7 +874,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner, routine = routine };
+            var co = new Coroutine { owner = owner, routine = routine, startFrame = Time.frameCount };
             co.stack.Push(routine);
             coroutines.Add(co);
             Step(co);
@@ -997,14 +998,23 @@ namespace UnityEngine
                 {
                     co.stopped = true;
                 }
-                Step(co);
+                // One started in this frame has already run to its first yield.
+                if (co.startFrame != Time.frameCount)
+                {
+                    Step(co);
+                }
             }
             coroutines.RemoveAll(c => c.stopped || c.done);
-            foreach (var obj in toDestroy.ToList())
+            // A Destroy asked for while destroying (in OnDestroy) is done in the same pass.
+            while (toDestroy.Count > 0)
             {
-                DestroyNow(obj);
+                var batch = toDestroy.ToList();
+                toDestroy.Clear();
+                foreach (var obj in batch)
+                {
+                    DestroyNow(obj);
+                }
             }
-            toDestroy.Clear();
         }
 
         internal static void DestroyNow(Object obj)
