@@ -10,6 +10,22 @@ namespace GameServer
     {
         partial void MapHome()
         {
+            // A scene's help on its first visit; the scene counts as visited in the next players/init.
+            UserPost("/api/scene_helps/show_help", (ctx, user, p) =>
+            {
+                var help = seed["scene_helps"]["helps"].AsArray().FirstOrDefault(h => (int)h["scene_code"] == (int?)p["scene_code"]);
+                if (help == null)
+                {
+                    return Error("ヘルプが見つかりません。");
+                }
+                var visited = user.player["visited_scene_codes"].AsArray();
+                if (!visited.Any(c => (int)c == (int)help["scene_code"]))
+                {
+                    visited.Add((int)help["scene_code"]);
+                }
+                return Ok(new JsonObject { ["graphics"] = help["graphics"].DeepClone() });
+            });
+
             Get("/api/home.json", ctx =>
             {
                 var user = CurrentUser(ctx);
