@@ -60,22 +60,14 @@ namespace GameServer
             });
 
             // The player's latest battle.
-            Get("/api/battle_results", ctx =>
+            UserGet("/api/battle_results", (ctx, user) =>
             {
-                if (CurrentUser(ctx) == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(Seed("battle_results", "battle_result")));
+                return Ok(Seed("battle_results", "battle_result"));
             });
 
-            Get("/api/battle_results/exists", ctx =>
+            UserGet("/api/battle_results/exists", (ctx, user) =>
             {
-                if (CurrentUser(ctx) == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(new JsonObject { ["exists"] = Seed("battle_results", "exists") }));
+                return Ok(new JsonObject { ["exists"] = Seed("battle_results", "exists") });
             });
         }
 

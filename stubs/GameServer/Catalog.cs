@@ -13,14 +13,9 @@ namespace GameServer
 
         partial void MapCatalog()
         {
-            Get("/api/catalogs/regions", ctx =>
+            UserGet("/api/catalogs/regions", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(new JsonObject { ["regions"] = State(user, "catalogs")["regions"].DeepClone() }));
+                return Ok(new JsonObject { ["regions"] = State(user, "catalogs")["regions"].DeepClone() });
             });
 
             Get("/api/catalogs/units", ctx =>
@@ -55,51 +50,35 @@ namespace GameServer
             });
 
             // The region (with its completion reward state) and its enemies.
-            Get("/api/catalogs/enemies", ctx =>
+            UserGet("/api/catalogs/enemies", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var code = ctx.Request.Query["region_code"].ToString();
                 var region = FindCatalogRegion(user, code);
                 var enemies = State(user, "catalogs")["enemies"].AsArray().FirstOrDefault(e => ((int)e["region_code"]).ToString() == code);
                 if (region == null || enemies == null)
                 {
-                    return Task.FromResult(Error("地域が見つかりません。"));
+                    return Error("地域が見つかりません。");
                 }
-                return Task.FromResult(Ok(new JsonObject
+                return Ok(new JsonObject
                 {
                     ["region"] = region.DeepClone(),
                     ["catalogs"] = enemies["catalogs"].DeepClone()
-                }));
+                });
             });
 
-            Get("/api/catalogs/enemies/{code}", ctx =>
+            UserGet("/api/catalogs/enemies/{code}", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var catalog = FindCatalogEnemy(user, ctx.Request.RouteValues["code"]);
                 if (catalog == null)
                 {
-                    return Task.FromResult(Error("敵が見つかりません。"));
+                    return Error("敵が見つかりません。");
                 }
-                return Task.FromResult(Ok(new JsonObject { ["catalog"] = catalog.DeepClone() }));
+                return Ok(new JsonObject { ["catalog"] = catalog.DeepClone() });
             });
 
             // Only an achieved reward can be received; it is then marked received.
-            Post("/api/catalogs/enemies/{code}/reward_defeat_item", async ctx =>
+            UserPost("/api/catalogs/enemies/{code}/reward_defeat_item", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var reward = FindCatalogEnemy(user, ctx.Request.RouteValues["code"])?["rewards"].AsArray()
                     .FirstOrDefault(r => (int)r["code"] == (int?)p["reward_code"]);
                 if (reward == null)
@@ -115,14 +94,8 @@ namespace GameServer
             });
 
             // Only an achieved region that is not yet complete gives its reward; it is then complete.
-            Post("/api/catalogs/regions/{code}/reward_complete", async ctx =>
+            UserPost("/api/catalogs/regions/{code}/reward_complete", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var code = (string)ctx.Request.RouteValues["code"];
                 var region = FindCatalogRegion(user, code);
                 var reward = seed["catalogs"]["region_rewards"].AsArray().FirstOrDefault(r => ((int)r["region_code"]).ToString() == code);

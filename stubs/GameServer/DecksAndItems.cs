@@ -14,25 +14,14 @@ namespace GameServer
         partial void MapDecksAndItems()
         {
             // The user's decks as saved and renamed, with the units and weapons they can hold.
-            Get("/api/decks", ctx =>
+            UserGet("/api/decks", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(State(user, "decks").DeepClone()));
+                return Ok(State(user, "decks").DeepClone());
             });
 
             // The slots as sent, in order; each id is 0 (empty) or one the seed holds.
-            Post("/api/decks/{id}/update", async ctx =>
+            UserPost("/api/decks/{id}/update", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var deck = DeckOf(user, ctx);
                 var slots = p["deck_units"]?.AsArray();
                 if (deck == null)
@@ -62,14 +51,8 @@ namespace GameServer
                 return Ok(deck.DeepClone());
             });
 
-            Post("/api/decks/{id}/change_name", async ctx =>
+            UserPost("/api/decks/{id}/change_name", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var deck = DeckOf(user, ctx);
                 if (deck == null)
                 {
@@ -80,14 +63,8 @@ namespace GameServer
             });
 
             // The deck named is the one selected; the others are not.
-            Post("/api/decks/{id}/select", async ctx =>
+            UserPost("/api/decks/{id}/select", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var deck = DeckOf(user, ctx);
                 if (deck == null)
                 {
@@ -105,24 +82,14 @@ namespace GameServer
             });
 
             // The items the user holds, each with its count as used.
-            Get("/api/items", ctx =>
+            UserGet("/api/items", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(new JsonObject { ["items"] = State(user, "items")["items"].DeepClone() }));
+                return Ok(new JsonObject { ["items"] = State(user, "items")["items"].DeepClone() });
             });
 
-            Get("/api/items/stamina_items", ctx =>
+            UserGet("/api/items/stamina_items", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(new JsonObject { ["items"] = StaminaItems(user) }));
+                return Ok(new JsonObject { ["items"] = StaminaItems(user) });
             });
 
             Get("/api/items/masters", ctx =>
@@ -144,8 +111,8 @@ namespace GameServer
 
             // The item's count goes down by the number used; the gauges are the player's as they are
             // (no recovery rules here).
-            Post("/api/items/use_stamina_item", async ctx => UseItem(CurrentUser(ctx), await Body(ctx), ItemTypeAp));
-            Post("/api/items/use_raid_point_item", async ctx => UseItem(CurrentUser(ctx), await Body(ctx), ItemTypeRp));
+            UserPost("/api/items/use_stamina_item", (ctx, user, p) => UseItem(user, p, ItemTypeAp));
+            UserPost("/api/items/use_raid_point_item", (ctx, user, p) => UseItem(user, p, ItemTypeRp));
         }
 
         private JsonNode DeckOf(User user, HttpContext ctx)
@@ -167,10 +134,6 @@ namespace GameServer
 
         private string UseItem(User user, JsonObject p, int itemType)
         {
-            if (user == null)
-            {
-                return Error("ログインしてください。", StatusInvalidPlayer);
-            }
             var num = (int?)p["num"] ?? 0;
             var item = State(user, "items")["items"].AsArray().FirstOrDefault(i => (int)i["code"] == ((int?)p["item_code"] ?? 0) && (int)i["item_type"] == itemType);
             if (item == null || num <= 0 || (int)item["num"] < num)

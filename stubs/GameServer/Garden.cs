@@ -11,24 +11,15 @@ namespace GameServer
     {
         partial void MapGarden()
         {
-            Get("/api/gardens", ctx =>
+            UserGet("/api/gardens", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var garden = Garden(user);
-                return Task.FromResult(Ok(GardenReply(garden, CurrentRoom(garden))));
+                return Ok(GardenReply(garden, CurrentRoom(garden)));
             });
 
             // A room of any player, by its id: a visit.
-            Get("/api/gardens/{id:int}", ctx =>
+            UserGet("/api/gardens/{id:int}", (ctx, user) =>
             {
-                if (CurrentUser(ctx) == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var id = int.Parse((string)ctx.Request.RouteValues["id"]);
                 foreach (var owner in users.Values.ToList())
                 {
@@ -36,10 +27,10 @@ namespace GameServer
                     var room = FindById(garden["gardens"], id);
                     if (room != null)
                     {
-                        return Task.FromResult(Ok(GardenReply(garden, room)));
+                        return Ok(GardenReply(garden, room));
                     }
                 }
-                return Task.FromResult(Error("庭が見つかりません。"));
+                return Error("庭が見つかりません。");
             });
 
             GardenPost("/api/gardens/put_object", (garden, room, p) =>
@@ -256,14 +247,8 @@ namespace GameServer
         /// <summary>A garden path that posts: the user's garden and current room, and the posted JSON.</summary>
         private void GardenPost(string path, Func<JsonNode, JsonNode, JsonObject, string> handler)
         {
-            Post(path, async ctx =>
+            UserPost(path, (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var garden = Garden(user);
                 return handler(garden, CurrentRoom(garden), p);
             });

@@ -26,13 +26,8 @@ namespace GameServer
                 return Ok(new JsonObject { ["graphics"] = help["graphics"].DeepClone() });
             });
 
-            Get("/api/home.json", ctx =>
+            UserGet("/api/home.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var player = new JsonObject();
                 foreach (var key in new[] { "charge_point", "rank", "stamina", "raid_point", "notification", "story", "currency" })
                 {
@@ -41,27 +36,17 @@ namespace GameServer
                 player["next_achievement"] = NextAchievement(user);
                 var body = Seed("home").AsObject();
                 body["player"] = player;
-                return Task.FromResult(Ok(body));
+                return Ok(body);
             });
 
-            Get("/api/login_bonuses.json", ctx =>
+            UserGet("/api/login_bonuses.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(new JsonObject { ["login_bonuses"] = State(user, "login_bonuses")["login_bonuses"].DeepClone() }));
+                return Ok(new JsonObject { ["login_bonuses"] = State(user, "login_bonuses")["login_bonuses"].DeepClone() });
             });
 
             // The bonuses not yet received are given once; a second call answers an empty list.
-            Get("/api/login_bonuses/receive.json", ctx =>
+            UserGet("/api/login_bonuses/receive.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var state = State(user, "login_bonuses");
                 var received = state["received"].AsArray();
                 var bonuses = state["login_bonuses"].AsArray()
@@ -72,32 +57,21 @@ namespace GameServer
                 {
                     received.Add((int)bonus["code"]);
                 }
-                return Task.FromResult(Ok(new JsonObject
+                return Ok(new JsonObject
                 {
                     ["reception"] = bonuses.Count > 0 ? state["reception"].DeepClone() : null,
                     ["login_bonuses"] = new JsonArray(bonuses.ToArray())
-                }));
+                });
             });
 
-            Get("/api/presents/show_presents", ctx =>
+            UserGet("/api/presents/show_presents", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 int.TryParse(ctx.Request.Query["present_type"], out var type);
-                return Task.FromResult(Ok(Presents(user, type, 0)));
+                return Ok(Presents(user, type, 0));
             });
 
-            Post("/api/presents/receive", async ctx =>
+            UserPost("/api/presents/receive", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var presents = State(user, "presents")["presents"].AsArray();
                 var present = presents.FirstOrDefault(x => (int)x["id"] == (int)p["present_id"]);
                 if (present == null)
@@ -109,14 +83,8 @@ namespace GameServer
             });
 
             // Every present of the type sent (0: all) is received.
-            Post("/api/presents/receive_all", async ctx =>
+            UserPost("/api/presents/receive_all", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var type = (int)p["present_type"];
                 var presents = State(user, "presents")["presents"].AsArray()
                     .Where(x => type == 0 || (int)x["reward"]["content_type"] == type)
@@ -128,25 +96,14 @@ namespace GameServer
                 return Ok(Presents(user, type, presents.Count));
             });
 
-            Get("/api/achievements", ctx =>
+            UserGet("/api/achievements", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(Achievements(user)));
+                return Ok(Achievements(user));
             });
 
             // Only an achieved one can be received; it is then marked received.
-            Post("/api/achievements/{id}/receive", async ctx =>
+            UserPost("/api/achievements/{id}/receive", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var state = State(user, "achievements");
                 var achievement = new[] { "normal_achievements", "daily_achievements", "weekly_achievements" }
                     .SelectMany(list => state[list].AsArray())
@@ -164,14 +121,8 @@ namespace GameServer
             });
 
             // Every achieved one of the term sent (1: anytime, 2: daily, 3: weekly) is received.
-            Post("/api/achievements/receive_all", async ctx =>
+            UserPost("/api/achievements/receive_all", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var lists = new[] { null, "normal_achievements", "daily_achievements", "weekly_achievements" };
                 var term = (int)p["term_type"];
                 if (term < 1 || term >= lists.Length)
@@ -189,14 +140,8 @@ namespace GameServer
             });
 
             // The settings are the player's player_setting, so players/init shows them.
-            Post("/api/player_settings/update_for_battle.json", async ctx =>
+            UserPost("/api/player_settings/update_for_battle.json", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var setting = user.player["player_setting"];
                 setting["battle_auto_flg"] = (bool)p["auto_flg"];
                 setting["battle_speed_type"] = (int)p["speed_type"];
@@ -204,14 +149,8 @@ namespace GameServer
                 return Ok(new JsonObject { ["player_setting"] = setting.DeepClone() });
             });
 
-            Post("/api/player_settings/update_for_volume.json", async ctx =>
+            UserPost("/api/player_settings/update_for_volume.json", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var setting = user.player["player_setting"];
                 setting["sound_master_volume"] = (float)p["master"];
                 setting["sound_bgm_volume"] = (float)p["bgm"];
@@ -220,27 +159,16 @@ namespace GameServer
                 return Ok(new JsonObject { ["player_setting"] = setting.DeepClone() });
             });
 
-            Post("/api/player_settings/update_ignore_charge_point_receive_notice.json", async ctx =>
+            UserPost("/api/player_settings/update_ignore_charge_point_receive_notice.json", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var setting = user.player["player_setting"];
                 setting["ignore_charge_point_receive_notice"] = (bool)p["ignore"];
                 return Ok(new JsonObject { ["player_setting"] = setting.DeepClone() });
             });
 
-            Get("/api/players/battle_exists.json", ctx =>
+            UserGet("/api/players/battle_exists.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(new JsonObject { ["exists"] = user.player["battle"] != null }));
+                return Ok(new JsonObject { ["exists"] = user.player["battle"] != null });
             });
         }
 

@@ -53,14 +53,8 @@ namespace GameServer
                 }));
             });
 
-            Post("/api/users/publish_transfer_code.json", async ctx =>
+            UserPost("/api/users/publish_transfer_code.json", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 if ((string)p["password"] != (string)p["password_confirm"] || string.IsNullOrEmpty((string)p["password"]))
                 {
                     return Error("パスワードが一致しません。");
@@ -71,15 +65,9 @@ namespace GameServer
             });
 
             // The player of the code moves to the uuid that asks; the code is used up.
-            Post("/api/users/transfer_player.json", async ctx =>
+            UserPost("/api/users/transfer_player.json", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
                 var from = users.Values.FirstOrDefault(u => u.transfer_code != null && u.transfer_code == (string)p["transfer_code"]);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 if (from == null || from.transfer_password != (string)p["password"])
                 {
                     return Error("引き継ぎコードまたはパスワードが違います。");
@@ -89,30 +77,19 @@ namespace GameServer
                 return Ok(new JsonObject { ["new_player_id"] = (int)from.player["id"] });
             });
 
-            Get("/api/players/init.json", ctx =>
+            UserGet("/api/players/init.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(new JsonObject
+                return Ok(new JsonObject
                 {
                     ["player"] = user.player.DeepClone(),
                     ["faye_url"] = Url.Replace("http", "ws") + "/faye",
                     ["story"] = user.player["story"]?.DeepClone()
-                }));
+                });
             });
 
             // Registration: the name and initial title as sent; the tutorial starts at its first step.
-            Post("/api/players.json", async ctx =>
+            UserPost("/api/players.json", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var title = seed["titles"]["titles"].AsArray().FirstOrDefault(t => (int)t["code"] == (int)p["title_code"]);
                 if (title == null)
                 {
@@ -125,25 +102,14 @@ namespace GameServer
                 return Ok(new JsonObject { ["player"] = user.player.DeepClone() });
             });
 
-            Get("/api/players/current_tutorial.json", ctx =>
+            UserGet("/api/players/current_tutorial.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(user.player["tutorial"]?.DeepClone() ?? new JsonObject { ["code"] = 0 }));
+                return Ok(user.player["tutorial"]?.DeepClone() ?? new JsonObject { ["code"] = 0 });
             });
 
             // The step after the one sent; after the last one the tutorial code is 0 (finished).
-            Post("/api/players/go_next_tutorial", async ctx =>
+            UserPost("/api/players/go_next_tutorial", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var steps = seed["tutorials"]["tutorials"].AsArray().ToList();
                 var index = steps.FindIndex(t => (int)t["code"] == (int)p["tutorial_code"]);
                 if (index < 0)

@@ -26,14 +26,8 @@ namespace GameServer
 
             // The story sent becomes the player's story progress (without its scenes), so the next
             // players/init shows it.
-            Post("/api/stories/add_story.json", async ctx =>
+            UserPost("/api/stories/add_story.json", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var entry = FindStory(p["code"]);
                 if (entry == null)
                 {

@@ -11,21 +11,16 @@ namespace GameServer
     {
         partial void MapUnits()
         {
-            Get("/api/units.json", ctx =>
+            UserGet("/api/units.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var units = State(user, "units");
-                return Task.FromResult(Ok(new JsonObject
+                return Ok(new JsonObject
                 {
                     ["units"] = units["units"].DeepClone(),
                     ["unit_exp_masters"] = Seed("units", "unit_exp_masters"),
                     ["exp_enhancements"] = Seed("units", "exp_enhancements"),
                     ["selected_deck"] = Seed("units", "selected_deck")
-                }));
+                });
             });
 
             Get("/api/units/{id}", ctx => Task.FromResult(WithUnit(ctx, unit => Ok(unit.DeepClone()))));

@@ -11,51 +11,35 @@ namespace GameServer
     {
         partial void MapWeapons()
         {
-            Get("/api/weapons.json", ctx =>
+            UserGet("/api/weapons.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
-                return Task.FromResult(Ok(new JsonObject
+                return Ok(new JsonObject
                 {
                     ["weapons"] = State(user, "weapons")["weapons"].DeepClone(),
                     ["exp_masters"] = Seed("weapons", "exp_masters"),
                     ["max_weapon_num"] = (int)seed["weapons"]["max_weapon_num"]
-                }));
+                });
             });
 
             // Every weapon the user holds is offered as material; the client leaves out the base.
-            Get("/api/weapons/{id}/show_combine", ctx =>
+            UserGet("/api/weapons/{id}/show_combine", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var weapon = FindWeapon(user, ctx.Request.RouteValues["id"]);
                 if (weapon == null)
                 {
-                    return Task.FromResult(Error("武器が見つかりません。"));
+                    return Error("武器が見つかりません。");
                 }
-                return Task.FromResult(Ok(new JsonObject
+                return Ok(new JsonObject
                 {
                     ["weapon"] = weapon.DeepClone(),
                     ["material_weapons"] = State(user, "weapons")["weapons"].DeepClone(),
                     ["exp_masters"] = Seed("weapons", "exp_masters")
-                }));
+                });
             });
 
             // The base weapon as it is; add_exp is what the materials' exp_to_combine add up to.
-            Post("/api/weapons/combine", async ctx =>
+            UserPost("/api/weapons/combine", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var weapon = FindWeapon(user, p["base_weapon_id"]);
                 var materials = p["material_weapon_ids"]?.AsArray().Select(id => FindWeapon(user, id)).ToList() ?? new List<JsonNode>();
                 if (weapon == null || materials.Count == 0 || materials.Contains(null))
@@ -70,52 +54,36 @@ namespace GameServer
             });
 
             // The lock flag is kept per user, so the next list shows it.
-            Post("/api/weapons/{id}/toggle_lock", ctx =>
+            UserPost("/api/weapons/{id}/toggle_lock", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var weapon = FindWeapon(user, ctx.Request.RouteValues["id"]);
                 if (weapon == null)
                 {
-                    return Task.FromResult(Error("武器が見つかりません。"));
+                    return Error("武器が見つかりません。");
                 }
                 weapon["locked"] = !(bool)weapon["locked"];
-                return Task.FromResult(Ok(new JsonObject { ["weapon"] = weapon.DeepClone() }));
+                return Ok(new JsonObject { ["weapon"] = weapon.DeepClone() });
             });
 
-            Get("/api/weapons/{id}/show_enhance.json", ctx =>
+            UserGet("/api/weapons/{id}/show_enhance.json", (ctx, user) =>
             {
-                var user = CurrentUser(ctx);
-                if (user == null)
-                {
-                    return Task.FromResult(Error("ログインしてください。", StatusInvalidPlayer));
-                }
                 var weapon = FindWeapon(user, ctx.Request.RouteValues["id"]);
                 if (weapon == null)
                 {
-                    return Task.FromResult(Error("武器が見つかりません。"));
+                    return Error("武器が見つかりません。");
                 }
-                return Task.FromResult(Ok(new JsonObject
+                return Ok(new JsonObject
                 {
                     ["weapon"] = weapon.DeepClone(),
                     ["currency"] = Seed("weapons", "currency"),
                     ["enhance_master"] = Seed("weapons", "enhance_master"),
                     ["items"] = Seed("weapons", "items")
-                }));
+                });
             });
 
             // No draw here: the outcome is the seed's.
-            Post("/api/weapons/{id}/enhance", async ctx =>
+            UserPost("/api/weapons/{id}/enhance", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var weapon = FindWeapon(user, ctx.Request.RouteValues["id"]);
                 if (weapon == null)
                 {
@@ -129,14 +97,8 @@ namespace GameServer
             });
 
             // Only the guard item comes back with the player's charge points.
-            Post("/api/players/buy_enhance_guard", async ctx =>
+            UserPost("/api/players/buy_enhance_guard", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var guard = Seed("weapons", "items").AsArray().Where(i => (int)i["code"] == (int)p["item_code"] && (int)i["item_type"] == 8).ToList();
                 if (guard.Count == 0)
                 {
@@ -156,14 +118,8 @@ namespace GameServer
 
             // The weapons sent are left out of the list in the reply and their exchange values
             // added to the currency.
-            Post("/api/weapons/exchange", async ctx =>
+            UserPost("/api/weapons/exchange", (ctx, user, p) =>
             {
-                var user = CurrentUser(ctx);
-                var p = await Body(ctx);
-                if (user == null)
-                {
-                    return Error("ログインしてください。", StatusInvalidPlayer);
-                }
                 var exchanged = p["weapon_ids"]?.AsArray().Select(id => FindWeapon(user, id)).ToList() ?? new List<JsonNode>();
                 if (exchanged.Count == 0 || exchanged.Contains(null))
                 {

@@ -25,11 +25,6 @@ namespace UnityEngine.SceneManagement
             get { return data != null && data.loaded; }
         }
 
-        public bool IsValid()
-        {
-            return data != null;
-        }
-
         public GameObject[] GetRootGameObjects()
         {
             var d = data;

@@ -158,8 +158,6 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public string tag { get; set; } = "Untagged";
-
         public bool activeSelf
         {
             get { return active; }
@@ -390,12 +388,6 @@ namespace UnityEngine
             set { gameObject.name = value; }
         }
 
-        public string tag
-        {
-            get { return gameObject.tag; }
-            set { gameObject.tag = value; }
-        }
-
         public T GetComponent<T>()
         {
             return gameObject.GetComponent<T>();
@@ -508,10 +500,8 @@ namespace UnityEngine
         public Vector3 localPosition { get; set; }
         public Vector3 position { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
-        public Quaternion rotation { get; set; } = Quaternion.identity;
         public Vector3 localEulerAngles { get; set; }
-        public Vector3 eulerAngles { get; set; }
+        public Quaternion rotation { get; set; } = Quaternion.identity;
 
         public Vector3 forward
         {
@@ -534,11 +524,6 @@ namespace UnityEngine
             get { return parent_ == null ? this : parent_.root; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
         public void SetParent(Transform p)
         {
             SetParent(p, true);
@@ -559,11 +544,6 @@ namespace UnityEngine
             }
         }
 
-        public Transform GetChild(int index)
-        {
-            return children[index];
-        }
-
         public Transform Find(string n)
         {
             Transform t = this;
@@ -576,11 +556,6 @@ namespace UnityEngine
                 }
             }
             return t;
-        }
-
-        public int GetSiblingIndex()
-        {
-            return parent_ == null ? 0 : parent_.children.IndexOf(this);
         }
 
         public void SetSiblingIndex(int index)
@@ -602,18 +577,6 @@ namespace UnityEngine
             SetSiblingIndex(int.MaxValue);
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t.parent_)
-            {
-                if (t == p)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return children.ToList().GetEnumerator();
@@ -627,8 +590,6 @@ namespace UnityEngine
         public Vector2 anchorMin { get; set; }
         public Vector2 anchorMax { get; set; }
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
-        public Vector2 offsetMin { get; set; }
-        public Vector2 offsetMax { get; set; }
 
         public Rect rect
         {
@@ -653,16 +614,6 @@ namespace UnityEngine
             fourCornersArray[3] = new Vector3(position.x + r.x + r.width, position.y + r.y, position.z);
         }
 
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        }
-
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
     }
 
     public class YieldInstruction
@@ -747,13 +698,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; protected internal set; }
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0f; }
-        }
-
-        public bool allowSceneActivation { get; set; } = true;
 
         public AsyncOperation()
         {
@@ -1113,7 +1057,6 @@ namespace UnityEngine
     public interface ILogger
     {
         LogType filterLogType { get; set; }
-        bool logEnabled { get; set; }
         void Log(string tag, object message);
         void LogError(string tag, object message);
         void LogWarning(string tag, object message);
@@ -1122,11 +1065,10 @@ namespace UnityEngine
     public class Logger : ILogger
     {
         public LogType filterLogType { get; set; } = LogType.Log;
-        public bool logEnabled { get; set; } = true;
 
         public bool IsLogTypeAllowed(LogType logType)
         {
-            return logEnabled && (logType == LogType.Exception || filterLogType == LogType.Exception || logType <= filterLogType);
+            return (logType == LogType.Exception || filterLogType == LogType.Exception || logType <= filterLogType);
         }
 
         public void Log(LogType logType, object message)
@@ -1205,11 +1147,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context)
         {
             logger.Log(LogType.Error, message);
-        }
-
-        public static void LogErrorFormat(string format, params object[] args)
-        {
-            logger.Log(LogType.Error, string.Format(format, args));
         }
 
         public static void LogException(Exception exception)
@@ -1310,11 +1247,6 @@ namespace UnityEngine
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
         }
 
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
@@ -1337,25 +1269,6 @@ namespace UnityEngine
             return Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
         }
 
-        public static void SetInt(string key, int value)
-        {
-            Set(key, value);
-        }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetInt32() : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
-        {
-            Set(key, value);
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
-        }
     }
 
     public static class Caching
