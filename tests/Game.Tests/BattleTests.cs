@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Text.Json.Nodes;
 using Core;
 using Core.Battle;
@@ -246,16 +245,11 @@ namespace Game.Tests
                 var cutIn = new GameObject(name, typeof(Animator));
                 cutIn.SetActive(false);
                 cutIn.transform.SetParent(effect.transform);
-                SetField(uiEffect, name, cutIn.GetComponent<Animator>());
+                GameFixture.SetField(uiEffect.GetType(), uiEffect, name, cutIn.GetComponent<Animator>());
             }
-            SetField(scene, "_uiEffect", uiEffect);
+            GameFixture.SetField(scene.GetType(), scene, "_uiEffect", uiEffect);
             go.SetActive(true);
             return scene;
-        }
-
-        private static void SetField(object target, string name, object value)
-        {
-            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private static bool CutIn(BattleScene scene, string name)

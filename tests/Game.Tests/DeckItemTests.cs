@@ -140,8 +140,8 @@ namespace Game.Tests
                 var content = new GameObject("Content");
                 content.transform.SetParent(go.transform, false);
                 go.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
-                SetField(typeof(ItemListChildView), row.AddComponent<ItemListChildView>(), "cells", new List<ItemCellView>());
-                SetField(typeof(TableViewController<ItemListInfo>), go.AddComponent<ItemListParentView>(), "cellBase", row);
+                GameFixture.SetField(typeof(ItemListChildView), row.AddComponent<ItemListChildView>(), "cells", new List<ItemCellView>());
+                GameFixture.SetField(typeof(TableViewController<ItemListInfo>), go.AddComponent<ItemListParentView>(), "cellBase", row);
                 var view = go.AddComponent<ItemListView>();
                 var parent = go.GetComponent<ItemListParentView>();
                 App.core.itemListConditionInfo = null;
@@ -294,9 +294,5 @@ namespace Game.Tests
             return part;
         }
 
-        private static void SetField(Type type, object target, string name, object value)
-        {
-            type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Core;
@@ -113,12 +111,12 @@ namespace Game.Tests
             Assert.Equal(0, entry.member1.id);
             var notifier = new Notifier();
             var subscription = DungeonEntryScene.Subscribe(entry.id, notifier, () => { });
-            var second = SecondPlayer();
+            var second = game.NewPlayer("二人目");
             try
             {
                 Assert.True(Player.PumpUntil(() => subscription.subscribed));
 
-                Assert.Equal(0, Call(second, "/api/dungeon_entries/join", new JsonObject { ["room_num"] = entry.room_num }));
+                Assert.Equal(0, game.PostAs(second, "/api/dungeon_entries/join", new JsonObject { ["room_num"] = entry.room_num }));
 
                 Assert.True(Player.PumpUntil(() => notifier.Count > 0));
                 var change = Message<ChangeDungeonEntry>(notifier.Dequeue());
@@ -138,10 +136,10 @@ namespace Game.Tests
         {
             game.SignIn();
             var entry = GameFixture.Await(App.proxy.dungeonEntry.CreateRoom(301, true, new List<int>())).dungeon_entry;
-            var second = SecondPlayer();
+            var second = game.NewPlayer("二人目");
             try
             {
-                Assert.Equal(0, Call(second, "/api/dungeon_entries/join", new JsonObject { ["dungeon_code"] = 301 }));
+                Assert.Equal(0, game.PostAs(second, "/api/dungeon_entries/join", new JsonObject { ["dungeon_code"] = 301 }));
                 Assert.Equal(PlayerVO.STATUS.DUNGEON_ENTRY, GameFixture.Await(App.proxy.dungeonEntry.CheckStatus()).status);
 
                 GameFixture.Await(App.proxy.dungeonEntry.Leave());
@@ -169,29 +167,6 @@ namespace Game.Tests
             Assert.Equal("部屋が見つかりません。", error.Message);
         }
 
-        /// <summary>A second player, made on the server, signed in by its own session cookie.</summary>
-        private User SecondPlayer()
-        {
-            var user = new User { uuid = Guid.NewGuid().ToString(), player = game.server.seed["player"].DeepClone().AsObject() };
-            user.player["id"] = game.server.users.Values.Max(u => (int)u.player["id"]) + 1;
-            user.player["name"] = "二人目";
-            game.server.users[user.uuid] = user;
-            return user;
-        }
-
-        /// <summary>Posts as that player; answers the reply's status.</summary>
-        private int Call(User user, string path, JsonObject body)
-        {
-            using var http = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Post, game.server.Url + path)
-            {
-                Content = new StringContent(body.ToJsonString(), Encoding.UTF8, "application/json")
-            };
-            request.Headers.Add("Cookie", "session=" + user.uuid);
-            var reply = http.Send(request).Content.ReadAsStringAsync().Result;
-            return (int)JsonNode.Parse(reply)["head"]["status"];
-        }
-
         /// <summary>A room message as DungeonEntryScene reads it.</summary>
         private static T Message<T>(JsonData msg)
         {
@@ -200,10 +175,10 @@ namespace Game.Tests
 
         private void Leave(User second, Subscription subscription)
         {
-            Call(second, "/api/dungeon_entries/leave", new JsonObject());
+            game.PostAs(second, "/api/dungeon_entries/leave", new JsonObject());
             if (game.server.users.ContainsKey(Uuid.Instance.uuid))
             {
-                Call(game.User, "/api/dungeon_entries/leave", new JsonObject());
+                game.PostAs(game.User, "/api/dungeon_entries/leave", new JsonObject());
             }
             if (subscription != null)
             {

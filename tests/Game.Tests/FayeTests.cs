@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Net.WebSockets;
-using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading;
 using Core;
@@ -52,13 +51,10 @@ namespace Game.Tests
         {
             using var socket = new ClientWebSocket();
             socket.ConnectAsync(new Uri(game.server.Url.Replace("http", "ws") + "/faye"), CancellationToken.None).Wait();
-            var message = new JsonArray(new JsonObject { ["channel"] = Channel, ["id"] = "1", ["data"] = new JsonObject { ["text"] = text } });
-            socket.SendAsync(Encoding.UTF8.GetBytes(message.ToJsonString()), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
-            var buffer = new byte[4096];
-            var result = socket.ReceiveAsync(buffer, CancellationToken.None).Result;
-            var reply = JsonNode.Parse(Encoding.UTF8.GetString(buffer, 0, result.Count))[0];
+            GameFixture.Send(socket, new JsonObject { ["channel"] = Channel, ["id"] = "1", ["data"] = new JsonObject { ["text"] = text } });
+            var reply = GameFixture.Receive(socket, Channel);
             socket.CloseAsync(WebSocketCloseStatus.NormalClosure, null, CancellationToken.None).Wait();
-            return (bool)reply["successful"] && (string)reply["channel"] == Channel;
+            return (bool)reply["successful"];
         }
     }
 }

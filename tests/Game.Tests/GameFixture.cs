@@ -1,6 +1,13 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Net.WebSockets;
+using System.Reflection;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
 using Core;
 using Example;
 using GameServer;
@@ -34,6 +41,71 @@ namespace Game.Tests
         public User User
         {
             get { return server.users[Uuid.Instance.uuid]; }
+        }
+
+        /// <summary>Another player, made on the server; it acts through the server's paths with its own session.</summary>
+        public User NewPlayer(string name)
+        {
+            var user = new User { uuid = Guid.NewGuid().ToString(), player = server.seed["player"].DeepClone().AsObject() };
+            user.player["id"] = server.users.Values.Max(u => (int)u.player["id"]) + 1;
+            user.player["name"] = name;
+            server.users[user.uuid] = user;
+            return user;
+        }
+
+        /// <summary>Posts as that player; answers the reply's status.</summary>
+        public int PostAs(User user, string path, JsonObject body)
+        {
+            using var http = new HttpClient();
+            var request = new HttpRequestMessage(HttpMethod.Post, server.Url + path)
+            {
+                Content = new StringContent(body.ToJsonString(), Encoding.UTF8, "application/json")
+            };
+            request.Headers.Add("Cookie", "session=" + user.uuid);
+            var reply = http.Send(request).Content.ReadAsStringAsync().Result;
+            return (int)JsonNode.Parse(reply)["head"]["status"];
+        }
+
+        /// <summary>Another client's subscription, in raw Bayeux over WebSocket: handshake, subscribe, connect.</summary>
+        public ClientWebSocket Subscribe(string channel)
+        {
+            var socket = new ClientWebSocket();
+            socket.ConnectAsync(new Uri(server.Url.Replace("http", "ws") + "/faye"), CancellationToken.None).Wait();
+            Send(socket, new JsonObject { ["channel"] = "/meta/handshake", ["version"] = "1.0", ["supportedConnectionTypes"] = new JsonArray("websocket"), ["id"] = "1" });
+            var clientId = (string)Receive(socket, "/meta/handshake")["clientId"];
+            Send(socket, new JsonObject { ["channel"] = "/meta/subscribe", ["clientId"] = clientId, ["subscription"] = channel, ["id"] = "2" });
+            Assert.True((bool)Receive(socket, "/meta/subscribe")["successful"]);
+            Send(socket, new JsonObject { ["channel"] = "/meta/connect", ["clientId"] = clientId, ["connectionType"] = "websocket", ["id"] = "3" });
+            return socket;
+        }
+
+        public static void Send(ClientWebSocket socket, JsonObject message)
+        {
+            socket.SendAsync(Encoding.UTF8.GetBytes(new JsonArray(message).ToJsonString()), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
+        }
+
+        /// <summary>The next message on the channel, within ten seconds.</summary>
+        public static JsonNode Receive(ClientWebSocket socket, string channel)
+        {
+            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
+            var buffer = new byte[65536];
+            while (true)
+            {
+                var result = socket.ReceiveAsync(buffer, timeout.Token).Result;
+                foreach (var message in JsonNode.Parse(Encoding.UTF8.GetString(buffer, 0, result.Count)).AsArray())
+                {
+                    if ((string)message["channel"] == channel)
+                    {
+                        return message;
+                    }
+                }
+            }
+        }
+
+        /// <summary>Sets a serialized private field, as a scene would.</summary>
+        public static void SetField(Type type, object target, string name, object value)
+        {
+            type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         /// <summary>Signs in as the example does, unless a player of a user the server knows is signed in.</summary>

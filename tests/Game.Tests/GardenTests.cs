@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Core;
 using Core.VO;
-using GameServer;
 using Scenes.Garden;
 using Xunit;
 
@@ -190,8 +189,7 @@ namespace Game.Tests
         {
             game.SignIn();
             // A second player on the server, with a garden of its own.
-            var other = new User { uuid = Guid.NewGuid().ToString(), player = game.User.player.DeepClone().AsObject() };
-            other.player["id"] = game.server.users.Values.Max(u => (int)u.player["id"]) + 1;
+            var other = game.NewPlayer("ともだち");
             var garden = game.server.seed["gardens"].DeepClone();
             garden["current_garden_id"] = 9001;
             garden["gardens"][0]["id"] = 9001;
@@ -199,7 +197,6 @@ namespace Game.Tests
             garden["gardens"][0]["garden_object_ids"] = new JsonArray(12);
             garden["gardens"][1]["id"] = 9002;
             other.state["gardens"] = garden;
-            game.server.users[other.uuid] = other;
             try
             {
                 var vo = GameFixture.Await(App.proxy.garden.Get(9001));

@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Net.WebSockets;
-using System.Text;
 using System.Text.Json.Nodes;
-using System.Threading;
 using Core;
 using Core.Faye.Message;
 using Core.VO;
 using Example;
-using GameServer;
 using Xunit;
 
 namespace Game.Tests
@@ -26,32 +21,12 @@ namespace Game.Tests
             this.game = game;
         }
 
-        /// <summary>A second player made on the server; it acts through the server's paths with its own session.</summary>
-        private User NewPlayer(string name)
-        {
-            var player = game.server.seed["player"].DeepClone().AsObject();
-            player["id"] = game.server.users.Values.Max(u => (int)u.player["id"]) + 1;
-            player["name"] = name;
-            var user = new User { uuid = Guid.NewGuid().ToString(), player = player };
-            game.server.users[user.uuid] = user;
-            return user;
-        }
-
-        private void PostAs(User user, string path, string json)
-        {
-            using var http = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Post, game.server.Url + path) { Content = new StringContent(json) };
-            request.Headers.Add("Cookie", "session=" + user.uuid);
-            var reply = JsonNode.Parse(http.Send(request).Content.ReadAsStringAsync().Result);
-            Assert.Equal(0, (int)reply["head"]["status"]);
-        }
-
         [Fact]
         public void AFriendIsSearchedByProfileIdAppliedToAcceptedAndRemoved()
         {
             game.SignIn();
             var me = App.core.player.id;
-            var other = NewPlayer("フレンド");
+            var other = game.NewPlayer("フレンド");
             var otherId = (int)other.player["id"];
             other.player["profile_id"] = "123456789";
             try
@@ -65,7 +40,7 @@ namespace Game.Tests
                 Assert.Equal(otherId, (int)game.server.LastRequest("/api/friends/add_application").body["target_player_id"]);
                 Assert.Contains(applied.application_players, f => f.id == otherId);
 
-                PostAs(other, "/api/friends/accept_approval", "{\"target_player_id\":" + me + "}");
+                Assert.Equal(0, game.PostAs(other, "/api/friends/accept_approval", new JsonObject { ["target_player_id"] = me }));
                 var lists = GameFixture.Await(App.proxy.friend.Get());
                 Assert.Contains(lists.friends, f => f.id == otherId);
                 Assert.DoesNotContain(lists.application_players, f => f.id == otherId);
@@ -96,7 +71,7 @@ namespace Game.Tests
         {
             game.SignIn();
             var me = App.core.player.id;
-            var other = NewPlayer("メンバー");
+            var other = game.NewPlayer("メンバー");
             var otherId = (int)other.player["id"];
             try
             {
@@ -110,11 +85,11 @@ namespace Game.Tests
 
                 // The other member listens on the group's channel, as its ChatScene would; the game sends.
                 var channel = "/chat/group/" + group.id;
-                using var socket = Subscribe(channel);
+                using var socket = game.Subscribe(channel);
                 GameFixture.Await(App.proxy.chat.SendMessage(group.id, "こんにちは"));
                 Assert.Equal("こんにちは", (string)game.server.LastRequest("/api/chat_groups/" + group.id + "/send_message").body["body"]);
 
-                var message = Receive(socket, channel)["data"].ToJsonString().From<ChatMessage>();
+                var message = GameFixture.Receive(socket, channel)["data"].ToJsonString().From<ChatMessage>();
                 Assert.Equal("message", message.type);
                 Assert.Equal(ChatMessageVO.MessageType.Text, message.chat_message.message_type);
                 Assert.Equal("こんにちは", message.chat_message.body);
@@ -123,42 +98,6 @@ namespace Game.Tests
             finally
             {
                 game.server.users.Remove(other.uuid);
-            }
-        }
-
-        /// <summary>Another client's subscription, in raw Bayeux over WebSocket: handshake, subscribe, connect.</summary>
-        private ClientWebSocket Subscribe(string channel)
-        {
-            var socket = new ClientWebSocket();
-            socket.ConnectAsync(new Uri(game.server.Url.Replace("http", "ws") + "/faye"), CancellationToken.None).Wait();
-            Send(socket, new JsonObject { ["channel"] = "/meta/handshake", ["version"] = "1.0", ["supportedConnectionTypes"] = new JsonArray("websocket"), ["id"] = "1" });
-            var clientId = (string)Receive(socket, "/meta/handshake")["clientId"];
-            Send(socket, new JsonObject { ["channel"] = "/meta/subscribe", ["clientId"] = clientId, ["subscription"] = channel, ["id"] = "2" });
-            Assert.True((bool)Receive(socket, "/meta/subscribe")["successful"]);
-            Send(socket, new JsonObject { ["channel"] = "/meta/connect", ["clientId"] = clientId, ["connectionType"] = "websocket", ["id"] = "3" });
-            return socket;
-        }
-
-        private static void Send(ClientWebSocket socket, JsonObject message)
-        {
-            socket.SendAsync(Encoding.UTF8.GetBytes(new JsonArray(message).ToJsonString()), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
-        }
-
-        /// <summary>The next message on the channel, within ten seconds.</summary>
-        private static JsonNode Receive(ClientWebSocket socket, string channel)
-        {
-            using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-            var buffer = new byte[65536];
-            while (true)
-            {
-                var result = socket.ReceiveAsync(buffer, timeout.Token).Result;
-                foreach (var message in JsonNode.Parse(Encoding.UTF8.GetString(buffer, 0, result.Count)).AsArray())
-                {
-                    if ((string)message["channel"] == channel)
-                    {
-                        return message;
-                    }
-                }
             }
         }
 
@@ -225,7 +164,7 @@ namespace Game.Tests
         {
             game.SignIn();
             var me = App.core.player.id;
-            var other = NewPlayer("あいさつ相手");
+            var other = game.NewPlayer("あいさつ相手");
             var otherId = (int)other.player["id"];
             try
             {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Core;
 using Core.VO;
 using Scenes.Unit;
@@ -204,9 +203,9 @@ namespace Game.Tests
                 var content = new GameObject("Content");
                 content.transform.SetParent(go.transform, false);
                 go.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
-                SetField(typeof(UnitListChildView), row.AddComponent<UnitListChildView>(), "cells", new List<UnitCellView>());
+                GameFixture.SetField(typeof(UnitListChildView), row.AddComponent<UnitListChildView>(), "cells", new List<UnitCellView>());
                 var list = go.AddComponent<UnitListParentView>();
-                SetField(typeof(TableViewController<UnitListInfo>), list, "cellBase", row);
+                GameFixture.SetField(typeof(TableViewController<UnitListInfo>), list, "cellBase", row);
                 list.Init(units, 8, null);
 
                 Func<UnitListConditionInfo, IEnumerable<int>> show = info =>
@@ -266,9 +265,5 @@ namespace Game.Tests
             }
         }
 
-        private static void SetField(Type type, object target, string name, object value)
-        {
-            type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
     }
 }
