@@ -62,11 +62,6 @@ namespace UnityEngine
             PlayerLoop.Destroy(obj);
         }
 
-        public static void Destroy(Object obj, float t)
-        {
-            PlayerLoop.Destroy(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -129,10 +124,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         private bool active = true;
         internal SceneManagement.Scene scene;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name, params Type[] components)
         {
@@ -1059,7 +1050,6 @@ namespace UnityEngine
         LogType filterLogType { get; set; }
         void Log(string tag, object message);
         void LogError(string tag, object message);
-        void LogWarning(string tag, object message);
     }
 
     public class Logger : ILogger
@@ -1089,10 +1079,6 @@ namespace UnityEngine
             Log(LogType.Error, tag + ": " + message);
         }
 
-        public void LogWarning(string tag, object message)
-        {
-            Log(LogType.Warning, tag + ": " + message);
-        }
     }
 
     public static class Debug
@@ -1114,11 +1100,6 @@ namespace UnityEngine
             logger.Log(LogType.Log, message);
         }
 
-        public static void Log(object message, Object context)
-        {
-            logger.Log(LogType.Log, message);
-        }
-
         public static void LogFormat(string format, params object[] args)
         {
             logger.Log(LogType.Log, string.Format(format, args));
@@ -1129,22 +1110,12 @@ namespace UnityEngine
             logger.Log(LogType.Warning, message);
         }
 
-        public static void LogWarning(object message, Object context)
-        {
-            logger.Log(LogType.Warning, message);
-        }
-
         public static void LogWarningFormat(string format, params object[] args)
         {
             logger.Log(LogType.Warning, string.Format(format, args));
         }
 
         public static void LogError(object message)
-        {
-            logger.Log(LogType.Error, message);
-        }
-
-        public static void LogError(object message, Object context)
         {
             logger.Log(LogType.Error, message);
         }
