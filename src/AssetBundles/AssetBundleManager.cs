@@ -16,6 +16,7 @@ namespace AssetBundles
         static Dictionary<string, LoadedAssetBundle> m_LoadedAssetBundles = new Dictionary<string, LoadedAssetBundle>();
         static Dictionary<string, UnityWebRequest> m_DownloadingRequests = new Dictionary<string, UnityWebRequest>();
         static Dictionary<string, string> m_DownloadingErrors = new Dictionary<string, string>();
+        static Dictionary<string, int> m_DownloadingUsers = new Dictionary<string, int>();
         static List<AssetBundleLoadOperation> m_InProgressOperations = new List<AssetBundleLoadOperation>();
 
         public static string BaseDownloadingURL { get; set; }
@@ -66,8 +67,8 @@ namespace AssetBundles
         }
 
         /// <summary>
-        /// A bundle already loaded gains a user; otherwise it is read from the local cache when
-        /// DownloadScene saved it there, else downloaded.
+        /// A bundle already loaded or still downloading gains a user; otherwise it is read from the
+        /// local cache when DownloadScene saved it there, else downloaded.
         /// </summary>
         static void LoadAssetBundle(string assetBundleName)
         {
@@ -79,6 +80,7 @@ namespace AssetBundles
             }
             if (m_DownloadingRequests.ContainsKey(assetBundleName))
             {
+                m_DownloadingUsers[assetBundleName]++;
                 return;
             }
             m_DownloadingErrors.Remove(assetBundleName);
@@ -89,6 +91,7 @@ namespace AssetBundles
             var request = UnityWebRequest.GetAssetBundle(url);
             request.SendWebRequest();
             m_DownloadingRequests.Add(assetBundleName, request);
+            m_DownloadingUsers[assetBundleName] = 1;
         }
 
         public static LoadedAssetBundle GetLoadedAssetBundle(string assetBundleName, out string error)
@@ -166,7 +169,10 @@ namespace AssetBundles
                 }
                 else
                 {
-                    m_LoadedAssetBundles[entry.Key] = new LoadedAssetBundle((request.downloadHandler as DownloadHandlerAssetBundle).assetBundle);
+                    m_LoadedAssetBundles[entry.Key] = new LoadedAssetBundle((request.downloadHandler as DownloadHandlerAssetBundle).assetBundle)
+                    {
+                        m_ReferencedCount = m_DownloadingUsers[entry.Key]
+                    };
                 }
                 finished.Add(entry.Key);
             }

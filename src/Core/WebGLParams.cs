@@ -9,11 +9,29 @@ namespace Core
 	public class WebGLParams : MonoBehaviour
 	{
 		/// <summary>
-		/// A WebGL page would hand its URL parameters over here. No build made from these sources
-		/// runs in a page, so there is nothing to read and ServerConfig keeps what it holds.
+		/// Reads the page URL's query parameters, named as the access point's reply names them.
 		/// </summary>
 		public void GetParam()
 		{
+			var url = Application.absoluteURL;
+			var config = ServerConfig.Instance;
+			foreach (var pair in url.Substring(url.IndexOf('?') + 1).Split('&'))
+			{
+				var param = pair.Split(new[] { '=' }, 2);
+				if (param.Length < 2)
+				{
+					continue;
+				}
+				var value = System.Uri.UnescapeDataString(param[1]);
+				switch (param[0])
+				{
+					case "api_host": config.SetApiHost(value); break;
+					case "site_host": config.SetSiteHost(value); break;
+					case "asset_host": config.SetAssetHost(value); break;
+					case "assets_version": config.SetAssetsVersion(value); break;
+					case "environment": config.SetEnvironment((Environment) System.Enum.Parse(typeof(Environment), value, true)); break;
+				}
+			}
 		}
 	}
 }

@@ -20,9 +20,10 @@ namespace Proxies
         /// </summary>
         public IEnumerator SetHost(string apUrl, string version, string buildNumber, SPromise promise)
         {
-            // The hosts are picked from scratch: AppLoader puts the API host before every path, and
-            // the access point's URL is absolute.
+            // The hosts and status are picked from scratch: AppLoader puts the API host before every
+            // path, and the access point's URL is absolute; a failed request leaves the status at Error.
             ServerConfig.Instance.Reset();
+            ServerConfig.Instance.SetApStatus(AccessPointVO.ApStatus.Error);
             var args = new Dictionary<string, string>
             {
                 { "version", version },

@@ -91,6 +91,7 @@ namespace Proxies {
                     if( a.created_player) { 
                         a.agreeToTerms = true;
                     }
+                    a.Save();
                 }
                 , promise.Reject
             );

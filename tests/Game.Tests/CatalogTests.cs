@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using Core;
 using Core.VO;
+using Scenes.Catalog;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -50,6 +53,30 @@ namespace Game.Tests
             Assert.False(weapons[2].get_flg);
             Assert.Equal(WeaponType.Spear, weapons[1].weapon_type);
             Assert.Equal(WeaponVO.IconPath(1001), weapons[0].icon_path);
+        }
+
+        [Fact]
+        public void BothAchievementPanelsCountTheReply()
+        {
+            game.SignIn();
+            var units = GameFixture.Prefab(typeof(CatalogUnitAchivementView)).GetComponent<CatalogUnitAchivementView>();
+            var weapons = GameFixture.Prefab(typeof(CatalogWeaponAchivementView)).GetComponent<CatalogWeaponAchivementView>();
+
+            units.Init(GameFixture.Await(App.proxy.catalog.GetUnitsIndex()));
+            weapons.Init(GameFixture.Await(App.proxy.catalog.GetWeaponsIndex()));
+
+            // Each gauge shows owned/total: unit 106 (a bow) and weapon 1006 (magic, rarity 4) are not owned.
+            Assert.Equal("所持 2/3", Shown(units, "totalText"));
+            Assert.Equal("0/1", Shown(units.transform.Find("bowGauge"), "rateText"));
+            Assert.Equal("1/1", Shown(units.transform.Find("redGauge"), "rateText"));
+            Assert.Equal("0/1", Shown(weapons.transform.Find("magicGauge"), "rateText"));
+            Assert.Equal("1/1", Shown(weapons.transform.Find("spearGauge"), "rateText"));
+            Assert.Equal("0/1", Shown(weapons.transform.Find("rarity04Gauge"), "rateText"));
+        }
+
+        private static string Shown(Component view, string text)
+        {
+            return view.transform.Find(text).GetComponent<Text>().text;
         }
 
         [Fact]

@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Core;
 using Core.VO;
 using Example;
@@ -172,7 +170,7 @@ namespace Game.Tests
             game.SignIn();
             var decks = GameFixture.Await(App.proxy.deck.Get());
             var scene = new GameObject("Deck").AddComponent<DeckScene>();
-            var go = Prefab(typeof(DeckView), typeof(DeckAssets), typeof(UnitIconAssets));
+            var go = GameFixture.Prefab(typeof(DeckView), typeof(DeckAssets), typeof(UnitIconAssets));
             try
             {
                 var view = go.GetComponent<DeckView>();
@@ -226,73 +224,5 @@ namespace Game.Tests
         {
             return string.Concat(number.GetComponentsInChildren<Image>().Where(i => i.sprite != null).Select(i => i.sprite.name));
         }
-
-        /// <summary>
-        /// A view as its prefab holds it (the prefabs are not in the source): on an inactive object,
-        /// each empty serialized field of the game's own components that takes a component or an
-        /// object gets a child of that name (its component filled in turn), a list of them ten, a
-        /// list of sprites ten named "0" to "9"; then the object wakes.
-        /// </summary>
-        private static GameObject Prefab(params Type[] components)
-        {
-            var go = new GameObject(components[0].Name);
-            go.SetActive(false);
-            foreach (var type in components)
-            {
-                Fill(go.AddComponent(type), 0);
-            }
-            go.SetActive(true);
-            return go;
-        }
-
-        private static void Fill(Component component, int depth)
-        {
-            for (var type = component.GetType(); depth < 8 && type.Assembly == typeof(App).Assembly; type = type.BaseType)
-            {
-                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (!field.IsPublic && !field.IsDefined(typeof(SerializeField)))
-                    {
-                        continue;
-                    }
-                    var fieldType = field.FieldType;
-                    if (fieldType.IsGenericType && fieldType.GetGenericTypeDefinition() == typeof(List<>) && typeof(UnityEngine.Object).IsAssignableFrom(fieldType.GetGenericArguments()[0]))
-                    {
-                        var list = (IList)(field.GetValue(component) ?? Activator.CreateInstance(fieldType));
-                        for (var i = list.Count; i < 10; i++)
-                        {
-                            list.Add(Part(fieldType.GetGenericArguments()[0], field.Name + i, i.ToString(), component, depth));
-                        }
-                        field.SetValue(component, list);
-                    }
-                    else if (field.GetValue(component) == null)
-                    {
-                        field.SetValue(component, Part(fieldType, field.Name, field.Name, component, depth));
-                    }
-                }
-            }
-        }
-
-        private static object Part(Type type, string name, string spriteName, Component owner, int depth)
-        {
-            if (type == typeof(Sprite))
-            {
-                return new Sprite { name = spriteName };
-            }
-            if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract))
-            {
-                return null;
-            }
-            var child = new GameObject(name);
-            child.transform.SetParent(owner.transform, false);
-            if (type == typeof(GameObject) || typeof(Transform).IsAssignableFrom(type))
-            {
-                return type == typeof(GameObject) ? child : child.transform;
-            }
-            var part = child.AddComponent(type);
-            Fill(part, depth + 1);
-            return part;
-        }
-
     }
 }

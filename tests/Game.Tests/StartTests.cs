@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using AssetBundles;
 using Core;
 using Core.VO;
@@ -63,6 +66,51 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedAccessPointAfterAGoodOneLeavesError()
+        {
+            Assert.Null(GameFixture.Run(p => App.Instance.SetHost(p)));
+            Assert.Equal(AccessPointVO.ApStatus.Normal, ServerConfig.Instance.apStatus);
+            // A loopback port that nothing listens on: the server is unreachable.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            GameFixture.SetField(typeof(App), App.Instance, "ApUrl", "http://127.0.0.1:" + port + "/access_point.json");
+            try
+            {
+                Assert.NotNull(GameFixture.Run(p => App.Instance.SetHost(p)));
+                Assert.Equal(AccessPointVO.ApStatus.Error, ServerConfig.Instance.apStatus);
+            }
+            finally
+            {
+                GameFixture.SetField(typeof(App), App.Instance, "ApUrl", game.server.AccessPointUrl);
+                Assert.Null(GameFixture.Run(p => App.Instance.SetHost(p)));
+            }
+        }
+
+        [Fact]
+        public void OnWebGLTheHostsComeFromThePageURL()
+        {
+            var config = ServerConfig.Instance;
+            StandInHost.AbsoluteURL = "https://game.example/index.html?api_host=https%3A%2F%2Fapi.example%2F&site_host=https://site.example&asset_host=https://assets.example/&assets_version=20261205&environment=1";
+            try
+            {
+                new GameObject("WebGLParams").AddComponent<WebGLParams>().GetParam();
+
+                Assert.Equal("https://api.example", config.apiHost);
+                Assert.Equal("https://site.example", config.siteHost);
+                Assert.Equal("https://assets.example/asset_bundles/", config.assetBundleHost);
+                Assert.Equal("20261205", config.assetsVersion);
+                Assert.Equal(Core.Environment.Qa, config.environment);
+            }
+            finally
+            {
+                StandInHost.AbsoluteURL = "";
+                Assert.Null(GameFixture.Run(p => App.Instance.SetHost(p)));
+            }
+        }
+
+        [Fact]
         public void AnUnknownUuidReachesTheCallerAsGoToTitle()
         {
             Assert.Null(GameFixture.Run(p => App.Instance.SetHost(p)));
@@ -106,6 +154,7 @@ namespace Game.Tests
         public void TheTutorialRegistersTheNameAndTitleThenStepsToTheEnd()
         {
             Uuid.Instance.Reset();
+            AgreeToTerms.Instance.Reset();
             game.SignIn();
             var titles = GameFixture.Await(App.proxy.player.InitialTitles()).titles;
             Assert.Equal(new[] { 1, 2, 3 }, titles.Select(t => t.code));
@@ -132,6 +181,27 @@ namespace Game.Tests
 
             Assert.Null(GameFixture.Run(p => App.Instance.LoginUser(p)));
             Assert.True(AgreeToTerms.Instance.agreeToTerms);
+            // Read again from PlayerPrefs, as at the next start.
+            typeof(SavableSingleton<AgreeToTerms>).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Assert.True(AgreeToTerms.Instance.agreeToTerms);
+        }
+
+        [Fact]
+        public void ABundleLoadedTwiceInOneFrameStaysLoadedForItsOtherUser()
+        {
+            game.SignIn();
+            AssetBundleManager.ReleaseAll();
+            string error = null;
+
+            AssetBundleManager.LoadAssetAsync(Paths.downloader, "downloader", typeof(GameObject));
+            AssetBundleManager.LoadAssetAsync(Paths.downloader, "downloader", typeof(GameObject));
+            Assert.True(Player.PumpUntil(() => AssetBundleManager.GetLoadedAssetBundle(Paths.downloader, out error) != null || error != null));
+            Assert.Null(error);
+
+            AssetBundleManager.UnloadAssetBundle(Paths.downloader);
+            Assert.NotNull(AssetBundleManager.GetLoadedAssetBundle(Paths.downloader, out error));
+            AssetBundleManager.UnloadAssetBundle(Paths.downloader);
+            Assert.Null(AssetBundleManager.GetLoadedAssetBundle(Paths.downloader, out error));
         }
 
         [Fact]

@@ -132,7 +132,7 @@ namespace Game.Tests
                 Assert.Equal(new[] { 105, 101, 103, 102, 104 }, list.OrderedWeaponVOs(weapons, conditions).Select(w => w.id));
 
                 // No spears, no locked weapons.
-                conditions.weaponTypes[(int)WeaponType.SPEAR] = false;
+                conditions.weaponTypes[(int)WeaponType.Spear - 1] = false;
                 conditions.locked = false;
                 Assert.Equal(new[] { 105, 101, 103 }, list.OrderedWeaponVOs(list.FilteredWeaponVOs(conditions), conditions).Select(w => w.id));
             }

@@ -47,16 +47,16 @@ namespace Scenes.Catalog {
         rarityHoldNum.Add(rarity, heldWeapons.Count(weapon => weapon.rarity_type == rarity));
       }
 
-      // Each gauge takes the owned count first and the total second.
-      swordGauge.Init(weaponHoldNum[WeaponType.Sword], weaponAllNum[WeaponType.Sword]);
-      spearGauge.Init(weaponHoldNum[WeaponType.Spear], weaponAllNum[WeaponType.Spear]);
-      axeGauge.Init(weaponHoldNum[WeaponType.Axe], weaponAllNum[WeaponType.Axe]);
-      bowGauge.Init(weaponHoldNum[WeaponType.Bow], weaponAllNum[WeaponType.Bow]);
-      magicGauge.Init(weaponHoldNum[WeaponType.Magic], weaponAllNum[WeaponType.Magic]);
-      healGauge.Init(weaponHoldNum[WeaponType.Heal], weaponAllNum[WeaponType.Heal]);
-      rarity03Gauge.Init(rarityHoldNum[3],rarityAllNum[3]);
-      rarity04Gauge.Init(rarityHoldNum[4],rarityAllNum[4]);
-      rarity05Gauge.Init(rarityHoldNum[5],rarityAllNum[5]);
+      // Each gauge takes the total count first, then the owned count.
+      swordGauge.Init(weaponAllNum[WeaponType.Sword], weaponHoldNum[WeaponType.Sword]);
+      spearGauge.Init(weaponAllNum[WeaponType.Spear], weaponHoldNum[WeaponType.Spear]);
+      axeGauge.Init(weaponAllNum[WeaponType.Axe], weaponHoldNum[WeaponType.Axe]);
+      bowGauge.Init(weaponAllNum[WeaponType.Bow], weaponHoldNum[WeaponType.Bow]);
+      magicGauge.Init(weaponAllNum[WeaponType.Magic], weaponHoldNum[WeaponType.Magic]);
+      healGauge.Init(weaponAllNum[WeaponType.Heal], weaponHoldNum[WeaponType.Heal]);
+      rarity03Gauge.Init(rarityAllNum[3],rarityHoldNum[3]);
+      rarity04Gauge.Init(rarityAllNum[4],rarityHoldNum[4]);
+      rarity05Gauge.Init(rarityAllNum[5],rarityHoldNum[5]);
     }
     /// <summary>
     /// Init must run first so each gauge has its counts before it animates.

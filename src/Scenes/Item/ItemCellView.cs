@@ -59,7 +59,7 @@ namespace Scenes.Item
 
             // 共通の設定
             bg.sprite = iconAssets.GetBg(itemVO.rarity_type);
-            if (itemVO.attribute_type == AttrType.NONE)
+            if (itemVO.attribute_type == AttrType.None)
             {
                 attrIcon.SetActive(false);
             }

@@ -195,6 +195,7 @@ namespace Scenes.Title
 
       AgreeToTerms prefs = AgreeToTerms.Instance;
       prefs.agreeToTerms = true;
+      prefs.Save();
 
       termsDialogView.Hide();
     }

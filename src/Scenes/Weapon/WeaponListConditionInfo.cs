@@ -10,8 +10,8 @@ namespace Scenes.Weapon
     public class WeaponListConditionInfo
     {
         /// <summary>
-        /// One flag per weapon type, indexed by the WeaponType value; the list needs an entry for
-        /// every type read below.
+        /// One flag per weapon type, indexed by the WeaponType value counted from Sword
+        /// (WeaponType - 1); the list needs an entry for every type read below.
         /// </summary>
         public List<bool> weaponTypes = new List<bool>()
         {
@@ -25,32 +25,32 @@ namespace Scenes.Weapon
 
         public bool weaponTypeSword
         {
-            get { return weaponTypes[(int) WeaponType.SWORD]; }
+            get { return weaponTypes[(int) WeaponType.Sword - 1]; }
         }
 
         public bool weaponTypeSpear
         {
-            get { return weaponTypes[(int) WeaponType.SPEAR]; }
+            get { return weaponTypes[(int) WeaponType.Spear - 1]; }
         }
 
         public bool weaponTypeAxe
         {
-            get { return weaponTypes[(int) WeaponType.AXE]; }
+            get { return weaponTypes[(int) WeaponType.Axe - 1]; }
         }
 
         public bool weaponTypeBow
         {
-            get { return weaponTypes[(int) WeaponType.BOW]; }
+            get { return weaponTypes[(int) WeaponType.Bow - 1]; }
         }
 
         public bool weaponTypeMagic
         {
-            get { return weaponTypes[(int) WeaponType.MAGIC]; }
+            get { return weaponTypes[(int) WeaponType.Magic - 1]; }
         }
 
         public bool weaponTypeHeal
         {
-            get { return weaponTypes[(int) WeaponType.HEAL]; }
+            get { return weaponTypes[(int) WeaponType.Heal - 1]; }
         }
 
         public bool locked = true;

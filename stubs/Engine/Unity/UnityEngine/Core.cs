@@ -1007,6 +1007,9 @@ namespace UnityEngine
         /// <summary>The folder behind Application.persistentDataPath (PlayerPrefs live there).</summary>
         public static string PersistentDataPath { get; set; } =
             Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData), "game-standin");
+
+        /// <summary>The page's URL behind Application.absoluteURL; a desktop player has none.</summary>
+        public static string AbsoluteURL { get; set; } = "";
     }
 
     public static class Time
@@ -1153,6 +1156,11 @@ namespace UnityEngine
         }
 
         public static string version { get; internal set; } = "1.0.0";
+
+        public static string absoluteURL
+        {
+            get { return StandInHost.AbsoluteURL; }
+        }
 
         public static int targetFrameRate { get; set; } = -1;
 
