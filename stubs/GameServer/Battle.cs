@@ -59,10 +59,12 @@ namespace GameServer
                 }
             });
 
-            // The player's latest battle.
+            // The player's latest battle, of the dungeon it was fought in; taking it ends the battle.
             UserGet("/api/battle_results", (ctx, user) =>
             {
-                return Ok(Seed("battle_results", "battle_result"));
+                user.player["battle"] = null;
+                user.player["status"] = PlayerStatusNormal;
+                return Ok(State(user, "battle_results")["battle_result"].DeepClone());
             });
 
             UserGet("/api/battle_results/exists", (ctx, user) =>

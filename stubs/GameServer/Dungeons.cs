@@ -11,6 +11,8 @@ namespace GameServer
 {
     public partial class Server
     {
+        private const int PlayerStatusNormal = 1;
+        private const int PlayerStatusBattle = 2;
         private const int PlayerStatusDungeonEntry = 3;
         private const int BattleTypeSolo = 0;
         private const int BattleTypeRaid = 1;
@@ -136,8 +138,8 @@ namespace GameServer
             });
 
             // Solo battles: the battle server to connect to is the battle stand-in on this server.
-            UserPost("/api/solo_battles/start.json", (ctx, user, p) => StartSolo(p));
-            UserPost("/api/dungeons/start_battle", (ctx, user, p) => StartSolo(p));
+            UserPost("/api/solo_battles/start.json", (ctx, user, p) => StartSolo(user, p));
+            UserPost("/api/dungeons/start_battle", (ctx, user, p) => StartSolo(user, p));
 
             // Stamina and raid points: the player's gauges and the items as they are (no recovery rules here).
             UserPost("/api/players/buy_stamina", (ctx, user, p) => Gauges(user, p));
@@ -353,7 +355,7 @@ namespace GameServer
 
         private JsonObject WithPlayerAndItems(JsonObject body, User user)
         {
-            body["items"] = Seed("dungeons", "items");
+            body["items"] = StaminaItems(user);
             body["player"] = user.player.DeepClone();
             body["dungeon_skip_ticket"] = Seed("dungeons", "dungeon_skip_ticket");
             return body;
@@ -405,10 +407,18 @@ namespace GameServer
             return result;
         }
 
-        private string StartSolo(JsonObject p)
+        private string StartSolo(User user, JsonObject p)
         {
             var dungeon = FindDungeon((int?)p["dungeon_code"] ?? 0);
-            return dungeon == null ? Error("ダンジョンが見つかりません。") : Ok(Battle(dungeon, BattleTypeSolo));
+            return dungeon == null ? Error("ダンジョンが見つかりません。") : Ok(JoinBattle(user, Battle(dungeon, BattleTypeSolo), dungeon));
+        }
+
+        /// <summary>The player is in the battle until its result is taken; the result names the battle's dungeon.</summary>
+        private JsonObject JoinBattle(User user, JsonObject battle, JsonNode dungeon)
+        {
+            user.player["battle"] = battle.DeepClone();
+            State(user, "battle_results")["battle_result"]["dungeon_code"] = (int)dungeon["code"];
+            return battle;
         }
 
         /// <summary>A battle on the battle stand-in at ws://host/battle.</summary>
@@ -426,13 +436,13 @@ namespace GameServer
 
         private string Gauges(User user, JsonObject p)
         {
-            if (p["item_code"] != null && !seed["dungeons"]["items"].AsArray().Any(i => (int)i["code"] == (int)p["item_code"]))
+            if (p["item_code"] != null && !StaminaItems(user).Any(i => (int)i["code"] == (int)p["item_code"]))
             {
                 return Error("アイテムが見つかりません。");
             }
             return Ok(new JsonObject
             {
-                ["items"] = Seed("dungeons", "items"),
+                ["items"] = StaminaItems(user),
                 ["charge_point"] = user.player["charge_point"].DeepClone(),
                 ["stamina"] = user.player["stamina"].DeepClone(),
                 ["raid_point"] = user.player["raid_point"].DeepClone()
@@ -501,10 +511,16 @@ namespace GameServer
             Publish("/dungeon_entries/" + room.entry["id"], new JsonObject { ["type"] = "change_dungeon_entry", ["dungeon_entry"] = EntryReply(room) });
         }
 
-        /// <summary>The room's battle starts: published to its players, and the room is closed.</summary>
+        /// <summary>The room's battle starts: its players' status is that battle, it is published to them, and the room is closed.</summary>
         private void StartRoom(Room room)
         {
-            Publish("/dungeon_entries/" + room.entry["id"], new JsonObject { ["type"] = "dungeon_entry_start_battle", ["battle"] = Battle(room.entry["dungeon"], BattleTypeRaid) });
+            var battle = Battle(room.entry["dungeon"], BattleTypeRaid);
+            foreach (var member in new[] { "owner", "member1", "member2", "member3" }.Select(s => SocialUser((int)room.entry[s]["id"])).Where(u => u != null))
+            {
+                member.player["status"] = PlayerStatusBattle;
+                JoinBattle(member, battle, room.entry["dungeon"]);
+            }
+            Publish("/dungeon_entries/" + room.entry["id"], new JsonObject { ["type"] = "dungeon_entry_start_battle", ["battle"] = battle });
             rooms.Remove((int)room.entry["id"]);
         }
     }

@@ -10,6 +10,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
@@ -305,19 +306,32 @@ namespace GameServer
             return Convert.ToBase64String(aes.EncryptCbc(packed.ToArray(), aes.IV, PaddingMode.PKCS7));
         }
 
-        /// <summary>The asset files (asset bundles, CRI data) under assets/, as a CDN would serve them.</summary>
+        /// <summary>
+        /// The asset files (asset bundles, CRI data) under assets/, as a CDN would serve them, at the server's
+        /// root: the access point's asset host, and where the development scenes look. Every image under
+        /// game_images is one blank placeholder.
+        /// </summary>
         private void MapAssets()
         {
-            var root = Path.Combine(AppContext.BaseDirectory, "assets");
-            app.MapGet("/assets/{**path}", (string path) =>
+            // AppLoader.GetTexture puts "/" between the asset host and an image path that starts with one:
+            // repeated slashes count as one, as a CDN's web server merges them.
+            app.Use((ctx, next) =>
             {
-                var file = Path.GetFullPath(Path.Combine(root, path));
+                ctx.Request.Path = new PathString(Regex.Replace(ctx.Request.Path.Value, "/{2,}", "/"));
+                return next(ctx);
+            });
+            app.UseRouting();
+            var root = Path.Combine(AppContext.BaseDirectory, "assets");
+            app.MapGet("/asset_bundles/{**path}", (string path) =>
+            {
+                var file = Path.GetFullPath(Path.Combine(root, "asset_bundles", path));
                 if (!file.StartsWith(root) || !File.Exists(file))
                 {
                     return Results.NotFound();
                 }
                 return Results.Bytes(File.ReadAllBytes(file), "application/octet-stream");
             });
+            app.MapGet("/game_images/{**path}", () => Results.Bytes(File.ReadAllBytes(Path.Combine(root, "blank.png")), "image/png"));
         }
     }
 

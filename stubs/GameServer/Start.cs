@@ -21,7 +21,7 @@ namespace GameServer
                 {
                     ["api_host"] = Url,
                     ["site_host"] = Url + "/site",
-                    ["asset_host"] = Url + "/assets",
+                    ["asset_host"] = Url,
                     ["assets_version"] = AssetsVersion,
                     ["environment"] = (int)ap["environment"],
                     ["status"] = expired ? (int)ap["status_expired"] : (int)ap["status_normal"],
@@ -64,7 +64,8 @@ namespace GameServer
                 return Ok(new JsonObject { ["transfer_code"] = user.transfer_code });
             });
 
-            // The player of the code moves to the uuid that asks; the code is used up.
+            // The account of the code (its player and state) moves to the uuid that asks; the old uuid
+            // no longer signs in, and the code is used up.
             UserPost("/api/users/transfer_player.json", (ctx, user, p) =>
             {
                 var from = users.Values.FirstOrDefault(u => u.transfer_code != null && u.transfer_code == (string)p["transfer_code"]);
@@ -72,7 +73,9 @@ namespace GameServer
                 {
                     return Error("引き継ぎコードまたはパスワードが違います。");
                 }
-                user.player = from.player;
+                users.Remove(from.uuid);
+                from.uuid = user.uuid;
+                users[from.uuid] = from;
                 from.transfer_code = null;
                 return Ok(new JsonObject { ["new_player_id"] = (int)from.player["id"] });
             });

@@ -116,8 +116,8 @@ namespace GameServer
                 return Task.FromResult(Ok(Seed("weapons", "currency")));
             });
 
-            // The weapons sent are left out of the list in the reply and their exchange values
-            // added to the currency.
+            // The weapons sent are given up, so the reply's list and the next one leave them out, and
+            // their exchange values are added to the currency.
             UserPost("/api/weapons/exchange", (ctx, user, p) =>
             {
                 var exchanged = p["weapon_ids"]?.AsArray().Select(id => FindWeapon(user, id)).ToList() ?? new List<JsonNode>();
@@ -132,13 +132,14 @@ namespace GameServer
                     ["silver"] = (int)before["silver"] + exchanged.Sum(w => (int)w["exchange_silver"]),
                     ["bronze"] = (int)before["bronze"] + exchanged.Sum(w => (int)w["exchange_bronze"])
                 };
-                var weapons = State(user, "weapons")["weapons"].AsArray().Where(w => !exchanged.Contains(w)).Select(w => w.DeepClone()).ToArray();
+                var weapons = State(user, "weapons")["weapons"].AsArray();
+                exchanged.ForEach(w => weapons.Remove(w));
                 return Ok(new JsonObject
                 {
                     ["before_currency"] = before,
                     ["after_currency"] = after,
                     ["exchange_num"] = exchanged.Count,
-                    ["weapons"] = new JsonArray(weapons),
+                    ["weapons"] = weapons.DeepClone(),
                     ["max_weapon_num"] = (int)seed["weapons"]["max_weapon_num"]
                 });
             });

@@ -225,6 +225,24 @@ namespace Game.Tests
             Assert.Equal("/api/battle_results/exists", game.server.LastRequest("/api/battle_results").path);
         }
 
+        [Fact]
+        public void ABattleExistsForBattleScenesResumeUntilItsResultOfItsDungeonIsTaken()
+        {
+            game.SignIn();
+            try
+            {
+                GameFixture.Await(App.proxy.soloBattle.StartBattle(201, new List<int>(), new List<int>()));
+
+                Assert.True(GameFixture.Await(App.proxy.player.ExistBattle()).exists);
+                Assert.Equal(201, GameFixture.Await(App.proxy.battleResult.Get()).dungeon_code);
+                Assert.False(GameFixture.Await(App.proxy.player.ExistBattle()).exists);
+            }
+            finally
+            {
+                game.User.state.Remove("battle_results");
+            }
+        }
+
         /// <summary>
         /// The parts of the Battle scene that a closing battle reaches, as the scene holds them (its
         /// prefab is not in the source): the scene, its menu and server info, and the UI effect with

@@ -96,6 +96,8 @@ namespace Game.Tests
             Assert.Equal("回復の札", vo.clear_reward.name);
             Assert.Equal(BattleResultVO.AfterDungeonSceneType.DungeonList, vo.after_scene_type);
             Assert.Equal((int)game.User.player["stamina"]["stamina"], App.core.player.stamina.stamina);
+            // As StoryScene loads the dungeon's story.
+            Assert.Equal("里の語らい", GameFixture.Await(App.proxy.story.ShowStory(vo.story_code)).story.title);
         }
 
         [Fact]
@@ -153,6 +155,27 @@ namespace Game.Tests
             finally
             {
                 Leave(second, null);
+            }
+        }
+
+        [Fact]
+        public void WhenARoomsBattleStartsItsPlayersStatusIsThatBattle()
+        {
+            game.SignIn();
+            GameFixture.Await(App.proxy.dungeonEntry.CreateRoom(301, false, new List<int>()));
+            try
+            {
+                GameFixture.Await(App.proxy.dungeonEntry.DebugStartMultiBattle());
+
+                // As DungeonEntryScene.Resume reads it.
+                var vo = GameFixture.Await(App.proxy.dungeonEntry.CheckStatus());
+                Assert.Equal(PlayerVO.STATUS.BATTLE, vo.status);
+                Assert.True(vo.battle.IsRaid);
+            }
+            finally
+            {
+                GameFixture.Await(App.proxy.battleResult.Get());
+                game.User.state.Remove("battle_results");
             }
         }
 

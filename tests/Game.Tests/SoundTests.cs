@@ -127,6 +127,38 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void DevLoginScenesSoundTestSetsTheSoundUpFromTheServerTypedIn()
+        {
+            game.SignIn();
+            // As on a development build, whose first scene is the dev login: the sound is not set up yet.
+            Assert.True(Player.Run(App.cri.WaitForIdle()));
+            var bgm = App.cri.bgm;
+            var atom = App.cri.GetComponent<CriAtom>();
+            App.cri.UnInitialize();
+            Object.Destroy(bgm);
+            Object.Destroy(atom);
+
+            var go = new GameObject("DevLogin");
+            try
+            {
+                // The sound test button's coroutine; the SoundTest scene that it then loads is not in the source.
+                var scene = go.AddComponent<DevLoginScene>();
+                var load = (IEnumerator)typeof(DevLoginScene).GetMethod("LoadSoundTestScene", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(scene, new object[] { game.server.Url });
+                Assert.True(Player.Run(Wait(scene.StartCoroutine(load))));
+            }
+            finally
+            {
+                Object.Destroy(go);
+            }
+
+            Assert.True(CriJalrirenManager.IsInitialized);
+            Assert.Equal(game.server.Url + "/asset_bundles/cridata/smartphone/manifest.json", CriJalrirenLoader.Instance.pathInfo.RemoteCriPath("manifest.json"));
+            // The cue sheets that the sound test lists.
+            Assert.Contains(App.cri.GetCriManifest().cue_sheets, c => c.name == "home01");
+        }
+
         // As CriHandlerBase installs a cue sheet that is not on the device.
         private static IEnumerator Install(CriManifestCueSheet cue)
         {

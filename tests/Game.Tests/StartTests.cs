@@ -135,6 +135,7 @@ namespace Game.Tests
         {
             game.SignIn();
             var playerId = App.core.player.id;
+            var oldUuid = Uuid.Instance.uuid;
             Assert.ThrowsAny<Exception>(() => GameFixture.Await(App.proxy.user.CreateTransferCode("abcd", "abce")));
             var code = GameFixture.Await(App.proxy.user.CreateTransferCode("abcd", "abcd")).transfer_code;
             Assert.Equal("abcd", (string)game.server.LastRequest("/api/users/publish_transfer_code").body["password_confirm"]);
@@ -148,6 +149,7 @@ namespace Game.Tests
 
             Assert.Null(GameFixture.Run(p => App.proxy.player.Init(p)));
             Assert.Equal(playerId, App.core.player.id);
+            Assert.IsType<GoToTitleException>(GameFixture.Run(p => App.proxy.user.Login(oldUuid, p)));
         }
 
         [Fact]
@@ -228,6 +230,36 @@ namespace Game.Tests
             finally
             {
                 App.core.player = player;
+            }
+        }
+
+        [Fact]
+        public void DownloadSceneListsTheManifestsBundlesAndFetchesThemIntoTheCache()
+        {
+            game.SignIn();
+            var scene = GameFixture.Prefab(typeof(Scenes.DownloadScene)).GetComponent<Scenes.DownloadScene>();
+            try
+            {
+                // As DownloadScene.Load runs it up to the confirm dialog (in the App prefab, not here): the waiting
+                // pictures and size.csv, the list that Init builds, then the bundle downloads of StartDownloads.
+                var loaded = false;
+                scene.LoadAssets(() => loaded = true);
+                Assert.True(Player.PumpUntil(() => loaded));
+                var downloads = scene.GetAssetBundleDownloads();
+                Assert.Contains(downloads, n => n.StartsWith(Paths.battle_bg));
+                Assert.Contains(downloads, n => n.StartsWith(Paths.story_char_cut_in));
+                Assert.Contains(Paths.story_title, downloads);
+
+                // StartDownloads fetches those that the cache doesn't hold with the manifest's hash; then it holds them all.
+                var cache = AssetBundleManager.installTargetPath + "/assetbundles";
+                Func<string, bool> cached = n => File.Exists(Path.Combine(cache, n)) && Jalriren.HashUtil.ReadHash128(cache, n) == AssetBundleManager.AssetBundleManifestObject.GetAssetBundleHash(n).ToString();
+                var fetch = typeof(Scenes.DownloadScene).GetMethod("StartAssetBundleDownloads", BindingFlags.Instance | BindingFlags.NonPublic);
+                Assert.True(Player.Run((System.Collections.IEnumerator)fetch.Invoke(scene, new object[] { downloads.Where(n => !cached(n)).ToList() })));
+                Assert.All(downloads, n => Assert.True(cached(n), n));
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(scene.gameObject);
             }
         }
     }

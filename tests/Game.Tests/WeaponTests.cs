@@ -79,15 +79,23 @@ namespace Game.Tests
             var currency = GameFixture.Await(App.proxy.weapon.WeaponExchangeList());
             Assert.Equal(new[] { 5, 20, 1000 }, new[] { currency.gold, currency.silver, currency.bronze });
 
-            var vo = GameFixture.Await(App.proxy.weapon.WeaponExchange(new List<int> { 102, 105 }));
+            try
+            {
+                var vo = GameFixture.Await(App.proxy.weapon.WeaponExchange(new List<int> { 102, 105 }));
 
-            var sent = game.server.LastRequest("/api/weapons/exchange").body;
-            Assert.Equal(new[] { 102, 105 }, sent["weapon_ids"].AsArray().Select(id => (int)id));
-            Assert.Equal(2, vo.exchange_num);
-            Assert.Equal(new[] { 101, 103, 104 }, vo.weapons.Select(w => w.id));
-            Assert.Equal(100, vo.max_weapon_num);
-            Assert.Equal(20, vo.before_currency.silver);
-            Assert.Equal(new[] { 5, 30, 1050 }, new[] { vo.after_currency.gold, vo.after_currency.silver, vo.after_currency.bronze });
+                var sent = game.server.LastRequest("/api/weapons/exchange").body;
+                Assert.Equal(new[] { 102, 105 }, sent["weapon_ids"].AsArray().Select(id => (int)id));
+                Assert.Equal(2, vo.exchange_num);
+                Assert.Equal(new[] { 101, 103, 104 }, vo.weapons.Select(w => w.id));
+                Assert.Equal(100, vo.max_weapon_num);
+                Assert.Equal(20, vo.before_currency.silver);
+                Assert.Equal(new[] { 5, 30, 1050 }, new[] { vo.after_currency.gold, vo.after_currency.silver, vo.after_currency.bronze });
+                Assert.Equal(new[] { 101, 103, 104 }, GameFixture.Await(App.proxy.weapon.Weapons()).weapons.Select(w => w.id));
+            }
+            finally
+            {
+                game.User.state.Remove("weapons");
+            }
         }
 
         [Fact]

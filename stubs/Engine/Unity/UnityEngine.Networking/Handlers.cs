@@ -42,7 +42,7 @@ namespace UnityEngine.Networking
             {
                 if (bundle == null && data != null)
                 {
-                    bundle = new AssetBundle();
+                    bundle = new AssetBundle { data = data };
                 }
                 return bundle;
             }

@@ -91,6 +91,9 @@ namespace UnityEngine
 
     public class AssetBundle : Object
     {
+        // The downloaded bytes; a manifest bundle is a plain text list of the bundle names, one a line.
+        internal byte[] data;
+
         // A plain holder: the bundle lists no assets.
         public string[] GetAllAssetNames()
         {
@@ -100,7 +103,7 @@ namespace UnityEngine
         /// <summary>Only the manifest that a manifest bundle holds; the stand-in reads no other asset.</summary>
         public Object LoadAsset(string name, Type type)
         {
-            return type == typeof(AssetBundleManifest) ? new AssetBundleManifest() : null;
+            return type == typeof(AssetBundleManifest) ? new AssetBundleManifest { names = System.Text.Encoding.UTF8.GetString(data).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries) } : null;
         }
 
         public AssetBundleRequest LoadAssetAsync(string name)
@@ -130,10 +133,12 @@ namespace UnityEngine
 
     public class AssetBundleManifest : Object
     {
-        // A plain holder: the manifest lists no bundles.
+        // The names that the manifest bundle lists.
+        internal string[] names;
+
         public string[] GetAllAssetBundles()
         {
-            return new string[0];
+            return names;
         }
 
         public Hash128 GetAssetBundleHash(string assetBundleName)
