@@ -152,8 +152,8 @@ namespace Core
         }
 
         /// <summary>
-        /// Does nothing while no window has been shown, so repeated releases are harmless; while a
-        /// fetch is still pending, _hidden stays false.
+        /// Repeated releases are harmless; a release while a fetch is still pending sets _hidden,
+        /// so the fetched window is never shown.
         /// </summary>
         public void Hide()
         {
@@ -161,11 +161,11 @@ namespace Core
             {
                 _focusedWindow.Hide(OnHideAnimationFinish);
                 _focusedWindow = null;
-
-                _modal.SetActive(false);
-
-                _hidden = true;
             }
+
+            _modal.SetActive(false);
+
+            _hidden = true;
         }
 
         /// <summary>

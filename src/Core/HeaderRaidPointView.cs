@@ -43,9 +43,6 @@ namespace Core
 
             currentRaidPoint = App.core.player.raid_point.raid_point;
             currentRestSec = App.core.player.raid_point.sec_to_raid_point_add;
-
-            // The value is written back unchanged, so the player data is not altered here.
-            App.core.player.raid_point.raid_point = currentRaidPoint;
             ShowRaidPoint();
 
             // MAXの場合以外は動かしに行く
@@ -90,13 +87,12 @@ namespace Core
                 if (currentRestSec <= 0)
                 {
                     currentRaidPoint++;
-                    // Unlike the stamina timer, the points gained here are never written back to
-                    // the player data.
                     currentRestSec = App.core.player.raid_point.raid_point_add_interval;
                 }
 
                 startTime = Time.realtimeSinceStartup;
 
+                App.core.player.raid_point.raid_point = currentRaidPoint;
                 ShowRaidPoint();
             }
 

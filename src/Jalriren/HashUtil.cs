@@ -83,9 +83,8 @@ namespace Jalriren
 			string md5sum = hash128.ToString();
 			string md5FileFullPath = Path.Combine(path, Hash128FileName(filename));
 
-			// The append flag is true, so each call adds to whatever the .hash128 file already
-			// holds.
-			StreamWriter sw = new StreamWriter(md5FileFullPath, true);
+			// Without the append flag, this replaces any earlier hash in the .hash128 file.
+			StreamWriter sw = new StreamWriter(md5FileFullPath);
 			sw.Write(md5sum);
 			sw.Close();
 

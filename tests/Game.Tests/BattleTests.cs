@@ -358,5 +358,32 @@ namespace Game.Tests
                 StandInHost.PumpFrame();
             }
         }
+
+        /// <summary>
+        /// The unit's detail as BattlePlayerUnit.Buffered and Cured feed it: each call passes the unit's
+        /// whole list, and only that row is rebuilt.
+        /// </summary>
+        [Fact]
+        public void ASecondBuffShowsEachBuffOnceAndACureOfTheLastDebuffLeavesNoDebuffIcon()
+        {
+            var icons = GameFixture.Prefab(typeof(IconAssets), typeof(BuffIconAsset)).GetComponent<IconAssets>();
+            var detail = GameFixture.Prefab(typeof(PlayerDetail)).GetComponent<PlayerDetail>();
+            GameFixture.SetField(typeof(PlayerDetail), detail, "buffPrefab", GameFixture.Prefab(typeof(BuffIcon)));
+            GameFixture.SetField(typeof(PlayerDetail), detail, "debuffPrefab", GameFixture.Prefab(typeof(BuffIcon)));
+            StandInHost.PumpFrame();
+            detail.Init(icons, null);
+            var buffs = new List<BuffInfo> { new BuffInfo(BuffType.AttackUp, 3) };
+            detail.SetBuffInfo(buffs, 1);
+            detail.SetDebuffInfo(new List<DebuffInfo> { new DebuffInfo(DebuffType.Poison, 3) }, 1);
+            buffs.Add(new BuffInfo(BuffType.DamageCut, 4));
+            detail.SetBuffInfo(buffs, 1);
+            detail.SetDebuffInfo(new List<DebuffInfo>(), 1);
+            StandInHost.PumpFrame();
+
+            Assert.Equal(new[] { BuffType.AttackUp, BuffType.DamageCut }, detail.transform.Find("buffArea").GetComponentsInChildren<BuffIcon>().Select(b => b.buff.type));
+            Assert.Empty(detail.transform.Find("debuffArea").GetComponentsInChildren<BuffIcon>());
+            Object.Destroy(detail.gameObject);
+            StandInHost.PumpFrame();
+        }
     }
 }

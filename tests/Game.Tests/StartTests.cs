@@ -256,6 +256,9 @@ namespace Game.Tests
                 var fetch = typeof(Scenes.DownloadScene).GetMethod("StartAssetBundleDownloads", BindingFlags.Instance | BindingFlags.NonPublic);
                 Assert.True(Player.Run((System.Collections.IEnumerator)fetch.Invoke(scene, new object[] { downloads.Where(n => !cached(n)).ToList() })));
                 Assert.All(downloads, n => Assert.True(cached(n), n));
+                // One fetched again is recorded with its hash alone, so it still counts as cached.
+                Assert.True(Player.Run((System.Collections.IEnumerator)fetch.Invoke(scene, new object[] { downloads.Take(1).ToList() })));
+                Assert.True(cached(downloads[0]));
             }
             finally
             {

@@ -265,5 +265,28 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void AnUpgradeWithNoConditionsHidesTheConditionGroupLeftByTheLastOne()
+        {
+            // UnitCustomView inits the dialog once, then shows it for each tapped upgrade.
+            var go = GameFixture.Prefab(typeof(UnitCustomConditionDialogView));
+            try
+            {
+                var dialog = go.GetComponent<UnitCustomConditionDialogView>();
+                dialog.Init(null);
+                var assets = new Scenes.SceneAssets();
+                var group = go.transform.Find("conditionGroup").gameObject;
+                dialog.Show(new UnitCustomMasterVO { name = "a", conditions = new List<CustomConditionVO> { new CustomConditionVO { condition_name = "Lv10" } } }, assets);
+                Assert.True(group.activeSelf);
+
+                dialog.Show(new UnitCustomMasterVO { name = "b", conditions = new List<CustomConditionVO>() }, assets);
+                Assert.False(group.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+        }
+
     }
 }

@@ -182,8 +182,12 @@ namespace Scenes.Battle
         /// <param name="buffInfos"></param>
         public void SetBuffInfo(System.Collections.Generic.List<BuffInfo> buffInfos, int currentTurn)
         {
-            // Buff icons are added to those already present, and neither row is cleared. The page
-            // count includes the debuff icons on screen.
+            // The buff row is rebuilt from the list and the debuff row stays. The page count
+            // includes the debuff icons on screen.
+            foreach (var b in buffArea.GetComponentsInChildren<BuffIcon>())
+            {
+                Destroy(b.gameObject);
+            }
             var debuffs = debuffArea.GetComponentsInChildren<BuffIcon>();
             if (buffInfos.Any())
             {
@@ -205,8 +209,7 @@ namespace Scenes.Battle
             }
             else
             {
-                // With no new buffs, the empty label shows only when the debuff row is empty too.
-                // Buff icons already present are not counted here.
+                // With no buffs, the empty label shows only when the debuff row is empty too.
                 if (debuffs.Any())
                 {
                     empty.gameObject.SetActive(false);
@@ -224,8 +227,12 @@ namespace Scenes.Battle
         /// <param name="debuffInfos"></param>
         public void SetDebuffInfo(System.Collections.Generic.List<DebuffInfo> debuffInfos, int currentTurn)
         {
-            // Mirrors SetBuffInfo: debuffs are appended, and the page count includes the buff
+            // Mirrors SetBuffInfo: the debuff row is rebuilt, and the page count includes the buff
             // icons already shown.
+            foreach (var d in debuffArea.GetComponentsInChildren<BuffIcon>())
+            {
+                Destroy(d.gameObject);
+            }
             var buffs = buffArea.GetComponentsInChildren<BuffIcon>();
             if (debuffInfos.Any())
             {

@@ -129,26 +129,25 @@ namespace Scenes.Deck
 
 		void OnSelectWeaponFilter(WeaponListConditionInfo conditionInfo)
 		{
-			// The filter, sort and order callbacks save to weaponCombineSourceListConditionInfo,
-			// not to the deck-edit info that Show loads, and UpdateList reads that same field.
-			App.core.weaponCombineSourceListConditionInfo = conditionInfo;
+			// The filter, sort and order callbacks save to the deck-edit info that Show loads.
+			App.core.deckEditWeaponListConditionInfo = conditionInfo;
 			UpdateList();
 		}
 		void OnSelectWeaponSort(WeaponListConditionInfo conditionInfo)
 		{
-			App.core.weaponCombineSourceListConditionInfo = conditionInfo;
+			App.core.deckEditWeaponListConditionInfo = conditionInfo;
 			UpdateSortButtonLabel();
 			UpdateList();
 		}
 		void OnSelectWeaponOrder(WeaponListConditionInfo conditionInfo)
 		{
-			App.core.weaponCombineSourceListConditionInfo = conditionInfo;
+			App.core.deckEditWeaponListConditionInfo = conditionInfo;
 			UpdateList();
 		}
 
 		void UpdateList()
 		{
-			weaponView.Show(App.core.weaponCombineSourceListConditionInfo, false, _selectedId, false);
+			weaponView.Show(App.core.deckEditWeaponListConditionInfo, false, _selectedId, false);
 		}
 
 		#endregion Public

@@ -161,6 +161,7 @@ namespace Scenes.Dungeon
             this.onClickCell = onClickCell;
             this.onClickSelectedCell = onClickSelectedCell;
             this.onLongTapCell = onLongTapCell;
+            this.selectedSupports = new List<DungeonSupportVO>();
             // A new list always starts with nothing selected and in deck power display, whatever
             // was set before.
             this.tableData = supports.Select(support => new SupportInfo(support, assets, onClickCell, onClickSelectedCell, onLongTapCell, displayType, false)).ToList();

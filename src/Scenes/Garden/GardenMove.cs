@@ -209,13 +209,13 @@ namespace Scenes.Garden
 
 			var v = unit.vo as GardenUnitVO;
 
-			// Only motions whose pattern matches this unit are candidates. tapCount is passed
-			// before the increment, so the first tap sends 0.
+			// Only motions whose pattern matches this unit are candidates. The tap is counted
+			// first, so the first tap sends 1.
 			var units = scene.gardenVO.motions.unit.Where(u => u.pattern == v.motion_pattern).ToList();
 			var walker = unit.GetComponent<GardenWalker>();
+			tapCount++;
 			walker.ShowRandomAction(units, v.trans_tap_num, tapCount);
 			startTapTime = Time.realtimeSinceStartup;
-			tapCount++;
 		}
 
 		private void ClearOccupied()

@@ -129,10 +129,10 @@ namespace Scenes.Shop
 
 		public bool IsEnoughPaidChargePoint (int value)
 		{
-			if (shopItem.charge_point_num == 0) {
+			if (shopItem.paid_charge_point_num == 0) {
 				return true;
 			}
-			return shopItem.charge_point_num * value <= App.core.player.charge_point.paid_point;
+			return shopItem.paid_charge_point_num * value <= App.core.player.charge_point.paid_point;
 		}
 
 		public int MaxNumByBronze ()

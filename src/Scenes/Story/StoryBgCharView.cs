@@ -176,7 +176,7 @@ namespace Scenes.Story
         }
 
         /// <summary>
-        /// Only Left selects leftBgBase; every other position type uses wholeBgBase.
+        /// Left and Right select their half's base; every other position type uses wholeBgBase.
         /// </summary>
         private GameObject CurrentBgBase
         {
@@ -190,6 +190,9 @@ namespace Scenes.Story
                         break;
                     case SceneVO.BgPositionType.Left:
                         result = leftBgBase;
+                        break;
+                    case SceneVO.BgPositionType.Right:
+                        result = rightBgBase;
                         break;
                     default:
                         result = wholeBgBase;

@@ -523,8 +523,7 @@ namespace Scenes.Story
                     yield return bgCharView.PlayBgSlideOut();
                     break;
                 case SceneVO.BgType.LookAround:
-                    // LookAround has no action here and does not call FinishScene. It only moves
-                    // on if a later step in PlayScene finishes the scene.
+                    yield return bgCharView.PlayBgLookAround();
                     break;
                 case SceneVO.BgType.Gray:
                     bgCharView.BgGray();

@@ -28,8 +28,8 @@ namespace Scenes.Unit
         public void Init(UnitScene scene)
         {
             this.scene = scene;
-            // The group starts hidden and only SetConditons turns it back on when at least one
-            // condition exists.
+            // The group starts hidden and SetConditons shows it only when at least one condition
+            // exists.
             conditionGroup.SetActive(false);
             conditions.ForEach(view => view.Hide());
             modal.SetListener(Hide);
@@ -59,13 +59,11 @@ namespace Scenes.Unit
         /// </summary>
         private void SetConditons(List<CustomConditionVO> conditonVOs)
         {
+            conditionGroup.SetActive(conditonVOs.Count > 0);
             for (int i = 0; i < conditions.Count; i++)
             {
                 if (conditonVOs.Count > i)
                 {
-                    // The group is never hidden again here, so it stays visible after a later Show
-                    // with no conditions.
-                    conditionGroup.SetActive(true);
                     conditions[i].Show(conditonVOs[i]);
                 }
                 else

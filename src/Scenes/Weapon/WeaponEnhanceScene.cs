@@ -233,9 +233,8 @@ namespace Scenes.Weapon
                 // 蓄積値を描画する
                 successRatio.SetNum(master.success_ratio / 10);
 
-                // Strict less-than: when owned bronze equals the cost exactly, the number is still
-                // drawn in the red highlight colour.
-                if (master.bronze < vo.currency.bronze)
+                // The red highlight colour is used only when owned bronze is below the cost.
+                if (master.bronze <= vo.currency.bronze)
                 {
                     requireBronze.SetNum(master.bronze);
                 }
