@@ -8,6 +8,7 @@ using Scenes;
 using Scenes.Deck;
 using Scenes.Item;
 using Scenes.Unit;
+using Scenes.Weapon;
 using Shared;
 using UnityEngine;
 using UnityEngine.UI;
@@ -215,6 +216,56 @@ namespace Game.Tests
             finally
             {
                 UnityEngine.Object.Destroy(go);
+                UnityEngine.Object.Destroy(scene.gameObject);
+            }
+        }
+
+        [Fact]
+        public void ASortChosenInTheDecksWeaponPickerIsKeptForTheDeckOnly()
+        {
+            game.SignIn();
+            var decks = GameFixture.Await(App.proxy.deck.Get());
+            var scene = new GameObject("Deck").AddComponent<DeckScene>();
+            var go = GameFixture.Prefab(typeof(DeckWeaponSelector));
+            var row = new GameObject("Row");
+            var (deckEdit, combine) = (App.core.deckEditWeaponListConditionInfo, App.core.weaponCombineSourceListConditionInfo);
+            try
+            {
+                // The picker as DeckScene holds it: the sort dialog carries its labels, the list its content and row.
+                var selector = go.GetComponent<DeckWeaponSelector>();
+                var sort = GameFixture.Prefab(typeof(WeaponListSortDialogView), typeof(WeaponSortLabelAssets));
+                sort.transform.SetParent(go.transform, false);
+                GameFixture.SetField(typeof(DeckWeaponSelector), selector, "listSortDialogView", sort.GetComponent<WeaponListSortDialogView>());
+                var list = go.FindDeep<WeaponListParentView>("weaponView");
+                var content = new GameObject("Content");
+                content.transform.SetParent(list.transform, false);
+                list.gameObject.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
+                GameFixture.SetField(typeof(WeaponListChildView), row.AddComponent<WeaponListChildView>(), "cells", new List<WeaponCellView>());
+                GameFixture.SetField(typeof(TableViewController<WeaponListInfo>), list, "cellBase", row);
+                foreach (var status in go.GetComponentsInChildren<WeaponStatus>())
+                {
+                    GameFixture.SetField(typeof(WeaponStatus), status, "evolveBlanks", new List<Image>());
+                }
+                var power = GameFixture.Prefab(typeof(DeckPowerView)).GetComponent<DeckPowerView>();
+                power.transform.SetParent(scene.transform, false);
+                power.Init(decks);
+                selector.Init(scene, decks, power, null);
+                App.core.deckEditWeaponListConditionInfo = null;
+                App.core.weaponCombineSourceListConditionInfo = new WeaponListConditionInfo();
+
+                // The first slot's weapon picker, its sort button, then "rarity" in the sort dialog.
+                var slot = decks.currentDeck.deck_units[0];
+                selector.Show(slot, decks.FindUnit(slot.unit_id), null, decks.currentDeck);
+                go.FindDeep<Button>("sortButton").onClick.Invoke();
+                sort.FindDeep<Toggle>("toggles" + (int)Scenes.Weapon.SortType.Rarity).isOn = true;
+                Assert.Equal(Scenes.Weapon.SortType.Rarity, App.core.deckEditWeaponListConditionInfo.sortType);
+                Assert.Equal(Scenes.Weapon.SortType.Level, App.core.weaponCombineSourceListConditionInfo.sortType);
+            }
+            finally
+            {
+                (App.core.deckEditWeaponListConditionInfo, App.core.weaponCombineSourceListConditionInfo) = (deckEdit, combine);
+                UnityEngine.Object.Destroy(go);
+                UnityEngine.Object.Destroy(row);
                 UnityEngine.Object.Destroy(scene.gameObject);
             }
         }

@@ -10,8 +10,11 @@ using Example;
 using Faye;
 using GameServer;
 using LitJson;
+using Scenes;
 using Scenes.Dungeon;
 using Scenes.DungeonEntry;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -188,6 +191,46 @@ namespace Game.Tests
 
             Assert.Equal("no-such-room", (string)game.server.LastRequest("/api/dungeon_entries/join").body["room_num"]);
             Assert.Equal("部屋が見つかりません。", error.Message);
+        }
+
+        [Fact]
+        public void TheHelperListShownAgainHasNoHelperSelected()
+        {
+            game.SignIn();
+            var vo = GameFixture.Await(App.proxy.dungeon.Supports(101));
+            var supports = vo.supports.Concat(vo.npcs).ToList();
+            var go = GameFixture.Prefab(typeof(SupportListView));
+            var row = GameFixture.Prefab(typeof(SupportCellView));
+            try
+            {
+                // The list DungeonScene keeps between visits, with its scroll content and row prefab.
+                var content = new GameObject("Content");
+                content.transform.SetParent(go.transform, false);
+                go.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
+                var list = go.GetComponent<SupportListView>();
+                GameFixture.SetField(typeof(Shared.TableViewController<SupportInfo>), list, "cellBase", row);
+                var unit = GameFixture.Prefab(typeof(Scenes.Unit.UnitCellView), typeof(Scenes.Unit.UnitIconAssets));
+                unit.transform.SetParent(row.transform, false);
+                for (var i = 1; i <= 4; i++)
+                {
+                    new GameObject("Number" + i).AddComponent<Image>().transform.SetParent(unit.FindDeep("sortValue").transform, false);
+                }
+                GameFixture.SetField(typeof(SupportCellView), row.GetComponent<SupportCellView>(), "unitCell", unit.GetComponent<Scenes.Unit.UnitCellView>());
+                Action<DungeonSupportVO> none = _ => { };
+                list.Init(supports, new SceneAssets(), none, none, none);
+                list.UpdateSelectedFlg(new List<DungeonSupportVO> { supports[0] });
+
+                // Back to the deck and forward again: a new list, then the display switch.
+                list.Init(supports, new SceneAssets(), none, none, none);
+                list.ChangeDisplayType(SupportDisplayType.Comment);
+                Assert.True(Player.PumpUntil(() => content.GetComponentsInChildren<SupportCellView>().Length == supports.Count));
+                Assert.All(content.GetComponentsInChildren<SupportCellView>(), c => Assert.False(c.transform.Find("selected").gameObject.activeSelf));
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+                UnityEngine.Object.Destroy(row);
+            }
         }
 
         /// <summary>A room message as DungeonEntryScene reads it.</summary>

@@ -4,7 +4,10 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Core;
 using Core.VO;
+using Example;
 using Scenes.Garden;
+using UnityEngine;
+using UnityEngine.AI;
 using Xunit;
 
 namespace Game.Tests
@@ -267,6 +270,54 @@ namespace Game.Tests
             Assert.Equal(30, ev.hp);
             Assert.Equal(5, ev.defence);
             Assert.Equal(new[] { "ドロップ率 +1.5%", "ランクP +2.5%", "AP回復 +5%", "ランク経験値 +2%" }, ev.descriptions);
+        }
+
+        [Fact]
+        public void TheFourthTapOnAUnitThatChangesAfterThreeTapsShowsItsSecondReaction()
+        {
+            game.SignIn();
+            var vo = GameFixture.Await(App.proxy.garden.Get());
+            vo.motions.unit = new List<GardenUnitMotionVO>
+            {
+                new GardenUnitMotionVO { pattern = 1, status = 1, unit_motion = "happy", unit_motion_kind = 1, unit_balloon = "balloon_normal", unit_emotion = "fun_01", weight = 1 },
+                new GardenUnitMotionVO { pattern = 1, status = 2, unit_motion = "angry", unit_motion_kind = 1, unit_balloon = "balloon_think", unit_emotion = "anger_01", weight = 1 }
+            };
+            var unitVO = vo.current_garden.units[0];
+            unitVO.trans_tap_num = 3;
+            // The unit as GardenScene.InitGardenUnit and StartToWalk build it; a tap reaches TapUnit through OnPointerClick.
+            var sceneGO = GameFixture.Prefab(typeof(GardenAssets), typeof(GardenCamera));
+            try
+            {
+                var scene = sceneGO.AddComponent<GardenScene>();
+                scene.gardenVO = vo;
+                var go = new GameObject("c_2101", typeof(NavMeshAgent));
+                go.transform.SetParent(sceneGO.transform, false);
+                foreach (var part in new[] { new GameObject("Forward", typeof(Script_SpriteStudio_Root)), new GameObject("MoveHandler", typeof(GardenMove)), new GameObject("Collision", typeof(GardenCollisoin), typeof(MeshFilter), typeof(MeshRenderer)) })
+                {
+                    part.transform.SetParent(go.transform, false);
+                }
+                var unit = go.AddComponent<GardenUnit>();
+                var camera = sceneGO.GetComponent<GardenCamera>();
+                unit.Init(scene, unitVO, GameFixture.Prefab(typeof(GardenBalloon)).GetComponent<GardenBalloon>(), camera);
+                unit.InitWalker(camera);
+                var emotion = unit.balloon.transform.Find("emotion").GetComponent<SpriteRenderer>();
+
+                for (var tap = 1; tap <= 3; tap++)
+                {
+                    unit.moveHandler.OnPointerClick(null);
+                }
+                Assert.True(Player.PumpUntil(() => emotion.sprite != null));
+                Assert.Equal("fun_01", emotion.sprite.name);
+
+                emotion.sprite = null;
+                unit.moveHandler.OnPointerClick(null);
+                Assert.True(Player.PumpUntil(() => emotion.sprite != null));
+                Assert.Equal("anger_01", emotion.sprite.name);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(sceneGO);
+            }
         }
     }
 }

@@ -5,6 +5,9 @@ using Core.VO;
 using Example;
 using Jalriren.Cri;
 using Proxies;
+using Scenes;
+using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -137,6 +140,51 @@ namespace Game.Tests
             {
                 game.User.state.Remove("achievements");
             }
+        }
+
+        /// <summary>The global header's raid point view, its slots each with a fill "On" as the prefab holds them.</summary>
+        [Fact]
+        public void ARaidPointTheHeaderTimerAddsReachesThePlayer()
+        {
+            game.SignIn();
+            var saved = App.core.player.raid_point;
+            var view = GameFixture.Prefab(typeof(HeaderRaidPointView)).GetComponent<HeaderRaidPointView>();
+            for (var i = 0; i < 10; i++)
+            {
+                new GameObject("On").AddComponent<Image>().transform.SetParent(view.transform.Find("raidPoints" + i), false);
+            }
+            App.core.player.raid_point = new RaidPointVO { raid_point = 3, sec_to_raid_point_add = 1, raid_point_add_interval = 600 };
+            try
+            {
+                view.Init();
+                view.Show();
+
+                Assert.True(Player.PumpUntil(() => App.core.player.raid_point.raid_point == 4, 3));
+            }
+            finally
+            {
+                view.Hide();
+                App.core.player.raid_point = saved;
+                UnityEngine.Object.Destroy(view.gameObject);
+            }
+        }
+
+        /// <summary>A reward cell's long tap on a weapon, released before the weapon's detail arrives.</summary>
+        [Fact]
+        public void AWeaponRewardReleasedWhileItsDetailLoadsOpensNoPopup()
+        {
+            game.SignIn();
+            var controller = GameFixture.Prefab(typeof(DescriptionController)).GetComponent<DescriptionController>();
+            StandInHost.PumpFrame();
+
+            controller.Show(new RewardVO { content_type = RewardType.Weapon, code = 201 }, Vector2.zero, new SceneAssets());
+            controller.Hide();
+            GameFixture.Await(App.proxy.masterProxy.WeaponDetail(201));
+            StandInHost.PumpFrame();
+
+            Assert.False(controller.transform.Find("_weaponDescriptionWindow").gameObject.activeSelf);
+            Assert.False(controller.transform.Find("_modal").gameObject.activeSelf);
+            UnityEngine.Object.Destroy(controller.gameObject);
         }
 
         [Fact]

@@ -155,6 +155,31 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void APaidPointPriceThePlayerCannotPayIsDrawnRed()
+        {
+            game.SignIn();
+            var daily = GameFixture.Await(App.proxy.shop.DailyShop());
+            // The daily item is priced in paid points only, as the shop's detail page shows it.
+            var info = new ShopItemInfo(daily.AvailableItems.Single(), daily, new SceneAssets(), null);
+            var go = GameFixture.Prefab(typeof(ResourceView));
+            var price = new GameObject("NeedNum").AddComponent<Text>();
+            price.transform.SetParent(go.FindDeep("paidChargePoint").transform);
+            try
+            {
+                var view = go.GetComponent<ResourceView>();
+                var affordable = App.core.player.charge_point.paid_point / info.shopItem.paid_charge_point_num;
+                view.ShowNeedNum(info, affordable + 1);
+                Assert.Equal(0xf13333ffu.ToColor(), price.color);
+                view.ShowNeedNum(info, affordable);
+                Assert.Equal(Color.white, price.color);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+        }
+
         /// <summary>An object with a child "Text", as the shop's cells hold their labels.</summary>
         private static GameObject LabelObject(string name)
         {

@@ -4,6 +4,7 @@ using System.Linq;
 using Core;
 using Core.VO;
 using Example;
+using Jalriren.Cri;
 using Scenes.Episode;
 using Scenes.Story;
 using UnityEngine;
@@ -131,6 +132,41 @@ namespace Game.Tests
             {
                 Object.Destroy(chara);
                 Object.Destroy(bg);
+            }
+        }
+
+        [Fact]
+        public void ARightBackgroundGoesOnTheRightHalfAndLookingAroundItMovesTheStoryOn()
+        {
+            // As StoryScene.Init joins them: a right-half background fades in, then is looked around, then the story ends.
+            var go = GameFixture.Prefab(typeof(StoryView), typeof(StoryBgCharView));
+            try
+            {
+                var bases = new[] { "wholeBgBase", "leftBgBase", "rightBgBase" }.Select(n => go.transform.Find(n).gameObject).ToList();
+                bases.ForEach(b => b.AddComponent<CanvasGroup>());
+                var bgAsset = new GameObject("bg");
+                new GameObject("Bg").transform.SetParent(bgAsset.transform);
+                bgAsset.transform.SetParent(go.transform);
+                SceneVO Bg(int position, SceneVO.BgType type, SceneVO.SpeedType speed) => new SceneVO
+                {
+                    position = position, scene_type = SceneVO.SceneType.Bg, content = "bg_right", bg_type = type, speed_type = speed,
+                    bg_position_type = SceneVO.BgPositionType.Right, sound = new SceneCriMasterVO { cuesheet = "" },
+                };
+                var story = new StoryVO { scenes = new List<SceneVO> { Bg(1, SceneVO.BgType.FadeIn, SceneVO.SpeedType.Instantly), Bg(2, SceneVO.BgType.LookAround, SceneVO.SpeedType.TooQuick) } };
+                var assets = new Scenes.SceneAssets { { "story_bg/bg_right", bgAsset } };
+                var finished = false;
+
+                go.GetComponent<StoryView>().Init(story, assets, () => finished = true, go.AddComponent<CriStorySceneHandler>());
+                go.GetComponent<StoryView>().Play(0);
+                go.GetComponent<StoryBgCharView>().Init(story, assets);
+
+                Assert.True(Player.PumpUntil(() => finished, 5), "the story did not move on past the look-around scene");
+                Assert.Equal("story_bg/bg_right", StoryUtil.GetBgPrefab(bases[2])?.name);
+                Assert.Null(StoryUtil.GetBgPrefab(bases[0]));
+            }
+            finally
+            {
+                Object.Destroy(go);
             }
         }
 

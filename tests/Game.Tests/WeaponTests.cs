@@ -188,5 +188,37 @@ namespace Game.Tests
             Assert.Equal(801, bought.guard_item.code);
             Assert.Equal(App.core.player.charge_point.Point, bought.charge_point.Point);
         }
+
+        [Fact]
+        public void TheRefineCostIsNotRedWhenTheOwnedBronzeEqualsIt()
+        {
+            game.SignIn();
+            var vo = GameFixture.Await(App.proxy.weapon.ShowEnhance(101));
+            vo.currency.bronze = vo.enhance_master.bronze;
+            vo.enhance_master.item_infos.Clear(); // no materials, so no item icons to load
+            var go = GameFixture.Prefab(typeof(WeaponEnhanceScene));
+            // The weapon cell as its prefab holds it: icon sprites, an animator, a fill and a glow in each pip.
+            var cell = GameFixture.Prefab(typeof(WeaponCellView), typeof(WeaponIconAssets), typeof(Animator));
+            GameFixture.SetField(typeof(WeaponEnhanceDetailView), go.FindDeep<WeaponEnhanceDetailView>("weaponDetailView"), "cellView", cell.GetComponent<WeaponCellView>());
+            for (var i = 0; i < 20; i++)
+            {
+                new GameObject(i < 10 ? "Fill" : "Glow").AddComponent<UnityEngine.UI.Image>().transform.SetParent(cell.FindDeep("evolves" + i % 10).transform);
+            }
+            var masters = App.core.itemMasters;
+            App.core.itemMasters = new List<ItemMasterVO> { new ItemMasterVO { item_type = ItemType.WeaponEnhanceGuard, name = "失敗守り" } };
+            try
+            {
+                // As WeaponEnhanceScene.Init draws the screen.
+                go.GetComponent<WeaponEnhanceScene>().InitVO(vo);
+                var digit = go.FindDeep("requireBronze").FindDeep<UnityEngine.UI.Image>("imageList0");
+                Assert.Equal(Color.white, digit.color);
+            }
+            finally
+            {
+                App.core.itemMasters = masters;
+                Object.Destroy(go);
+                Object.Destroy(cell);
+            }
+        }
     }
 }
