@@ -14,7 +14,7 @@ public static class GameObjectExtensions {
 	/// <summary>
 	/// 名前で子孫を探す(自分自身も含む)
 	/// </summary>
-	public static GameObject FindDeep(this GameObject self, string name, bool includeInactive = false) {
+	public static GameObject FindDeep(this GameObject self, string name, bool includeInactive = true) {
 		// Depth first, in hierarchy order; the first match wins when names repeat.
 		foreach (var child in self.GetComponentsInChildren<Transform>(includeInactive)) {
 			if (child.name == name) {
@@ -24,7 +24,7 @@ public static class GameObjectExtensions {
 		return null;
 	}
 
-	public static T FindDeep<T>(this GameObject self, string name, bool includeInactive = false) where T : Component {
+	public static T FindDeep<T>(this GameObject self, string name, bool includeInactive = true) where T : Component {
 		var target = self.FindDeep(name, includeInactive);
 		return target == null ? null : target.GetComponent<T>();
 	}

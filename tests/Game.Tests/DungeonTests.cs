@@ -233,6 +233,35 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ADungeonWhoseEntryItemIsShortShowsTheShortItemWindowInsteadOfTheDeck()
+        {
+            game.SignIn();
+            var vo = GameFixture.Await(App.proxy.dungeon.ShowDungeons(202));
+            var go = GameFixture.Prefab(typeof(DungeonScene));
+            try
+            {
+                // The items that DungeonScene.Init keeps from the reply, and the window as Init leaves it.
+                var scene = go.GetComponent<DungeonScene>();
+                GameFixture.SetField(typeof(DungeonScene), scene, "items", vo.items);
+                var window = go.transform.Find("dungeonTriggerItemView");
+                window.gameObject.SetActive(false);
+                var cell = GameFixture.Prefab(typeof(Scenes.Item.ItemCellView), typeof(Scenes.Item.ItemIconAssets));
+                cell.transform.SetParent(window, false);
+                GameFixture.SetField(typeof(DungeonTriggerItemView), window.GetComponent<DungeonTriggerItemView>(), "itemCell", cell.GetComponent<Scenes.Item.ItemCellView>());
+
+                scene.OnClickDungeonCell(vo.dungeons.Single(d => d.code == 202));
+
+                Assert.True(window.gameObject.activeSelf);
+                Assert.Equal("<color=#f13333>3</color>/5", window.Find("itemNums").GetComponent<Text>().text);
+                Assert.True(go.transform.Find("dungeonSkipGO").gameObject.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+        }
+
         /// <summary>A room message as DungeonEntryScene reads it.</summary>
         private static T Message<T>(JsonData msg)
         {

@@ -153,13 +153,15 @@ namespace Game.Tests
             {
                 new GameObject("On").AddComponent<Image>().transform.SetParent(view.transform.Find("raidPoints" + i), false);
             }
-            App.core.player.raid_point = new RaidPointVO { raid_point = 3, sec_to_raid_point_add = 1, raid_point_add_interval = 600 };
+            App.core.player.raid_point = new RaidPointVO { raid_point = 3, sec_to_raid_point_add = 1, raid_point_add_interval = 1 };
             try
             {
                 view.Init();
                 view.Show();
 
                 Assert.True(Player.PumpUntil(() => App.core.player.raid_point.raid_point == 4, 3));
+                // The slots left empty are still found on the next tick.
+                Assert.True(Player.PumpUntil(() => App.core.player.raid_point.raid_point == 5, 3));
             }
             finally
             {

@@ -288,5 +288,52 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void TheComposeItemFilterHidesAnAttributesItemsAndItsMarkTappedAgainBringsThemBack()
+        {
+            game.SignIn();
+            var page = GameFixture.Await(App.proxy.unit.ShowCompose(1));
+            var go = GameFixture.Prefab(typeof(UnitComposeItemsView), typeof(UnitComposeItemListParentView));
+            var row = GameFixture.Prefab(typeof(Scenes.Item.ItemListChildView));
+            var saved = App.core.unitComposeItemListConditionInfo;
+            try
+            {
+                var content = new GameObject("Content");
+                content.transform.SetParent(go.transform, false);
+                go.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
+                var list = go.GetComponent<UnitComposeItemListParentView>();
+                GameFixture.SetField(typeof(TableViewController<Scenes.Item.ItemListInfo>), list, "cellBase", row);
+                var cell = GameFixture.Prefab(typeof(Scenes.Item.ItemCellView), typeof(Scenes.Item.ItemIconAssets), typeof(Animator));
+                cell.transform.SetParent(row.transform, false);
+                GameFixture.SetField(typeof(Scenes.Item.ItemListChildView), row.GetComponent<Scenes.Item.ItemListChildView>(), "cells", new List<Scenes.Item.ItemCellView> { cell.GetComponent<Scenes.Item.ItemCellView>() });
+                for (var i = 0; i < 3; i++)
+                {
+                    new GameObject("CheckOn").AddComponent<Image>().transform.SetParent(go.transform.Find("itemListFilterView/attrButtons" + i), false);
+                }
+                var rock = go.transform.Find("itemListFilterView/attrButtons0");
+                var mark = rock.Find("CheckOn").gameObject;
+                App.core.unitComposeItemListConditionInfo = null;
+                // As UnitComposeView.Init and InitVO join it.
+                var view = go.GetComponent<UnitComposeItemsView>();
+                view.Init(page.unit, null, new Scenes.SceneAssets());
+                view.SetItemVOs(page.compose_items);
+                view.UpdateList();
+                var rockItem = page.compose_items.Single(i => i.item_type == ItemType.UnitExpRock);
+
+                rock.GetComponent<Button>().onClick.Invoke();
+                Assert.False(list.IsDisplay(rockItem));
+                Assert.False(mark.activeSelf);
+
+                rock.GetComponent<Button>().onClick.Invoke();
+                Assert.True(list.IsDisplay(rockItem));
+                Assert.True(mark.activeSelf);
+            }
+            finally
+            {
+                App.core.unitComposeItemListConditionInfo = saved;
+                UnityEngine.Object.Destroy(go);
+                UnityEngine.Object.Destroy(row);
+            }
+        }
     }
 }

@@ -422,6 +422,12 @@ namespace Scenes.Dungeon
 
         public void OnClickDungeonCell(DungeonVO dungeon)
         {
+            if (!HasSufficientItem(dungeon))
+            {
+                dungeonTriggerItemView.Init(dungeon, items, sceneAssets);
+                dungeonTriggerItemView.Show();
+                return;
+            }
             if (multi_flg)
             {
                 multiEntrySelectView.Init(

@@ -12,6 +12,7 @@ namespace Scenes.Unit
   public class UnitComposeItemsView : BaseScript
   {
     [SerializeField] private UnitComposePutItemDialogView putItemView;
+    [SerializeField] private ItemListFilterView itemListFilterView;
 
     private UnitVO unitVO;
     private UnitScene scene;
@@ -45,6 +46,7 @@ namespace Scenes.Unit
       listParentView.onInit = OnInitListItem;
       listParentView.onClick = OnClickListItem;
       listParentView.onLongTap = OnLongTapListItem;
+      itemListFilterView.Init(OnSelectItemFilter, App.core.unitComposeItemListConditionInfo);
     }
 
     /// <summary>
