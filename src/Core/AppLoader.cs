@@ -46,8 +46,14 @@ namespace Core
           continue;
         }
 
-        // On timeout a dialog opens and the coroutine ends without calling errorCallback, so the
-        // caller's promise is never settled.
+        // On timeout the request is aborted and errorCallback is called; with no callback a dialog
+        // opens.
+        www.Abort();
+        if (errorCallback != null)
+        {
+          errorCallback.Invoke(new TimeoutException("Request timed out"));
+          yield break;
+        }
         App.layer.modal.OpenConfirmWindow("通信エラー", "サーバーからの応答がありません\nタイムアウトが発生しました。", w => { w.Close(); });
         yield break;
       }
@@ -61,6 +67,7 @@ namespace Core
       if (www.isHttpError)
       {
         BuildHttpErrorResponse(www);
+        errorCallback?.Invoke(new Exception(www.error));
         yield break;
       }
 
@@ -89,9 +96,9 @@ namespace Core
       www.method = UnityWebRequest.kHttpVerbGET;
       AddCookie(www);
       www.downloadHandler = new DownloadHandlerBuffer();
-      yield return www.SendWebRequest();
-      // RequestJson ends without error on timeout, so BuildResponse still runs; if the request is
-      // not done, its error flags are false and it tries to parse the text.
+      www.SendWebRequest();
+      // On timeout RequestJson aborts the request, so BuildResponse sees a network error and
+      // returns.
       yield return RequestJson(www, errorCallback);
       BuildResponse<T>(www, callback, errorCallback, useAssetsVersion);
     }
@@ -118,7 +125,7 @@ namespace Core
       AddCookie(www);
       www.downloadHandler = new DownloadHandlerBuffer();
       www.uploadHandler = new UploadHandlerRaw(postBytes);
-      yield return www.SendWebRequest();
+      www.SendWebRequest();
       yield return RequestJson(www, errorCallback);
       BuildResponse<T>(www, callback, errorCallback, useAssetsVersion);
     }
@@ -248,8 +255,7 @@ namespace Core
     }
 
     /// <summary>
-    /// Only 401 and 500 show a dialog; other HTTP error codes are only logged, and errorCallback is
-    /// never called.
+    /// Only 401 and 500 show a dialog; other HTTP error codes are only logged here.
     /// </summary>
     private static void BuildHttpErrorResponse(UnityWebRequest www)
     {

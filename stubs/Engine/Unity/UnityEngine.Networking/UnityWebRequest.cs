@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
@@ -18,6 +19,7 @@ namespace UnityEngine.Networking
         private readonly Dictionary<string, string> requestHeaders = new Dictionary<string, string>();
         private Dictionary<string, string> responseHeaders = new Dictionary<string, string>();
         private Task sending;
+        private readonly CancellationTokenSource aborting = new CancellationTokenSource();
 
         public UnityWebRequest(string url)
         {
@@ -97,7 +99,7 @@ namespace UnityEngine.Networking
                         }
                     }
 
-                    using (var response = await client.SendAsync(request))
+                    using (var response = await client.SendAsync(request, aborting.Token))
                     {
                         responseCode = (long)response.StatusCode;
                         var headers = new Dictionary<string, string>();
@@ -124,6 +126,14 @@ namespace UnityEngine.Networking
                 isNetworkError = true;
                 error = ex.Message;
             }
+        }
+
+        // Cancels the request, which ends at once as a network error.
+        public void Abort()
+        {
+            aborting.Cancel();
+            isNetworkError = true;
+            error = "Request aborted";
         }
 
         private void Received(byte[] bytes)
