@@ -12,14 +12,21 @@ namespace Core
     [RequireComponent(typeof(Animator))]
     public class DescriptionWindow : BaseScript
     {
+        private Coroutine hideRoutine;
+
         public void Show()
         {
+            if (hideRoutine != null)
+            {
+                StopCoroutine(hideRoutine);
+                hideRoutine = null;
+            }
             GetComponent<Animator>().Play("Show");
         }
 
         public void Hide(System.Action<DescriptionWindow> onFinish)
         {
-            StartCoroutine(HideInternal(onFinish));
+            hideRoutine = StartCoroutine(HideInternal(onFinish));
         }
 
         private IEnumerator HideInternal(System.Action<DescriptionWindow> onFinish)
