@@ -8,6 +8,7 @@ namespace Core.Faye.Command {
 		public string clientId;
 
 		public DisconnectCommand( string clientId ) {
+			this.channel = "/meta/disconnect";
 			this.clientId = clientId;
 		}
 	}
