@@ -175,6 +175,7 @@ public class WebSocketClient : Core.BaseScript
     {
         if (_socket != null)
         {
+            _socket.Close();
             _socket = null;
         }
         base.Dispose();
