@@ -79,7 +79,7 @@ namespace Core
             SetLevel(fromVO.level, toVO.level, fromVO.max_level);
 
             // HP/Power/Exp
-            SetParams(fromVO.hp.base_hp, fromVO.power.base_power, fromVO.exp, toVO.total_hp, toVO.total_power, toVO.exp);
+            SetParams(fromVO.total_hp, fromVO.total_power, fromVO.exp, toVO.total_hp, toVO.total_power, toVO.exp);
             // The after-values stay hidden until the performance reveals them through ShowToValue
             // or ShowGainValue.
             toHp.SetActive(false);
