@@ -66,6 +66,8 @@ namespace Core
 
         private string sceneName = string.Empty;
 
+        private Coroutine hideCoroutine = null;
+
         public void Init()
         {
             ComponentExtensions.SetListener(menuButton, OnClickMenuButton);
@@ -142,6 +144,11 @@ namespace Core
 
             SetButtonsInteractable();
 
+            if (hideCoroutine != null)
+            {
+                StopCoroutine(hideCoroutine);
+                hideCoroutine = null;
+            }
             StartCoroutine(ShowButtons());
 
             // On the profile screen the copy button is hidden while the menu covers it and shown
@@ -165,7 +172,11 @@ namespace Core
 
             SetButtonsInteractable();
 
-            StartCoroutine(HideButtons());
+            if (hideCoroutine != null)
+            {
+                StopCoroutine(hideCoroutine);
+            }
+            hideCoroutine = StartCoroutine(HideButtons());
 
             switch (sceneName)
             {
