@@ -204,7 +204,7 @@ namespace Core
             Sprite icon = null)
         {
 			// Only RewardBelongings builds a window; for AP or RP win stays null and this null is
-			// passed to Open and returned.
+			// returned without being opened.
 			ChargePointConsumeWindow win = null;
 			switch (type) {
 			case ChargePointWindowType.RewardBelongings:
@@ -214,7 +214,10 @@ namespace Core
 				break;
 			}
 
-            this.Open(win);
+            if (win != null)
+            {
+                this.Open(win);
+            }
             this.HideLoading();
             this.HideBlankModal();
             return win;
