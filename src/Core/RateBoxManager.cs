@@ -8,6 +8,8 @@ namespace Core
 		[SerializeField]
 		private GameObject _reviewAlertWindowPrefab;
 
+		private ReviewWindow _reviewWindow;
+
 		private static RateBoxManager _instance;
 
 		/// <summary>
@@ -74,8 +76,12 @@ namespace Core
 				return;
 			}
 			Debug.Log("RateBox: CustomEventCount = " + PaperPlaneTools.RateBox.Instance.Statistics.CustomEventCount);
-			// A new window is created as the alert adapter on every call.
-			PaperPlaneTools.RateBox.Instance.AlertAdapter = Instantiate(_reviewAlertWindowPrefab).GetComponent<ReviewWindow>();
+			// The window is created once and reused as the alert adapter on later calls.
+			if (_reviewWindow == null)
+			{
+				_reviewWindow = Instantiate(_reviewAlertWindowPrefab).GetComponent<ReviewWindow>();
+			}
+			PaperPlaneTools.RateBox.Instance.AlertAdapter = _reviewWindow;
 			if (force)
 			{
 				PaperPlaneTools.RateBox.Instance.ForceShow();
