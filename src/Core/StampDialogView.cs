@@ -38,7 +38,7 @@ namespace Core
       this.recent_stamps = recent_stamps.Select((recent_stamp) =>
       {
         return stamps.Find((stamp) => recent_stamp.id == stamp.id);
-      }).ToList();
+      }).Where((stamp) => stamp != null).ToList();
       this.assets = assets;
       this.onClickStamp = onClickStamp;
 
