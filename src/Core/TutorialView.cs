@@ -34,8 +34,7 @@ namespace Core
       SetActive(true);
       vo = App.core.player.tutorial;
       this.onClose = onClose;
-      // With no graphics, onClose is called at once with the tutorial code, and the view stays
-      // active.
+      // With no graphics, the view is hidden and onClose is called at once with the tutorial code.
       if (vo.graphics.Count != 0)
       {
         StartCoroutine(LoadAssets(() =>
@@ -46,6 +45,7 @@ namespace Core
       else
       {
         // 再生するチュートリアルがないなら終了
+        SetActive(false);
         onClose(App.core.player.tutorial.code);
       }
     }
