@@ -199,7 +199,7 @@ namespace Faye
 		{
 			List<Subscription> subscriptions = new List<Subscription>();
 			foreach (string channel in channels) {
-				Subscription sp = this.Subscribe(channel, callback, null, force);
+				Subscription sp = this.Subscribe(channel, callback, onSuccessfulCallback, force);
 				subscriptions.Add(sp);
 			}
 			return subscriptions;
