@@ -220,12 +220,13 @@ namespace Faye
 				this._pending = null;
 
 				// Pending messages are retried only if a socket ever opened; a first connection
-				// that fails just logs.
+				// that fails drops its queued sends and logs.
 				if (wasConnected || this._everConnected) {
 					this._sendCallbacks.Clear();
 					this.HandleError(pending, wasConnected);
 				}
 				else {
+					this._sendCallbacks.Clear();
 					Debug.Log("WebSocket Closed.");
 				}
 			};
