@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 namespace Jalriren.Cri
 {
     [RequireComponent(typeof(UIBehaviour))]
-    public class CriButtonHandler : CriUiHandler<UIBehaviour>, IPointerDownHandler, ISelectHandler
+    public class CriButtonHandler : CriUiHandler<UIBehaviour>, IPointerDownHandler, ISelectHandler, IDeselectHandler
     {
         [SerializeField]
         SelectCursorType cursorType;
