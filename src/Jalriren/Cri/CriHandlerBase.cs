@@ -167,6 +167,14 @@ namespace Jalriren.Cri
 		public virtual void Unload()
 		{
 			CriJalrirenManager.Instance.UnloadCueSheet(_source.cueSheet);
+			if (_playBetweenScene)
+			{
+				CriJalrirenManager.Instance.RemoveSource(_source);
+			}
+			else
+			{
+				Destroy(_source);
+			}
 			_source = null;
 		}
 
