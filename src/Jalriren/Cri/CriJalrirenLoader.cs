@@ -118,8 +118,10 @@ namespace Jalriren.Cri {
 
             // Runs on both dispose paths, after the installers are disposed, so the module
             // outlives the installers created from it.
-            CriFsWebInstaller.FinalizeModule();
-            Instance = null;
+            if (IsInitialized) {
+                CriFsWebInstaller.FinalizeModule();
+                Instance = null;
+            }
             Debug.Log("CriJalrirenLoader disposed.");
             _disposed = true;
         }
