@@ -5,6 +5,7 @@ namespace Jalriren.Cri {
 
     public class CriVoiceHandler : CriHandlerBase {
         string _lastCueSheet = null;
+        Coroutine _waitRoutine = null;
 
         public CriVoiceHandler() { }
 
@@ -30,11 +31,16 @@ namespace Jalriren.Cri {
                 LoadCueSheet(cuesheet);
             }
 
+            if (_waitRoutine != null) {
+                StopCoroutine(_waitRoutine);
+                _waitRoutine = null;
+            }
+
             PlayAsync(cue_id);
 
             // The callback is driven by polling in WaitForFinish, not by a playback event.
             if (onFinish != null) {
-                StartCoroutine(WaitForFinish(onFinish));
+                _waitRoutine = StartCoroutine(WaitForFinish(onFinish));
             }
         }
 
