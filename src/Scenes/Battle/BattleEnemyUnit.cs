@@ -578,9 +578,8 @@ namespace Scenes.Battle
             // Waits for the hit effect to get partway through before the number appears.
             if(effect != null) { yield return effect.Wait(0.67f); }
 
-            // Reads the overkill state left by the previous hit, before this hit's state is stored
-            // further down.
-            if(isOverKill)
+            // Uses this hit's overkill state, before it is stored further down.
+            if(a_over_kill)
             {
                 overKill.SetActive(a_over_kill);
             }
