@@ -907,6 +907,9 @@ namespace Scenes.Battle
 
         public IEnumerator Dispelled(Dispel dispel, int currentTurn, TargetRange target_range, BattleEffect effect, bool isFirst)
         {
+            _buffs.Clear();
+            buffIcon.gameObject.SetActive(false);
+            _enemyDetail.SetBuffInfo(_buffs, currentTurn);
             ShowEffect(effect);
 
             _menu.message.Show(enemyName.text + "の強化を解除！");

@@ -694,6 +694,8 @@ namespace Scenes.Battle
 
 		public IEnumerator Dispelled(Dispel dispel, int currentTurn, TargetRange target_range, BattleEffect effect, bool isFirst)
 		{
+			_buffs.Clear();
+			buff.gameObject.SetActive(false);
 			ShowEffect(effect);
 			if (isFirst) {
 				switch (target_range) {
@@ -709,6 +711,8 @@ namespace Scenes.Battle
 					break;
 				}
 			}
+			_playerDetail.SetBuffInfo(_buffs, currentTurn);
+			_buffIndex = 0;
 			if (effect != null) {
 				yield return effect.Wait (0.7f);
 			}
