@@ -577,7 +577,10 @@ namespace Scenes.Battle
 			Time.timeScale = 0f;
 			if (!_isStartResult)
 			{
-				StopAllCoroutines();
+				if (!_forceFinishedBattle)
+				{
+					StopAllCoroutines();
+				}
 				if (_client != null)
 				{
 					_client.Close();
