@@ -42,6 +42,7 @@ namespace Scenes.Battle
 		GameObject loop_rot100;
 
 		IEnumerator co;
+		IEnumerator gainCo;
 		
 		int gainNum;
 		
@@ -123,8 +124,18 @@ namespace Scenes.Battle
 		/// </summary>
 		public void SetPointNum(int nextNum)
 		{
+			if (gainCo != null) {
+				StopCoroutine(gainCo);
+				gainCo = null;
+				if (co != null) {
+					StopCoroutine(co);
+					notice.gameObject.SetActive(false);
+					co = null;
+				}
+			}
 			if (currentNum < nextNum) {
-				StartCoroutine(GainSp(nextNum));
+				gainCo = GainSp(nextNum);
+				StartCoroutine(gainCo);
 			} else if (currentNum > nextNum) {
 				NormalizeValue(nextNum);
 			} else if (currentNum == nextNum) {
@@ -162,6 +173,7 @@ namespace Scenes.Battle
 			if (co != null)
 			{
 				StopCoroutine(co);
+				notice.gameObject.SetActive(false);
 				co = null;
 			}
 			NormalizeValue(nextNum);
