@@ -630,10 +630,10 @@ namespace Scenes.Battle
 						var battleUnit = FindBattleUnit(a);
 						if (battleUnit != null)
 						{
-							// Each target gets its own clone of the effect. This throws if the
-							// prefab failed to load, because effect is then null.
-							var cloneEffect = effect.Clone();
-							cloneEffect.name = effect.name;
+							// Each target gets its own clone of the effect. If the prefab failed
+							// to load, effect is null and the target plays without one.
+							var cloneEffect = effect != null ? effect.Clone() : null;
+							if (cloneEffect != null) cloneEffect.name = effect.name;
 							var args = new SubActionArgs(battleUnit, a, target_range, cloneEffect, i);
 							// Last target is awaited inline and earlier ones run in parallel, so
 							// all hits land together. If the last target's unit lookup fails,
@@ -654,7 +654,7 @@ namespace Scenes.Battle
 					// The source effect only serves as a template for All/Multi and is destroyed
 					// once every clone's coroutine has finished. Solo/Self pass the original
 					// effect straight through and never destroy it here.
-					UnityEngine.Object.Destroy(effect.gameObject);
+					if (effect != null) UnityEngine.Object.Destroy(effect.gameObject);
 					break;
 			}
 		}
