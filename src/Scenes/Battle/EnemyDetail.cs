@@ -54,8 +54,8 @@ namespace Scenes.Battle
     }
 
     /// <summary>
-    /// Rebuilds all icons for the turn. maxIndex is the longer row divided by 5, so 12 buffs and 3
-    /// debuffs give 2.
+    /// Rebuilds all icons for the turn. maxIndex is the longer row divided by 5, rounded up, so 12
+    /// buffs and 3 debuffs give 3.
     /// </summary>
     public void SetTurnInitInfo(TurnInitEnemy turnInitEnemy, int currentTurn)
     {
@@ -66,7 +66,7 @@ namespace Scenes.Battle
         var buffSize = turnInitEnemy.buffs.Count;
         var debuffSize = turnInitEnemy.debuffs.Count;
         var size = buffSize > debuffSize ? buffSize : debuffSize;
-        maxIndex = size / 5;
+        maxIndex = (size + 4) / 5;
 
         foreach(var buffInfo in turnInitEnemy.buffs)
         {

@@ -58,7 +58,7 @@ namespace Scenes.Battle
 
         /// <summary>
         /// Page count for the arrows. It stays 2 until buff info is set. After that it is the
-        /// longer row divided by 5, rounded down, so 7 icons give 1 and both arrows hide.
+        /// longer row divided by 5, rounded up, so 7 icons give 2.
         /// </summary>
         protected int maxIndex = 2;
 
@@ -144,8 +144,8 @@ namespace Scenes.Battle
                 var buffSize = turnInitPlayer.buffs.Count;
                 var debuffSize = turnInitPlayer.debuffs.Count;
                 var size = buffSize > debuffSize ? buffSize : debuffSize;
-                // For example, 12 buffs and 3 debuffs give maxIndex 2.
-                maxIndex = size / 5;
+                // For example, 12 buffs and 3 debuffs give maxIndex 3.
+                maxIndex = (size + 4) / 5;
 
                 foreach (var buffInfo in turnInitPlayer.buffs)
                 {
@@ -194,7 +194,7 @@ namespace Scenes.Battle
                 var buffSize = buffInfos.Count;
                 var debuffSize = debuffs.Length;
                 var size = buffSize > debuffSize ? buffSize : debuffSize;
-                maxIndex = size / 5;
+                maxIndex = (size + 4) / 5;
 
                 foreach (var buffInfo in buffInfos)
                 {
@@ -239,7 +239,7 @@ namespace Scenes.Battle
                 var buffSize = buffs.Length;
                 var debuffSize = debuffInfos.Count;
                 var size = buffSize > debuffSize ? buffSize : debuffSize;
-                maxIndex = size / 5;
+                maxIndex = (size + 4) / 5;
 
                 foreach (var debuffInfo in debuffInfos)
                 {
