@@ -94,7 +94,7 @@ namespace Scenes.BattleResult
     {
       Debug.Log("BattleResult.LoadAssets phase1");
 
-      // The title icon path is a string, so ToList makes a list of its characters.
+      // ToList on a string is StringExtensions.ToList, so the title icon path starts a list of its own.
       var title_icons = vo.player.title.icon_path.ToList();
       var face_icons = vo.units.Select((u) => UnitVO.FaceIconPath(u.avatar_code)).ToList();
 
@@ -455,7 +455,7 @@ namespace Scenes.BattleResult
                 UpdatePlayerInfo(vo);
 
                 // リザルト画面の表示を更新する
-                StartCoroutine(LoadAssets(vo));
+                StartCoroutine(ReloadAfterSkip(vo));
               })
             ).Catch(BaseScene.ShowError);
           }
@@ -468,6 +468,14 @@ namespace Scenes.BattleResult
           HomeScene.Load();
         }
       );
+    }
+
+    private IEnumerator ReloadAfterSkip(BattleResultVO vo)
+    {
+      yield return LoadAssets(vo);
+
+      App.layer.modal.HideLoading();
+      App.layer.modal.HideBlankModal();
     }
 
     void OnClickUseItemCell(RewardVO vo, ItemType itemType, int num, int value)
