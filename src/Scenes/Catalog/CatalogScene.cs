@@ -571,6 +571,7 @@ namespace Scenes.Catalog {
             animator.Play("ShowList", 0, 0f);
             yield return null;
             yield return new WaitForAnimation(animator);
+            ShowHeaderBg();
             App.layer.modal.HideBlankModal();
         }
 
