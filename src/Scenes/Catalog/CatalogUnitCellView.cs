@@ -48,6 +48,7 @@ namespace Scenes.Catalog
             this.onClick = onClick;
 
             weaponAttrIcon.sprite = iconAssets.GetWeaponAttrIcon(unitVO.attribute_type, unitVO.weapon_type);
+            weaponAttrIcon.SetActive(true);
             // Unit cards never show the defeat badge; this hides one left over from an earlier
             // enemy fill.
             defeatRewardIcon.SetActive(false);
