@@ -48,7 +48,7 @@ namespace Scenes.Chat
       } else if (info.vo.chat_group_num >= inviteDialog.maxChatGroupNum) {
         Deactivete();
         requirementText.text = "フレンドのチャットグループ数が\n上限を超えています";
-      } else if (!inviteDialog.canInviteMember) {
+      } else if (!inviteDialog.canInviteMember && !inviteDialog.inviteMemberIds.Contains(info.vo.id)) {
         Deactivete();
         requirementText.text = "メンバー数上限を超えています";
       } else {
@@ -83,6 +83,7 @@ namespace Scenes.Chat
     private void Deactivete()
     {
       requirement.SetActive(true);
+      toggle.onValueChanged.RemoveAllListeners();
       toggle.isOn = false;
       toggle.enabled = false;
       focus.SetActive(false);
