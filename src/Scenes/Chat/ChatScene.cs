@@ -177,12 +177,14 @@ namespace Scenes.Chat
       var data = msg["data"];
       var channel = (string)msg["channel"];
       var type = (string)data["type"];
-      // Unescape turns escaped characters in the payload back into plain text before it is
-      // deserialized.
-      var json = Regex.Unescape(data.ToJson());
+      // The payload is passed on as JSON text, with its escaping kept, to be deserialized.
+      var json = data.ToJson();
       // chatGroup is null for a channel that is not in the list, for example after leaving a
       // group.
       var chatGroup = chatGroups.Find(cg => ChannelName(cg.id) == channel);
+      if (chatGroup == null) {
+        yield break;
+      }
       switch (type) {
         case "message":
           var message = json.From<ChatMessage>();
