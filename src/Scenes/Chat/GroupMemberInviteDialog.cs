@@ -47,6 +47,8 @@ namespace Scenes.Chat
             }
             else
             {
+                friendListView.SetActive(true);
+                noFriend.SetActive(false);
                 friendListView.Init(DevideList(friends.Select(member => new ChatMemberInfo(member, assets, showProfile)).ToList(), 2));
             }
 
@@ -77,9 +79,8 @@ namespace Scenes.Chat
         {
             inviteMemberIds.Remove(member.id);
             SetMemberNum();
-            // The button turns off only when the selection is empty; removing a pick while still
-            // over the limit leaves it as it was.
-            if (inviteMemberIds.Count == 0) inviteButton.SetInteractable(false);
+            // The button is enabled only when the selection is non-empty and within the limit.
+            inviteButton.SetInteractable(inviteMemberIds.Count > 0 && canInviteMember);
             friendListView.UpdateStatus();
         }
 
