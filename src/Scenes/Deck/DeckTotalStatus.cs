@@ -127,6 +127,7 @@ namespace Scenes.Deck
                 return;
             }
             _decksVO = decksVO;
+            if (Application.platform == RuntimePlatform.WebGLPlayer) deckNameWebGL.onValueChanged.RemoveAllListeners();
             deck_name = currentDeck.name;
 
 
