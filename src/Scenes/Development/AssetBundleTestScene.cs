@@ -191,7 +191,12 @@ namespace Scenes.Development
         {
             dropdown.ClearOptions();
             dropdown.AddOptions(list.Where(k => k.Contains(str)).ToList());
+            var alreadyFirst = dropdown.value == 0;
             dropdown.value = 0;
+            if (alreadyFirst && dropdown.options.Count > 0)
+            {
+                dropdown.onValueChanged.Invoke(0);
+            }
         }
 
         private void UpdateAssetDropdown(int i, List<IGrouping<string, string>> assetGroups)
@@ -205,10 +210,10 @@ namespace Scenes.Development
             // single bundle lists the assets inside it instead.
             if (assetDropdownList.Count() > 1)
             {
+                assetDropdown.onValueChanged.RemoveAllListeners();
                 assetFilter.text = string.Empty;
                 assetDropdown.ClearOptions();
                 assetDropdown.AddOptions(assetDropdownList);
-                assetDropdown.onValueChanged.RemoveAllListeners();
                 assetDropdown.onValueChanged.AddListener(
                     j =>
                     {
@@ -252,10 +257,10 @@ namespace Scenes.Development
             // when it already is 0 raises no event.
             ShowAsset(assetDropdownList.First());
 
+            assetDropdown.onValueChanged.RemoveAllListeners();
             assetFilter.text = string.Empty;
             assetDropdown.ClearOptions();
             assetDropdown.AddOptions(assetDropdownList);
-            assetDropdown.onValueChanged.RemoveAllListeners();
             assetDropdown.onValueChanged.AddListener(
                 i => ShowAsset(assetDropdown.options[i].text)
             );
