@@ -145,16 +145,16 @@ namespace Scenes
                 UnityWebRequest download = UnityWebRequest.Get(url);
                 yield return download.SendWebRequest();
 
-                if (download.isDone)
+                if (download.isDone && !download.isHttpError && !download.isNetworkError)
                 {
                     try
                     {
                         AssetBundleManager.DeleteCache(cacheFile);
                         Directory.CreateDirectory(Path.GetDirectoryName(cacheFile));
-                        // The hash is written before the bundle bytes. If writing the bytes then
-                        // throws, the hash file already says the bundle is current.
-                        HashUtil.WriteHash128(targetPath, assetBundleName, hash);
+                        // The hash is written only after the bundle bytes, so a failed write leaves
+                        // the bundle counted as out of date.
                         File.WriteAllBytes(cacheFile, download.downloadHandler.data);
+                        HashUtil.WriteHash128(targetPath, assetBundleName, hash);
                     }
                     catch (Exception ex)
                     {
@@ -175,9 +175,9 @@ namespace Scenes
             // or already cached.
             var req = UnityWebRequest.GetAssetBundle(localFileUrl);
             yield return req.SendWebRequest();
-            if (req.isDone)
+            var assetBundle = (req.downloadHandler as DownloadHandlerAssetBundle).assetBundle;
+            if (req.isDone && assetBundle != null)
             {
-                var assetBundle = (req.downloadHandler as DownloadHandlerAssetBundle).assetBundle;
                 // Only prefab assets are used. Shuffle randomises their order, so the first
                 // picture shown differs from run to run.
                 var allAssetName = assetBundle.GetAllAssetNames().Where(n => n.EndsWith(".prefab")).ToList().Shuffle();
@@ -478,7 +478,7 @@ namespace Scenes
                 UnityWebRequest download = UnityWebRequest.Get(url);
                 yield return download.SendWebRequest();
 
-                if (download.isDone)
+                if (download.isDone && !download.isHttpError && !download.isNetworkError)
                 {
                     try
                     {
@@ -488,8 +488,8 @@ namespace Scenes
                         // ディレクトリ作成
                         Directory.CreateDirectory(Path.GetDirectoryName(cacheFile));
                         //ファイル書き出し
-                        HashUtil.WriteHash128(targetPath, assetBundleName, hash);
                         File.WriteAllBytes(cacheFile, download.downloadHandler.data);
+                        HashUtil.WriteHash128(targetPath, assetBundleName, hash);
                     }
                     catch (Exception ex)
                     {
@@ -532,7 +532,7 @@ namespace Scenes
                 UnityWebRequest download = UnityWebRequest.Get(url);
                 yield return download.SendWebRequest();
 
-                if (download.isDone)
+                if (download.isDone && !download.isHttpError && !download.isNetworkError)
                 {
                     try {
                         // いったん削除
