@@ -176,6 +176,7 @@ namespace Scenes.Dungeon
             storyName.text = String.Empty;
             requirement.SetActive(false);
             requirementText.SetActive(true);
+            button.enabled = true;
             soloAp.Reset();
             dailyLimitNum.Reset();
             soloDetail.SetActive(false);
@@ -242,8 +243,8 @@ namespace Scenes.Dungeon
         {
             background.sprite = shikihimeDungeonBg;
             dungeonName.text = info.vo.name;
-            // A locked cell turns off the Button component, but it is never turned back on here. A
-            // cell reused after showing a locked entry keeps its button disabled.
+            // A locked cell turns off the Button component, but it is never turned back on here. The
+            // reset turns it back on before the next entry is drawn.
             if (info.vo.unit.level < info.vo.required_unit_level)
             {
                 button.enabled = false;
