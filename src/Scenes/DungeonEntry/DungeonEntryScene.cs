@@ -148,7 +148,7 @@ namespace Scenes.DungeonEntry
         public IEnumerator LoadAssetsInternal(string titleIconPath, string dungeonImagePath, Action onFinish)
         {
             // On a load error the texture stays unset and onFinish still runs, so InitDungeonInfo
-            // can read a null texture.
+            // must allow a null texture.
             yield return App.loader.GetTexture(dungeonImagePath, texture =>
             {
                 dungeonImageTexture = texture;
@@ -250,6 +250,10 @@ namespace Scenes.DungeonEntry
 
         private void InitDungeonInfo(DungeonVO dungeon)
         {
+            if (dungeonImageTexture == null)
+            {
+                return;
+            }
             var rect = new Rect(0, 0, dungeonImageTexture.width, dungeonImageTexture.height);
             dungeonImage.sprite = Sprite.Create(dungeonImageTexture, rect, Vector2.zero);
         }
@@ -336,6 +340,8 @@ namespace Scenes.DungeonEntry
                 });
             }).Catch(e =>
             {
+                App.layer.modal.HideLoading();
+                App.layer.modal.HideBlankModal();
                 ShowError(e);
             });
         }
@@ -369,11 +375,13 @@ namespace Scenes.DungeonEntry
             App.layer.modal.ShowLoading(1.4f);
             App.proxy.dungeonEntry.Leave().Done(_ =>
             {
-                // On failure the loading modal is not hidden here, and the player stays in the
+                // On failure the loading modal is hidden in Catch, and the player stays in the
                 // room.
                 DungeonScene.LoadDungeons(entry.dungeon.code);
             }).Catch(e =>
             {
+                App.layer.modal.HideLoading();
+                App.layer.modal.HideBlankModal();
                 App.layer.modal.ShowNoticeMessage(e.Message);
             });
         }
@@ -470,9 +478,12 @@ namespace Scenes.DungeonEntry
 
         public override IEnumerator FadeOut()
         {
-            // The subscription is dropped whenever the scene fades out, so entry must be set by
+            // The subscription is dropped whenever the scene fades out, if a room exists by
             // then.
-            Unsubscribe(entry.id);
+            if (entry != null)
+            {
+                Unsubscribe(entry.id);
+            }
             yield return fader.FadeOut(true);
         }
 
