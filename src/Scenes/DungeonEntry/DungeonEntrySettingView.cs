@@ -67,6 +67,7 @@ namespace Scenes.DungeonEntry
 
       // Existing rows are removed from the content first, so the shown rows match chatGroups.
       content.RemoveAll();
+      cells.Clear();
 
       foreach (var chatGroup in chatGroups)
       {
@@ -120,6 +121,7 @@ namespace Scenes.DungeonEntry
       var content = chatGroupList.content.gameObject;
 
       content.RemoveAll();
+      cells.Clear();
 
       foreach (var chatGroup in entry.chat_groups)
       {
@@ -169,12 +171,12 @@ namespace Scenes.DungeonEntry
     void OnClickSettingChangeButton()
     {
       // パブリック関連の設定変更
-      if (!entry.public_flg && isPublic)
+      if ((entry == null || !entry.public_flg) && isPublic)
       {
         // Switching to public only calls makePublic; any checked groups are not notified.
         makePublic();
       }
-      else if (!entry.public_flg)
+      else if (entry == null || !entry.public_flg)
       {
         //　後続の呼び出しでチャットグループ一覧を更新するためには送ったチャットグループをあらかじめセットしておく必要がある
         notifyChatGroupIds(selectedChatGroupIds);
