@@ -48,7 +48,7 @@ namespace Scenes.Episode
 
       foreach (var bg in bgs)
       {
-        GameObject.Destroy(bg);
+        GameObject.Destroy(bg.gameObject);
       }
       bgs = null;
 

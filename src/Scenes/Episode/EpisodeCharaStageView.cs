@@ -49,7 +49,7 @@ namespace Scenes.Episode
 
       foreach (var chara in charas)
       {
-        GameObject.Destroy(chara);
+        GameObject.Destroy(chara.gameObject);
       }
       charas = null;
     }
