@@ -31,8 +31,7 @@ namespace Scenes.Episode
         bgs.Add(bg);
       }
 
-      // "show" is the only background command; any other name makes the lookup in Play throw
-      // KeyNotFoundException.
+      // "show" is the only background command; any other name is logged and skipped in Play.
       commandFunc = new Dictionary<string, Func<EpisodeLineVO, List<KeyValuePair<string, string>>, IEnumerator>>()
       {
         { "show", DispatchShowCommand }
@@ -71,8 +70,11 @@ namespace Scenes.Episode
 
         // The first key is the command name; an empty args list makes First() throw.
         var command = args.First().Key;
-        if (command == null)
+        if (command == null || !commandFunc.ContainsKey(command))
+        {
           Debug.LogError("Invalid command: " + content);
+          continue;
+        }
 
         yield return commandFunc[command].Invoke(vo, args);
       }

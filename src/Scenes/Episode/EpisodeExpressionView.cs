@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Core;
 using Core.VO;
 using Shared;
@@ -55,8 +56,9 @@ namespace Scenes.Episode {
 				
 				List<KeyValuePair<string, string>> args = EpisodeUtil.ParseCommandContent(content);
 				string command = args.First().Key;
-				if (command == null) {
+				if (command == null || !commandFunc.ContainsKey(command)) {
 					Debug.LogError("Invalid command: " + content);
+					continue;
 				}
 				// Each segment finishes before the next starts, so the commands of one line run
 				// one after another.
@@ -74,7 +76,7 @@ namespace Scenes.Episode {
 
 		private IEnumerator DispatchWaitCommand(EpisodeLineVO vo, List<KeyValuePair<string, string>> args) {
 			// The first argument's value is the wait time in seconds and must parse as a float.
-			yield return new WaitForSeconds(Single.Parse(args[0].Value));
+			yield return new WaitForSeconds(Single.Parse(args[0].Value, CultureInfo.InvariantCulture));
 		}
 
 		private IEnumerator DispatchMotionCommand(EpisodeLineVO vo, List<KeyValuePair<string, string>> args) {
