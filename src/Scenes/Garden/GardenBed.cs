@@ -50,6 +50,7 @@ namespace Scenes.Garden
                 walker.SetWaitActionState();
                 bed.Leave(occupiedState);
                 yield return null;
+                yield break;
             }else{
                 var unit        = GetComponent<GardenUnit>();
                 unit.balloon.SetEmotion(gardenAssets.FindEmotion("sleep_01"));
