@@ -150,6 +150,10 @@ namespace Scenes.Garden
         public override void Show(GardenItem item, bool initFlg)
         {
             base.Show(item, initFlg);
+            if (item == null)
+            {
+                return;
+            }
 
             // Wall-type items cannot be flipped. A newly added wall is moved to a fixed local
             // position before it is edited.
