@@ -320,14 +320,14 @@ namespace Scenes.Garden {
 
     /// <summary>
     /// Snaps to one of two fixed wall centres by quadrant, comparing |x| against |z| in the mixed
-    /// quadrants. Only the left wall sets the flip flag. Both targets use wallX, so the back-wall Z
-    /// is wallX even in rectangular rooms.
+    /// quadrants. Only the left wall sets the flip flag. The back wall is at z = wallZ and the left
+    /// wall at x = -wallX.
     /// </summary>
     static void FollowEdgeOfFloorCenter(GardenItem gardenItem, ref Vector3 v) {
       bool isFlip = false;
       if (0.0f <= v.x && 0 <= v.z) {
         v.x = 0;
-        v.z = wallX;
+        v.z = wallZ;
         isFlip = false;
       } else if (v.x < 0.0f && 0 <= v.z) {
         if (Math.Abs(v.x) >= v.z) {
@@ -336,7 +336,7 @@ namespace Scenes.Garden {
           isFlip = true;
         } else {
           v.x = 0.0f;
-          v.z = wallX;
+          v.z = wallZ;
           isFlip = false;
         }
       } else if (v.x < 0.0f && v.z < 0) {
@@ -346,7 +346,7 @@ namespace Scenes.Garden {
       } else if (0.0f <= v.x && v.z < 0) {
         if (v.x >= Math.Abs(v.z)) {
           v.x = 0.0f;
-          v.z = wallX;
+          v.z = wallZ;
           isFlip = false;
         } else {
           v.x = -wallX;
@@ -366,28 +366,27 @@ namespace Scenes.Garden {
     /// </summary>
     static void FollowEdgeOfFloor(GardenItem gardenItem, ref Vector3 v) {
       bool isFlip = false;
-      // In this quadrant the back-wall Z comes from wallX, while the lower branches use wallZ. The
-      // two only match in square rooms.
+      // The back-wall Z comes from wallZ and the left-wall X from wallX in every quadrant.
       if (0.0f <= v.x && 0 <= v.z) {
-        v.z = wallX;
+        v.z = wallZ;
         isFlip = false;
       } else if (v.x < 0.0f && 0 <= v.z) {
         if (Math.Abs(v.x) >= v.z) {
           v.x = -wallX;
           isFlip = true;
         } else {
-          v.z = wallX;
+          v.z = wallZ;
           isFlip = false;
         }
       } else if (v.x < 0.0f && v.z < 0) {
-        v.x = -wallZ;
+        v.x = -wallX;
         isFlip = true;
       } else if (0.0f <= v.x && v.z < 0) {
         if (v.x >= Math.Abs(v.z)) {
           v.z = wallZ;
           isFlip = false;
         } else {
-          v.x = -wallZ;
+          v.x = -wallX;
           isFlip = true;
         }
       }
