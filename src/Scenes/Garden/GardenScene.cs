@@ -699,11 +699,13 @@ namespace Scenes.Garden
 
 		private void SetFloor(GardenFloorVO vo, Action callback = null)
 		{
-			// An id of 0 returns early: no data is changed, the callback never runs, and the
-			// raycasters that ChangeFloor turned off are not turned back on. The same holds for
+			// An id of 0 returns early: no data is changed, the raycasters that ChangeFloor turned
+			// off are turned back on, and the callback runs. The same holds for
 			// SetWall and SetBg.
 			if (vo.id == 0) {
 				Debug.LogWarning("GardenScene.SetFloor, vo.id == 0");
+				SetEnableRaycasters();
+				if (callback != null) callback();
 				return;
 			}
 			gardenVO.current_garden.garden_floor = vo;
@@ -723,6 +725,8 @@ namespace Scenes.Garden
 		{
 			if (vo.id == 0) {
 				Debug.LogWarning("GardenScene.SetWall, vo.id == 0");
+				SetEnableRaycasters();
+				if (callback != null) callback();
 				return;
 			}
 			gardenVO.current_garden.garden_wall = vo;
@@ -742,6 +746,8 @@ namespace Scenes.Garden
 		{
 			if (vo.id == 0) {
 				Debug.LogWarning("GardenScene.SetBg, vo.id == 0");
+				SetEnableRaycasters();
+				if (callback != null) callback();
 				return;
 			}
 			gardenVO.current_garden.garden_background = vo;
