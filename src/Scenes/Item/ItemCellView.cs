@@ -124,8 +124,9 @@ namespace Scenes.Item
         {
             if (showNum)
             {
-                // This branch never reactivates num, so a cell hidden earlier stays hidden.
+                // This branch reactivates num, so a cell hidden earlier is shown again.
                 num.SetNum(itemVO.num);
+                num.SetActive(true);
             }
             else
             {
