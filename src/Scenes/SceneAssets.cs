@@ -76,10 +76,10 @@ namespace Scenes
             foreach (string assetName in assetNames) {
                 // Waits while another coroutine is loading the same name, so the Add below cannot
                 // hit a duplicate key.
-                if (IsLoadedAsset(assetName)) continue;
                 while (IsLoading(assetName)) {
                     yield return null;
                 }
+                if (IsLoadedAsset(assetName)) continue;
 
                 AddLoading(assetName);
                 var fileName = Path.GetFileNameWithoutExtension(assetName);
@@ -158,7 +158,7 @@ namespace Scenes
         IEnumerator RetryDownloadingErrors(Type assetType)
         {
             var errors = AssetBundles.AssetBundleManager.GetDownloadingErrors();
-            if (errors.Any()) {
+            if (!errors.Any()) {
                 yield break;
             }
             var assetNames = errors.Keys.ToList();
