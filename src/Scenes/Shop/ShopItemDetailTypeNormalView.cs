@@ -36,6 +36,7 @@ namespace Scenes.Shop
             // value is 0.
             maxValue = maxValue > 999 ? 999 : maxValue;
             slider.maxValue = maxValue;
+            slider.minValue = maxValue > 0 ? 1 : 0;
             slider.value = maxValue > 0 ? 1 : 0;
             plusButton.SetListener(IncreaseNum);
             minusButton.SetListener(DecreaseNum);

@@ -120,7 +120,18 @@ namespace UnityEngine.UI
         public SliderEvent onValueChanged = new SliderEvent();
 
         private float current;
+        private float min;
         private float max = 1f;
+
+        public float minValue
+        {
+            get { return min; }
+            set
+            {
+                min = value;
+                this.value = current;
+            }
+        }
 
         public float maxValue
         {
@@ -138,8 +149,8 @@ namespace UnityEngine.UI
             get { return current; }
             set
             {
-                // Kept between the minimum (0) and maxValue.
-                var v = Math.Max(0f, Math.Min(value, max));
+                // Kept between minValue and maxValue.
+                var v = Math.Max(min, Math.Min(value, max));
                 if (v == current)
                 {
                     return;
