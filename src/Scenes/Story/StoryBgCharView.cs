@@ -595,7 +595,7 @@ namespace Scenes.Story
                 List<GameObject> prefabs = PutCharPrefabs();
                 foreach (GameObject prefab in prefabs)
                 {
-                    prefab.GetComponent<IllustrationView>().ChangeFace(sceneVO.emotion_type);
+                    prefab.GetComponent<IllustrationView>().ChangeFace(sceneVOs[prefabs.IndexOf(prefab)].emotion_type);
                     Vector2 originalPosition = prefab.GetComponent<RectTransform>().anchoredPosition;
                     prefab.GetComponent<IllustrationView>().ChangeAlpha(0f);
                     prefab.GetComponent<IllustrationView>().ChangeColor(0f);
