@@ -111,10 +111,20 @@ namespace Scenes.Title
       App.cri.bgm.PlayTitle();
 
       // ③ユーザー認証、ユーザー取得
+      // A failed sign-in opens the window that reloads the title, so the player can try again.
+      promise.Catch(e => ShowError(e as GoToTitleException ?? new GoToTitleException(e.Message, e)));
       yield return App.Instance.CreateUser(promise);
+      if (promise.isRejected)
+      {
+        yield break;
+      }
       // The start button is only wired after login finishes, so it cannot be tapped before a user
       // exists.
       yield return App.Instance.LoginUser(promise);
+      if (promise.isRejected)
+      {
+        yield break;
+      }
 
       // ボタン表示
       gameStartButton.SetListener(() =>
