@@ -108,7 +108,7 @@ namespace Scenes.Unit
             App.layer.modal.ShowLoading(1.4f);
             App.proxy.unit.ShowCompose(unitVO.id).Done(vo =>
             {
-                App.layer.modal.ShowLoading(1.4f);
+                App.layer.modal.HideLoading();
                 unitScene.UpdateSelectUnitVO(vo.unit);
                 unitScene.UpdateAllUnitVOs(UnitScene.StateType.None);
 
