@@ -53,9 +53,8 @@ namespace Scenes.Unit
             {
                 GameObject button = SpecialButtonsParent.AddPrefab(SpecialButtonPrefab);
 
-                // Finds the first special with this custom_type, so specials that share a type all
-                // show that first entry.
-                UnitCustomMasterVO cellVO = specials.FirstOrDefault(v => v.custom_type == specials[i].custom_type);
+                // Each button shows its own special, even when specials share a custom_type.
+                UnitCustomMasterVO cellVO = specials[i];
                 if (cellVO != null)
                 {
                     UnitCustomSpecialButtonView buttonView = button.GetComponent<UnitCustomSpecialButtonView>();
