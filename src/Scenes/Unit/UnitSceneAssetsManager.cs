@@ -198,9 +198,9 @@ namespace Scenes.Unit {
       if (0 < buildUnitTitleIconPaths.Count) {
         yield return sceneAssets.LoadAssetsFromBundle(
           AssetBundles.Paths.title_icon, buildUnitTitleIconPaths, typeof(Sprite));
-        // This passes the list of paths just built, not loadedUnitTitleIconPaths. So it trims only
-        // this batch, and only when the batch has more than three paths.
-        UnloadLoadedListFirst(buildUnitTitleIconPaths);
+        // This passes loadedUnitTitleIconPaths, so the oldest recorded title icon is evicted once
+        // more than three paths are recorded.
+        UnloadLoadedListFirst(loadedUnitTitleIconPaths);
       }
     }
 
