@@ -261,11 +261,12 @@ namespace Scenes.Weapon
                     ShowRarities(weaponVO.rarity_type);
                     WeaponUtil.ShowEvolves(evolves, 0, 0, 0);
                     break;
-                // Code sort hides the number and leaves the evolve marks as they were before.
+                // Code sort hides the number and the evolve marks.
                 case SortType.Code:
                     ShowSortValue(false, weaponVO.power, color);
                     ShowLevelLabel(false);
                     ShowRarities(weaponVO.rarity_type);
+                    WeaponUtil.ShowEvolves(evolves, 0, 0, 0);
                     break;
                 default:
                     ShowSortValue(true, weaponVO.level, color);
