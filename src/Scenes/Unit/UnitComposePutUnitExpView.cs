@@ -187,15 +187,11 @@ namespace Scenes.Unit
             toAttack.SetNum(levelMaster.base_power, 0xFFFF80FFu);
 
             int maxExp = 0;
-            // For the starting level the bar shows the part already filled; for a higher level it
-            // shows that level's full amount.
-            if (unitTmpLevel == unitVO.level)
+            // The bar shows the part of the reached level already filled, or none when the
+            // materials end exactly on a level-up.
+            if (unitTmpLevel == unitVO.level || tmpExp > 0)
             {
                 maxExp = UnitExpMasterVO.MaxExp(unitTmpLevel, unitVO.max_level) - currentLevelNextExp;
-            }
-            else
-            {
-                maxExp = UnitExpMasterVO.MaxExp(unitTmpLevel, unitVO.max_level);
             }
             UnitUtil.SetExpSlider(expBar, unitTmpLevel, unitVO.max_level, maxExp);
         }

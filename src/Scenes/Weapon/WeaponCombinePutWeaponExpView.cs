@@ -224,11 +224,15 @@ namespace Scenes.Weapon
             toLevel.SetNum(currentLevel);
 
             var nextLevelMaxExp = WeaponExpMasterVO.MaxExp(currentLevel, currentMaxLevel);
-            // When no level is gained, the bar shows progress within the current level: its
-            // maximum minus what is still required.
-            if(currentLevel == weaponVO.level)
+            // The bar shows progress within the reached level: its maximum minus what is still
+            // required, or empty when the materials were used up exactly on a level-up.
+            if(currentLevel == weaponVO.level || exp > 0)
             {
                 nextLevelMaxExp -= required;
+            }
+            else if(currentLevel < currentMaxLevel)
+            {
+                nextLevelMaxExp = 0;
             }
             WeaponUtil.SetExpSlider(expBar, currentLevel, currentMaxLevel, nextLevelMaxExp);
         }

@@ -298,10 +298,15 @@ namespace Scenes.Weapon
 
 			// ゲージ表示
 			maxExp = WeaponExpMasterVO.MaxExp(currentLevel, currentMaxLevel);
-			// On the starting level, the gauge shows the exp already held instead of a full bar.
-			if (currentLevel == weaponVO.level)
+			// The gauge shows the exp held within the reached level, or none when the materials end
+			// exactly on a level-up.
+			if (currentLevel == weaponVO.level || total_exp > 0)
 			{
 				maxExp = maxExp - nextExp;
+			}
+			else if (currentLevel < currentMaxLevel)
+			{
+				maxExp = 0;
 			}
 			WeaponUtil.SetExpSlider(afterExpBar, currentLevel, currentMaxLevel, maxExp);
 		}
