@@ -424,9 +424,11 @@ namespace Scenes.Weapon
 				.Done((WeaponShowCombineResVO resVO) => 
 				{
 					weaponVO = resVO.weapon;
-					this.materialWeaponVOs = resVO.material_weapons;
+					this.materialWeaponVOs = resVO.material_weapons
+						.Where(w => w.id != weaponVO.id)
+						.ToList();
 					materialsView.UpdateWeapon(weaponVO);
-					materialsView.UpdateWeaponVOs(resVO.material_weapons);
+					materialsView.UpdateWeaponVOs(this.materialWeaponVOs);
 					// Clears both the picks and their backup so a later Rollback cannot bring back
 					// materials that are already used up.
 					materialsView.Remove();
