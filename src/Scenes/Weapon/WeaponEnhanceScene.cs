@@ -105,8 +105,8 @@ namespace Scenes.Weapon
         Color enableColor = new Color(1f, 1f, 1f, 1f);
 
         /// <summary>
-        /// Entry point for the screen. If the item master cache is empty it is fetched in parallel
-        /// with the enhance data, and neither request waits for the other.
+        /// Entry point for the screen. If the item master cache is empty it is fetched first, and
+        /// the enhance data is requested once it arrives.
         /// </summary>
         public static void Load(int weaponId)
         {
@@ -116,13 +116,15 @@ namespace Scenes.Weapon
                 int mastersCount = App.core.itemMasters.Count();
                 if (mastersCount == 0)
                 {
-                    // This result lands asynchronously, so LoadAssetsInternal and SetGuardItem may
-                    // run before itemMasters is filled.
+                    // The enhance data is requested only after this result lands, so itemMasters is
+                    // filled before LoadAssetsInternal and SetGuardItem run.
                     App.proxy.item.Masters().Done((vos) =>
                     {
                         App.core.itemMasters = vos;
+                        App.proxy.weapon.ShowEnhance(weaponId).Done(LoadWithInit).Catch(ShowError);
                     })
                     .Catch(ShowError);
+                    return;
                 }
             }
 
