@@ -74,7 +74,7 @@ namespace Shared
             // pass removes one pair, so positions in later pairs already refer to the cleaned
             // text.
             int startIndex = text.IndexOf('[');
-            int slashIndex = text.IndexOf(@"/");
+            int slashIndex = text.IndexOf(@"/", startIndex + 1);
             int endIndex   = text.IndexOf(']');
             if( startIndex == -1 || slashIndex == -1 || endIndex == -1 ) return text;
 
