@@ -24,6 +24,8 @@ namespace Shared
     [SerializeField]
     private float _interval; // スライド表示間隔秒数
 
+    private Coroutine _showPanelsCoroutine;
+
     public SlideShowView() : base()
     {
     }
@@ -101,12 +103,17 @@ namespace Shared
       }
       else
       {
-        StartCoroutine(ShowPanels());
+        _showPanelsCoroutine = StartCoroutine(ShowPanels());
       }
     }
 
     public void Pause()
     {
+      if (_showPanelsCoroutine != null)
+      {
+        StopCoroutine(_showPanelsCoroutine);
+        _showPanelsCoroutine = null;
+      }
       _slidePanels.ForEach(panel => panel.Pause());
     }
 
