@@ -385,5 +385,34 @@ namespace Game.Tests
             Object.Destroy(detail.gameObject);
             StandInHost.PumpFrame();
         }
+
+        /// <summary>Five icons make a page: seven buffs make two, and the right arrow leads to the second.</summary>
+        [Fact]
+        public void SevenBuffsMakeTwoPagesOfIcons()
+        {
+            var icons = GameFixture.Prefab(typeof(IconAssets), typeof(BuffIconAsset)).GetComponent<IconAssets>();
+            var detail = GameFixture.Prefab(typeof(PlayerDetail)).GetComponent<PlayerDetail>();
+            GameFixture.SetField(typeof(PlayerDetail), detail, "buffPrefab", GameFixture.Prefab(typeof(BuffIcon)));
+            GameFixture.SetField(typeof(PlayerDetail), detail, "debuffPrefab", GameFixture.Prefab(typeof(BuffIcon)));
+            var left = new GameObject("left").AddComponent<Button>();
+            var right = new GameObject("right").AddComponent<Button>();
+            GameFixture.SetField(typeof(PlayerDetail), detail, "leftArrow", left);
+            GameFixture.SetField(typeof(PlayerDetail), detail, "rightArrow", right);
+            StandInHost.PumpFrame();
+            detail.Init(icons, null);
+
+            detail.SetBuffInfo(Enumerable.Range(0, 7).Select(i => new BuffInfo(BuffType.AttackUp, i + 2)).ToList(), 1);
+            StandInHost.PumpFrame();
+            Assert.True(right.gameObject.activeSelf);
+            detail.OnClickRightArrow();
+            StandInHost.PumpFrame();
+            Assert.True(left.gameObject.activeSelf);
+            Assert.False(right.gameObject.activeSelf);
+
+            Object.Destroy(detail.gameObject);
+            Object.Destroy(left.gameObject);
+            Object.Destroy(right.gameObject);
+            StandInHost.PumpFrame();
+        }
     }
 }

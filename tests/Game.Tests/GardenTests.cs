@@ -319,5 +319,33 @@ namespace Game.Tests
                 UnityEngine.Object.Destroy(sceneGO);
             }
         }
+
+        /// <summary>In a 1x2 room the back wall is at wallZ (10.88) and the left wall at -wallX (-5.44).</summary>
+        [Fact]
+        public void WallItemsInARectangularRoomGoToTheRoomsOwnWalls()
+        {
+            GardenRoom.SetRoomSize(GardenRoom.RoomType.Room1x2);
+            var item = new GameObject("wallItem").AddComponent<GardenItem>();
+            try
+            {
+                item.actionType = GardenActionType.Wall;
+                var v = new Vector3(1f, 0f, 3f);
+                GardenRoom.CorrectPos(item, ref v);
+                Assert.Equal(10.88, v.z, 3);
+                v = new Vector3(-3f, 0f, -1f);
+                GardenRoom.CorrectPos(item, ref v);
+                Assert.Equal(-5.44, v.x, 3);
+
+                item.actionType = GardenActionType.EntireWall;
+                v = new Vector3(1f, 0f, 3f);
+                GardenRoom.CorrectPos(item, ref v);
+                Assert.Equal(10.88, v.z, 3);
+            }
+            finally
+            {
+                GardenRoom.SetRoomSize(GardenRoom.RoomType.Room1x1);
+                UnityEngine.Object.Destroy(item.gameObject);
+            }
+        }
     }
 }

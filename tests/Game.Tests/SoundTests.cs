@@ -171,5 +171,16 @@ namespace Game.Tests
         {
             yield return routine;
         }
+
+        [Fact]
+        public void ASecondLoaderThatIsRefusedLeavesTheFirstInPlace()
+        {
+            game.SignIn();
+            var first = CriJalrirenLoader.Instance;
+
+            new CriJalrirenLoader().Dispose();
+
+            Assert.Same(first, CriJalrirenLoader.Instance);
+        }
     }
 }

@@ -259,11 +259,24 @@ namespace Game.Tests
                 // One fetched again is recorded with its hash alone, so it still counts as cached.
                 Assert.True(Player.Run((System.Collections.IEnumerator)fetch.Invoke(scene, new object[] { downloads.Take(1).ToList() })));
                 Assert.True(cached(downloads[0]));
+                // One that the server doesn't hold is not recorded, so the next start asks for it again.
+                Assert.True(Player.Run((System.Collections.IEnumerator)fetch.Invoke(scene, new object[] { new System.Collections.Generic.List<string> { "no_such_bundle" } })));
+                Assert.Null(Jalriren.HashUtil.ReadHash128(cache, "no_such_bundle"));
             }
             finally
             {
                 UnityEngine.Object.Destroy(scene.gameObject);
             }
+        }
+
+        [Fact]
+        public void AnHttpErrorStatusReachesTheCallerAsAnError()
+        {
+            game.SignIn();
+
+            var error = Assert.ThrowsAny<Exception>(() => GameFixture.Await(App.loader.GetJsonPromise<BaseVO>("/api/no_such_path")));
+
+            Assert.Contains("404", error.Message);
         }
     }
 }

@@ -249,5 +249,14 @@ namespace Game.Tests
                 App.core.player.name = name;
             }
         }
+
+        [Fact]
+        public void ASlashBeforeTheRubyStaysInTheText()
+        {
+            var ruby = GameFixture.Prefab(typeof(Shared.Ruby)).GetComponent<Shared.Ruby>();
+
+            Assert.Equal("1/2の漢字", ruby.Init("1/2の[漢字/かんじ]"));
+            Object.Destroy(ruby.gameObject);
+        }
     }
 }
