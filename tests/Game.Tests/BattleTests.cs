@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 12: battle and battle result.</summary>
+    /// <summary>Battle and battle result.</summary>
     [Collection("game")]
     public class BattleTests
     {

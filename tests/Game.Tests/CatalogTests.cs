@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 19: the catalog (units, weapons, enemies, stories, regions) and its rewards.</summary>
+    /// <summary>The catalog (units, weapons, enemies, stories, regions) and its rewards.</summary>
     [Collection("game")]
     public class CatalogTests
     {

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 8 and 9: decks and auto organise, items and item dungeons.</summary>
+    /// <summary>Decks and auto organise, items and item dungeons.</summary>
     [Collection("game")]
     public class DeckItemTests
     {

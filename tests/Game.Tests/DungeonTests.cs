@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 10 and 11: dungeons, and multi-play rooms over Faye.</summary>
+    /// <summary>Dungeons, and multi-play rooms over Faye.</summary>
     [Collection("game")]
     public class DungeonTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 20: the garden.</summary>
+    /// <summary>The garden.</summary>
     [Collection("game")]
     public class GardenTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 5: home, login bonus, presents, achievements and settings.</summary>
+    /// <summary>Home, login bonus, presents, achievements and settings.</summary>
     [Collection("game")]
     public class HomeTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 14 and 15: gacha, shops and the daily shop, in-app purchases.</summary>
+    /// <summary>Gacha, shops and the daily shop, in-app purchases.</summary>
     [Collection("game")]
     public class ShopTests
     {

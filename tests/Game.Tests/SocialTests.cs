@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 16, 17 and 18: friends, chat and profile.</summary>
+    /// <summary>Friends, chat and profile.</summary>
     [Collection("game")]
     public class SocialTests
     {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 21 and 22: sound over the CRI stand-in, and the development login scene.</summary>
+    /// <summary>Sound over the CRI stand-in, and the development login scene.</summary>
     [Collection("game")]
     public class SoundTests
     {

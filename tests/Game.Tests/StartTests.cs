@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Jobs 1 to 4: start and sign-in, account transfer, tutorial, asset download.</summary>
+    /// <summary>Start and sign-in, account transfer, tutorial, asset download.</summary>
     [Collection("game")]
     public class StartTests
     {

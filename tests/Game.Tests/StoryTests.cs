@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
-    /// <summary>Job 13: story and episodes, and the rules in StoryUtil and EpisodeUtil that the playback rests on.</summary>
+    /// <summary>Story and episodes, and the rules in StoryUtil and EpisodeUtil that the playback rests on.</summary>
     [Collection("game")]
     public class StoryTests
     {

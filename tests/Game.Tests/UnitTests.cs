@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 6: units.</summary>
+    /// <summary>Units.</summary>
     [Collection("game")]
     public class UnitTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>Job 7: weapons (list, enhance, combine, exchange, lock) and the list's rules.</summary>
+    /// <summary>Weapons (list, enhance, combine, exchange, lock) and the list's rules.</summary>
     [Collection("game")]
     public class WeaponTests
     {
