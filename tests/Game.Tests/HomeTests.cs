@@ -222,5 +222,33 @@ namespace Game.Tests
                 Assert.Null(GameFixture.Run(App.proxy.player.Init));
             }
         }
+
+        /// <summary>A tap on the backdrop closes the menu; opened again at once, it keeps its buttons shown.</summary>
+        [Fact]
+        public void TheMenuOpenedAgainRightAfterItClosesKeepsItsButtons()
+        {
+            game.SignIn();
+            App.core.player.story = new StoryVO(); // the story progress, which the seed player has not begun
+            var go = GameFixture.Prefab(typeof(GlobalMenuLayer), typeof(Animator));
+            go.GetComponent<GlobalMenuLayer>().Init();
+            var toggle = go.FindDeep<Toggle>("menuButton");
+            try
+            {
+                toggle.isOn = true;
+                StandInHost.PumpFrame();
+                go.FindDeep<Button>("modal").onClick.Invoke();
+                toggle.isOn = true;
+                for (var i = 0; i < 3; i++)
+                {
+                    StandInHost.PumpFrame();
+                }
+
+                Assert.True(go.FindDeep("buttons").activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+        }
     }
 }
