@@ -430,9 +430,8 @@ namespace Scenes.Weapon
                     {
                         StartCoroutine(UpdateScene(showVO));
                     }).Catch(ShowError);
-                    // Clip 9 plays on success and clip 8 on failure.
-                    if (vo.succeeded) { ((CriHandlerBase)sound).Play(9); }
-                    else { ((CriHandlerBase)sound).Play(8); }
+                    if (vo.succeeded) { sound.Play(CriConsts.Jingle.EnhanceSuccess); }
+                    else { sound.Play(CriConsts.Jingle.EnhanceFailure); }
                     
 
                     // The promise returned here chains into Done, so the menu button comes back
