@@ -303,18 +303,18 @@ namespace Scenes.Garden
 					case GardenActionType.EntireWall:
 
 						// Walls sort at 28, below seats and normal items at 30.
-						orderValue = 28;
+						orderValue = (int)GardenOrderType.WallSprite;
 						break;
 					case GardenActionType.LowSeat:
 					case GardenActionType.HighSeat:
 					case GardenActionType.TwoSeat:
 
-						orderValue = 30;
+						orderValue = (int)GardenOrderType.Sprite;
 						break;
 					case GardenActionType.Normal:
 					case GardenActionType.Unit:
 
-						orderValue = 30;
+						orderValue = (int)GardenOrderType.Sprite;
 						break;
 					case GardenActionType.Floor:
 					case GardenActionType.Bed:

@@ -68,8 +68,8 @@ namespace Scenes.Garden
 				case GardenActionType.Wall:
 				case GardenActionType.EntireWall:
 					// Walls draw at order 28, below the 30 used by seats and normal objects.
-					rs.Each(sr => sr.sortingOrder = 28);
-					defaultSortingOrder = 28;
+					rs.Each(sr => sr.sortingOrder = (int)GardenOrderType.WallSprite);
+					defaultSortingOrder = (int)GardenOrderType.WallSprite;
 					break;
 
 				case GardenActionType.Floor:
@@ -90,7 +90,7 @@ namespace Scenes.Garden
 				case GardenActionType.LowSeat:
 					rs.Each(sr =>
 					{
-						sr.sortingOrder = 30;
+						sr.sortingOrder = (int)GardenOrderType.Sprite;
 
 						// Sprites under Forward are pushed 0.2 one way along z and all others 0.2
 						// the other way, so the seat art sits on opposite sides in the two
@@ -103,19 +103,19 @@ namespace Scenes.Garden
 
 					collision.GetComponent<MeshRenderer>().enabled = false;
 
-					defaultSortingOrder = 30;
+					defaultSortingOrder = (int)GardenOrderType.Sprite;
 					break;
 
 				case GardenActionType.HighSeat:
 				case GardenActionType.TwoSeat:
-					rs.Each(sr => sr.sortingOrder = 30);
+					rs.Each(sr => sr.sortingOrder = (int)GardenOrderType.Sprite);
 					collision.GetComponent<MeshRenderer>().enabled = false;
-					defaultSortingOrder = 30;
+					defaultSortingOrder = (int)GardenOrderType.Sprite;
 					break;
 
 				case GardenActionType.Normal:
-					rs.Each(sr => sr.sortingOrder = 30);
-					defaultSortingOrder = 30;
+					rs.Each(sr => sr.sortingOrder = (int)GardenOrderType.Sprite);
+					defaultSortingOrder = (int)GardenOrderType.Sprite;
 					break;
 			}
 

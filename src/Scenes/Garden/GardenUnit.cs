@@ -69,7 +69,7 @@ public class GardenUnit : GardenItem {
         collision.transform.localScale = new Vector3(1f, 0.0625f, 1f);
         moveHandler.transform.localScale = new Vector3(1f, 0.75f, 1f);
 
-        defaultSortingOrder = 30;
+        defaultSortingOrder = (int)GardenOrderType.Sprite;
 
         ShowNamePlates(false);
     }
@@ -176,16 +176,16 @@ public class GardenUnit : GardenItem {
         base.SetSpriteRendererColor(col, orderType);
         switch (orderType) {
         case GardenOrderType.Conflict:
-            collision.GetComponent<MeshRenderer>().sortingOrder = 90;
-            gameObject.FindDeep<MeshRenderer>("Forward").sortingOrder = 100;
+            collision.GetComponent<MeshRenderer>().sortingOrder = (int)GardenOrderType.ConflictCollision;
+            gameObject.FindDeep<MeshRenderer>("Forward").sortingOrder = (int)GardenOrderType.Conflict;
             break;
         case GardenOrderType.Target:
-            collision.GetComponent<MeshRenderer>().sortingOrder = 25;
-            gameObject.FindDeep<MeshRenderer>("Forward").sortingOrder = 95;
+            collision.GetComponent<MeshRenderer>().sortingOrder = (int)GardenOrderType.Collision;
+            gameObject.FindDeep<MeshRenderer>("Forward").sortingOrder = (int)GardenOrderType.Target;
             break;
         default:
-            collision.GetComponent<MeshRenderer>().sortingOrder = 25;
-            gameObject.FindDeep<MeshRenderer>("Forward").sortingOrder = 30;
+            collision.GetComponent<MeshRenderer>().sortingOrder = (int)GardenOrderType.Collision;
+            gameObject.FindDeep<MeshRenderer>("Forward").sortingOrder = (int)GardenOrderType.Sprite;
             break;
         }
     }
