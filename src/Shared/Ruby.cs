@@ -97,7 +97,7 @@ namespace Shared
         public void PlaceRuby(Text text)
         {
             TextGenerator textGen = new TextGenerator();
-            var testorChars = text.text.ToCharArray();
+            var textChars = text.text.ToCharArray();
             // Uses the Text's own settings so the cursor positions match what is rendered.
             TextGenerationSettings generationSettings = text.GetGenerationSettings(rect.sizeDelta);
 
@@ -108,8 +108,8 @@ namespace Shared
             foreach (RubyData ruby in rubyData)
             {
                 // 範囲外判定
-                if (testorChars.Count() < ruby.start ) continue;
-                if (testorChars.Count() < ruby.end ) continue;
+                if (textChars.Count() < ruby.start ) continue;
+                if (textChars.Count() < ruby.end ) continue;
 
                 // 既に表示されいるか判定
                 if (rubys.Count(r => r.name == ruby.dataName) > 0) continue;

@@ -32,14 +32,14 @@ namespace Scenes.Garden
         /// </summary>
         public void Show()
         {
-            var vvvs = vos
+            var avatarRows = vos
                 .Select((vo, i) => new { vo, i })
                 .GroupBy(v => v.i / colNum)
                 .Select(g => g.Select(v => v.vo).ToList())
                 .ToList();
 
             tableData = 
-                vvvs.Select(avatarVOs => new AvatarListInfo(unitVO, avatarVOs, assets, onClick)).ToList();
+                avatarRows.Select(avatarVOs => new AvatarListInfo(unitVO, avatarVOs, assets, onClick)).ToList();
 
             UpdateContents(true);
         }

@@ -252,8 +252,8 @@ namespace Scenes.Home
                 // Clears earlier effects so only one season effect is ever parented to the layer.
                 particleLayer.gameObject.RemoveAll();
                 GameObject season = sceneAssets.Find<GameObject>(vo.season.effect_path);
-                GameObject hoge = GameObject.Instantiate(season);
-                hoge.transform.SetParent(particleLayer, false);
+                GameObject seasonEffect = GameObject.Instantiate(season);
+                seasonEffect.transform.SetParent(particleLayer, false);
             }
 
             playerInfo.Init(() =>
