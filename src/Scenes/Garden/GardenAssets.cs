@@ -279,8 +279,7 @@ namespace Scenes.Garden
 			var itemIds = vo.garden_objects.Where(o => o.product_code != 0).Select(o => o.product_code).Distinct();
 			var itemMasters = App.core.itemMasters;
 			var items = itemIds.Select(p => itemMasters.FirstOrDefault(i => i.code == p)).Where(i => i != null);
-			var results = items.Select(i => ItemMasterVO.IconPath(i.graphic_code)).Distinct();
-			return results;
+			return items.Select(i => ItemMasterVO.IconPath(i.graphic_code)).Distinct();
 		}
 
 		private static IEnumerable<string> BuildUpgradableItemIconNames(GardenVO vo)

@@ -163,8 +163,7 @@ namespace Scenes.Garden
         /// </summary>
         static Vector3 GetAnimStartPos(GardenItem bed, GardenItem.OccupiedState occupiedState)
         {
-            var pos = bed.transform.localPosition;
-            return pos;
+            return bed.transform.localPosition;
         }
     }
 }

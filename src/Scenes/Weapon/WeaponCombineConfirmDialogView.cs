@@ -44,7 +44,7 @@ namespace Scenes.Weapon {
           weaponCellView.HideName();
           weaponCellView.HideCanEvolve();
           // 素材1枚でもレアリティが★4以上の武器が含まれるならフラグを立てる
-          if ((int)materialWeaponVOs[i].rarity_type > 3) { containsRare = true; }
+          if (materialWeaponVOs[i].rarity_type > 3) { containsRare = true; }
         }
         else {
           weaponCellView.gameObject.SetActive(false);
