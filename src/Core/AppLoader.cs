@@ -308,20 +308,20 @@ namespace Core
         if (!entry.Key.ToLower().Equals("set-cookie"))
           continue;
 
-        string tmp1 = string.Empty;
-        string tmp2 = string.Empty;
+        string cookie = string.Empty;
+        string separator = string.Empty;
         string[] arrSetCookieResponse = entry.Value.Split(new string[] { "; " }, StringSplitOptions.None);
         foreach (string str in arrSetCookieResponse)
         {
           if (str.StartsWith("path=", StringComparison.Ordinal))
             continue;
-          tmp1 = tmp1 + tmp2 + str;
-          tmp2 = "; ";
+          cookie = cookie + separator + str;
+          separator = "; ";
         }
         // A header holding only path= clears every stored header, including the cookie.
-        if (tmp1.Length > 0)
+        if (cookie.Length > 0)
         {
-          htHeader["Cookie"] = tmp1;
+          htHeader["Cookie"] = cookie;
           continue;
         }
         htHeader.Clear();

@@ -650,7 +650,7 @@ namespace Scenes.Battle
             int i = 0;
 
             float r = 0;
-            float pi = 0f;
+            float angle = 0f;
             foreach (var d in damages)
             {
                 // Uses pooled animators collected in Init; more hits than pooled animators throws,
@@ -676,7 +676,7 @@ namespace Scenes.Battle
 
                 // The angle always advances by 45 to 90 degrees, so consecutive hit numbers land
                 // in different directions around the enemy.
-                pi += UnityEngine.Random.Range(Mathf.PI / 4f, Mathf.PI / 2f);
+                angle += UnityEngine.Random.Range(Mathf.PI / 4f, Mathf.PI / 2f);
 
                 if (i != 0)
                 {
@@ -686,7 +686,7 @@ namespace Scenes.Battle
                     r = (r + UnityEngine.Random.Range(50f, 80f)) % 120f;
                 }
 
-                var vec = new Vector2(r * Mathf.Cos(pi), r * Mathf.Sin(pi));
+                var vec = new Vector2(r * Mathf.Cos(angle), r * Mathf.Sin(angle));
                 damage.transform.parent.GetComponent<RectTransform>().anchoredPosition = vec;
                 damage.transform.localScale = d.critical_flg ? Vector3.one : new Vector3(0.8f, 0.8f, 1);
 

@@ -1056,8 +1056,8 @@ namespace Scenes.Dungeon
                 return true;
             }
             // The lookup uses the cached item list, which item use keeps current.
-            var hasItem = items.Find((item) => item.code == dungeon.require_item.code);
-            return hasItem != null && !(hasItem.num < dungeon.require_item.num);
+            var heldItem = items.Find((item) => item.code == dungeon.require_item.code);
+            return heldItem != null && !(heldItem.num < dungeon.require_item.num);
         }
 
         /// <summary>
