@@ -140,24 +140,20 @@ namespace Scenes.Deck
 		}
 
 		/// <summary>
-		/// Returns the colour for a rise when afterVal is larger, a second colour for a drop, and
-		/// all bits set when the values are equal.
+		/// Returns pink for a rise when afterVal is larger, sky blue for a drop, and white when the
+		/// values are equal.
 		/// </summary>
 		public uint GetColor(int beforeVal, int afterVal)
 		{
 			if (beforeVal < afterVal)
 			{
-				// The channels are packed from the highest byte down (shifts 24, 16, 8, 0). The
-				// long casts keep 255 << 24 from overflowing a signed int before the final cast to
-				// uint.
-				return (uint)((long)255 << 24 | (long)187 << 16 | (long)204 << 8 | (long)255 << 0);
+				return AppConst.ColorPink;
 			}
 			else if (beforeVal > afterVal)
 			{
-				return (uint)((long)136 << 24 | (long)187 << 16 | (long)255 << 8 | (long)255 << 0);
+				return AppConst.ColorSkyBlue;
 			}
-			// Equal values return every bit set.
-			return uint.MaxValue;
+			return AppConst.ColorWhite;
 		}
 
 		public void Show()
