@@ -197,7 +197,7 @@ namespace Scenes.Battle
         public void SetCountDown(int duration)
         {
             count = duration;
-            countDown.SetNum((int)count, 4291517951u);
+            countDown.SetNum((int)count, Shared.Number.yellow);
             countDown.gameObject.SetActive(true);            
         }
 
@@ -217,7 +217,7 @@ namespace Scenes.Battle
             {
                 // Once count drops to zero or below, the next frame hides the number.
                 count -= Time.unscaledDeltaTime;
-                countDown.SetNum((int)count, 4291517951u);
+                countDown.SetNum((int)count, Shared.Number.yellow);
             }
             else if (countDown.isActiveAndEnabled)
             {

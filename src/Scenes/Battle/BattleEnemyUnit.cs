@@ -592,7 +592,7 @@ namespace Scenes.Battle
             damageAnim.gameObject.SetActive(true);
 
             var damageText = damageAnim.GetComponent<Number>();
-            damageText.SetNum(a_damage.damage, a_damage.critical_flg ? 0xFFDE00FFu : 0xF0F0F0FFu);
+            damageText.SetNum(a_damage.damage, a_damage.critical_flg ? Number.critical_damage : Number.damage);
 
             // Priority is critical, then combination attack, then normal; a critical hit in a
             // combination attack plays the critical animation.
@@ -658,7 +658,7 @@ namespace Scenes.Battle
                 var damage = this.damages[i];
                 damage.gameObject.SetActive(true);
                 var damageText = damage.GetComponentInChildren<Number>();
-                damageText.SetNum(d.damage, d.critical_flg ? 0xFFDE00FFu : 0xFFA337FFu);
+                damageText.SetNum(d.damage, d.critical_flg ? Number.critical_damage : Number.multi_damage);
 
                 string animName = string.Empty;
 
@@ -793,7 +793,7 @@ namespace Scenes.Battle
         {
             heal.gameObject.SetActive(true);
             var healText = heal.GetComponentInChildren<Number>();
-            healText.SetNum(a_heal.amount, 0xA4FF29FFu);
+            healText.SetNum(a_heal.amount, Number.heal);
 
             ShowEffect(effect);
 
@@ -925,7 +925,7 @@ namespace Scenes.Battle
 
             heal.gameObject.SetActive(true);
             var healText = heal.GetComponentInChildren<Number>();
-            healText.SetNum(regene.amount, 0xA4FF29FFu);
+            healText.SetNum(regene.amount, Number.heal);
 
             yield return null;
             yield return new WaitForAnimation(heal, 0, 1.0f);
@@ -962,7 +962,7 @@ namespace Scenes.Battle
             damage.Play("EnemyNormal", 0);
 
             var damageText = damage.GetComponentInChildren<Number>();
-            damageText.SetNum(poison.damage, 0xF0F0F0FFu);
+            damageText.SetNum(poison.damage, Number.damage);
 
             yield return null;
 

@@ -478,7 +478,7 @@ namespace Scenes.Battle
 			{
 				damage.gameObject.SetActive(true);
 				damage.Play("PlayerNormal", 0);
-				damage_num.SetNum(d, 0xF0F0F0FF, 0);
+				damage_num.SetNum(d, Number.damage, 0);
 				yield return null;
 				// The frame skipped above lets the animator enter the state that Play asked for.
 				// Without it, the wait could read the previous state and return at once.
@@ -529,7 +529,7 @@ namespace Scenes.Battle
 			var go = figurePrefab.AddPrefab(damage.gameObject);
 			var anim = go.GetComponent<Animator>();
 			var damage_num = go.GetComponent<Number>();
-			damage_num.SetNum(a_damage.damage, 0xF0F0F0FF, 0);
+			damage_num.SetNum(a_damage.damage, Number.damage, 0);
 			go.SetActive(true);
 			anim.Play("PlayerNormal", 0);
 			yield return null;
@@ -723,7 +723,7 @@ namespace Scenes.Battle
 			ShowEffect(effect);
 			heal.gameObject.SetActive(true);
 			var healText = heal.GetComponentInChildren<Shared.Number>();
-			healText.SetNum(regene.amount, 0xA4FF29FF, 0);
+			healText.SetNum(regene.amount, Number.heal, 0);
 			yield return null;
 			yield return new WaitForAnimation(heal, 0, 1f);
 			heal.gameObject.SetActive(false);
@@ -739,7 +739,7 @@ namespace Scenes.Battle
 			damage.gameObject.SetActive(true);
 			damage.Play("PlayerNormal", 0);
 			var damageText = damage.GetComponentInChildren<Shared.Number>();
-			damageText.SetNum(poison.damage, 0xF0F0F0FF, 0);
+			damageText.SetNum(poison.damage, Number.damage, 0);
 			yield return null;
 			// Hp drops one frame after the poison number appears, while the number animation is
 			// still running.
