@@ -511,8 +511,7 @@ namespace Jalriren.Cri
 
 		public CriAtomSource AddSource()
 		{
-			var source = _sourceParent.AddComponent<CriAtomSource>();
-			return source;
+			return _sourceParent.AddComponent<CriAtomSource>();
 		}
 
 		/// <summary>

@@ -174,8 +174,7 @@ namespace Scenes.Episode
     public EpisodeCharaView Chara(string targetCode)
     {
       // Matched by GameObject name; null when nothing matches, which callers log and skip.
-      var chara = charas.FirstOrDefault(c => c.name == targetCode);
-      return chara;
+      return charas.FirstOrDefault(c => c.name == targetCode);
     }
   }
 }
