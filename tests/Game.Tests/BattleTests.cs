@@ -366,12 +366,7 @@ namespace Game.Tests
         [Fact]
         public void ASecondBuffShowsEachBuffOnceAndACureOfTheLastDebuffLeavesNoDebuffIcon()
         {
-            var icons = GameFixture.Prefab(typeof(IconAssets), typeof(BuffIconAsset)).GetComponent<IconAssets>();
-            var detail = GameFixture.Prefab(typeof(PlayerDetail)).GetComponent<PlayerDetail>();
-            GameFixture.SetField(typeof(PlayerDetail), detail, "buffPrefab", GameFixture.Prefab(typeof(BuffIcon)));
-            GameFixture.SetField(typeof(PlayerDetail), detail, "debuffPrefab", GameFixture.Prefab(typeof(BuffIcon)));
-            StandInHost.PumpFrame();
-            detail.Init(icons, null);
+            var detail = NewPlayerDetail();
             var buffs = new List<BuffInfo> { new BuffInfo(BuffType.AttackUp, 3) };
             detail.SetBuffInfo(buffs, 1);
             detail.SetDebuffInfo(new List<DebuffInfo> { new DebuffInfo(DebuffType.Poison, 3) }, 1);
@@ -390,29 +385,32 @@ namespace Game.Tests
         [Fact]
         public void SevenBuffsMakeTwoPagesOfIcons()
         {
+            var detail = NewPlayerDetail();
+            var left = detail.gameObject.FindDeep("leftArrow");
+            var right = detail.gameObject.FindDeep("rightArrow");
+
+            detail.SetBuffInfo(Enumerable.Range(0, 7).Select(i => new BuffInfo(BuffType.AttackUp, i + 2)).ToList(), 1);
+            StandInHost.PumpFrame();
+            Assert.True(right.activeSelf);
+            detail.OnClickRightArrow();
+            StandInHost.PumpFrame();
+            Assert.True(left.activeSelf);
+            Assert.False(right.activeSelf);
+
+            Object.Destroy(detail.gameObject);
+            StandInHost.PumpFrame();
+        }
+
+        /// <summary>The unit's detail panel with its icon prefabs, started as the battle starts it.</summary>
+        private static PlayerDetail NewPlayerDetail()
+        {
             var icons = GameFixture.Prefab(typeof(IconAssets), typeof(BuffIconAsset)).GetComponent<IconAssets>();
             var detail = GameFixture.Prefab(typeof(PlayerDetail)).GetComponent<PlayerDetail>();
             GameFixture.SetField(typeof(PlayerDetail), detail, "buffPrefab", GameFixture.Prefab(typeof(BuffIcon)));
             GameFixture.SetField(typeof(PlayerDetail), detail, "debuffPrefab", GameFixture.Prefab(typeof(BuffIcon)));
-            var left = new GameObject("left").AddComponent<Button>();
-            var right = new GameObject("right").AddComponent<Button>();
-            GameFixture.SetField(typeof(PlayerDetail), detail, "leftArrow", left);
-            GameFixture.SetField(typeof(PlayerDetail), detail, "rightArrow", right);
             StandInHost.PumpFrame();
             detail.Init(icons, null);
-
-            detail.SetBuffInfo(Enumerable.Range(0, 7).Select(i => new BuffInfo(BuffType.AttackUp, i + 2)).ToList(), 1);
-            StandInHost.PumpFrame();
-            Assert.True(right.gameObject.activeSelf);
-            detail.OnClickRightArrow();
-            StandInHost.PumpFrame();
-            Assert.True(left.gameObject.activeSelf);
-            Assert.False(right.gameObject.activeSelf);
-
-            Object.Destroy(detail.gameObject);
-            Object.Destroy(left.gameObject);
-            Object.Destroy(right.gameObject);
-            StandInHost.PumpFrame();
+            return detail;
         }
     }
 }
