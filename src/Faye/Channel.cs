@@ -11,7 +11,7 @@ namespace Faye {
 		public const string DISCONNECT = "/meta/disconnect";
 
 		private string _name;
-		private Subscription _subscription;
+		private List<Subscription> _subscriptions = new List<Subscription>();
 
 		public Channel( string name ) {
 			_name = name;
@@ -27,22 +27,23 @@ namespace Faye {
 		}
 
 		public void Bind( Subscription subscription ) {
-			_subscription = subscription;
+			_subscriptions.Add( subscription );
 		}
 
 		public void Unbind() {
-			_subscription = null;
+			_subscriptions.Clear();
 		}
 
 		public bool Unused() {
-			return _subscription == null;
+			return _subscriptions.Count == 0;
 		}
 
 		public void Trigger( JsonData message ) {
-			if( _subscription.callback == null ) {
-				return;
+			foreach( var subscription in _subscriptions.ToList() ) {
+				if( subscription.callback != null ) {
+					subscription.callback( message );
+				}
 			}
-			_subscription.callback( message );
 		}
 
 		public class Set {
