@@ -162,15 +162,17 @@ namespace Faye
 			this._socket.Log.Output = delegate (WebSocketSharp.LogData _, string data) {
 				Debug.LogError(data.ToString());
 			};
-			this._socket.OnOpen += delegate (object sender, EventArgs e) {
+			// The socket raises its events on its own thread; each one is handed to the main thread
+			// (Timer runs its callbacks from Update), where sends and the dispatcher also run.
+			this._socket.OnOpen += delegate (object sender, EventArgs e) { Timer.FromSeconds(0, delegate {
 				this._state = State.CONNECTED;
 				this._everConnected = true;
 				this.Ping();
 				// Queued sends run in order once the socket opens; the list is cleared only on
 				// close or error.
 				foreach (Action callback in this._sendCallbacks) callback();
-			};
-			this._socket.OnMessage += delegate (object sender, DataEventArgs e) {
+			}); };
+			this._socket.OnMessage += delegate (object sender, DataEventArgs e) { Timer.FromSeconds(0, delegate {
 				string data = e.Data;
 				
 				JsonData json = JsonMapper.ToObject(data);
@@ -199,7 +201,7 @@ namespace Faye
 				}
 
 				
-			};
+			}); };
 
 			bool closed = false;
 
@@ -232,10 +234,10 @@ namespace Faye
 			};
 
 			this._socket.OnClose += delegate (object sender, CloseEventArgs e) { 
-				onCloseAndErrorCallbak();
+				Timer.FromSeconds(0, onCloseAndErrorCallbak);
 			};
 			this._socket.OnError += delegate (object sender, MessageEventArgs e) { 
-				onCloseAndErrorCallbak();
+				Timer.FromSeconds(0, onCloseAndErrorCallbak);
 			};
 
 			this._socket.ConnectAsync();
