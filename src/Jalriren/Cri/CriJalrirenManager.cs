@@ -535,14 +535,13 @@ namespace Jalriren.Cri
 
 		void OnDestroy()
 		{
-			IsInitialized = false;
-
-			UnregisterAcf();
-
-			// A duplicate manager that lost in Awake still unregisters the ACF but leaves the
-			// shared members alone.
+			// A duplicate manager that lost in Awake leaves the shared state and the ACF alone.
 			if (Instance == this)
 			{
+				IsInitialized = false;
+
+				UnregisterAcf();
+
 				Destroy(_criAtom);
 				Destroy(_bgmHandler);
 
