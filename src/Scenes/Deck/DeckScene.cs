@@ -14,6 +14,7 @@ namespace Scenes.Deck
     {
         [SerializeField] public DeckView deckView;
         [SerializeField] DeckUnitSelector unitSelector;
+        [SerializeField] DeckSubUnitSelector subUnitSelector;
         [SerializeField] DeckWeaponSelector weaponSelector;
 
         [SerializeField] GameObject uiObject;
@@ -263,6 +264,7 @@ namespace Scenes.Deck
             deckView.Init(vo, this);
             bottomDeckPowerView.Init(vo);
             unitSelector.Init(this, vo, bottomDeckPowerView, OnClickCell);
+            subUnitSelector.Init(this, vo, bottomDeckPowerView, OnClickCell);
             weaponSelector.Init(this, vo, bottomDeckPowerView, OnClickCell);
 
             ShowDeckHeader();
@@ -395,11 +397,11 @@ namespace Scenes.Deck
             return true;
         }
 
-        public void ShowSelectUnitHeader()
+        public void ShowSelectUnitHeader(DeckUnitSelector selector)
         {
             ShowTitle("式姫を選択", "デッキに加える式姫を選択します", () =>
             {
-                unitSelector.Hide();
+                selector.Hide();
                 uiObject.SetActive(false);
                 deckView.Show();
                 ShowDeckHeader();
@@ -451,7 +453,7 @@ namespace Scenes.Deck
 			App.layer.modal.ShowLoading();
 			StartCoroutine(LoadAllUnitAssets(deckView.decks, () =>
             {
-                ShowSelectUnitHeader();
+                ShowSelectUnitHeader(unitSelector);
                 deckView.Hide();
                 unitSelector.SetActive(true);
                 uiObject.SetActive(true);
@@ -461,9 +463,8 @@ namespace Scenes.Deck
         }
 
         /// <summary>
-        /// This only hides the deck view and shows the UI. No selector is shown and no header is
-        /// changed here. An empty main slot shows a warning instead, because a sub unit needs a
-        /// main unit.
+        /// Shows the sub unit picker in place of the deck view. An empty main slot shows a warning
+        /// instead, because a sub unit needs a main unit.
         /// </summary>
         public void OnChangeSubUnit(Core.VO.DeckUnitVO vo, Core.VO.UnitVO unitVO)
         {
@@ -471,8 +472,11 @@ namespace Scenes.Deck
             {
                 StartCoroutine(LoadAllUnitAssets(deckView.decks, () =>
                 {
+                    ShowSelectUnitHeader(subUnitSelector);
                     deckView.Hide();
+                    subUnitSelector.SetActive(true);
                     uiObject.SetActive(true);
+                    subUnitSelector.Show(vo, unitVO, deckView.currentDeck);
                 }));
             }
             else
