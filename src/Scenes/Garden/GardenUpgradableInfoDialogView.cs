@@ -120,9 +120,8 @@ namespace Scenes.Garden
 			var requireItemImages = new System.Collections.Generic.List<Sprite>();
 			foreach (var item in gradeMaster.require_items_info)
 			{
-				var icon = assets.sceneAssets.Find<Sprite>(item.icon_path);
-				if (icon != null)
-					requireItemImages.Add(icon);
+				// A missing icon keeps its slot as null, so the icons stay in step with the items.
+				requireItemImages.Add(assets.sceneAssets.Find<Sprite>(item.icon_path));
 			}
 
 			itemView.Init(scene, gardenVO.upgradable_items, gradeMaster, requireItemImages);

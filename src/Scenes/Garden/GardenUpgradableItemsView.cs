@@ -34,8 +34,7 @@ namespace Scenes.Garden
 					var num = (vo == null) ? 0 : vo.num;
 
 					requireItems[i].SetActive(true);
-					// Icons are matched by index, so this assumes none was skipped. A missing icon
-					// shifts the ones after it or runs past the end of the list.
+					// Icons are matched by index; a missing one is null in its own slot.
 					requireItems[i].PutItem(scene, requireItemVOs[i], itemIcons[i], num);
 				}
 				else

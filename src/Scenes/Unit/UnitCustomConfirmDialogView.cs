@@ -46,13 +46,13 @@ namespace Scenes.Unit
         public void Show(UnitCustomMasterVO vo, CurrencyVO currency, SceneAssets assets)
         {
             customName.text = vo.name;
-            // Icons missing from the assets are skipped, so the sprite list can be shorter than
-            // require_items and indexes then shift.
+            // Icons missing from the assets stay as null in their slots, so the sprite list keeps
+            // in step with require_items.
             List<Sprite> sprites = new List<Sprite>();
             foreach (var item in vo.require_items)
             {
                 Sprite sprite = assets.Find<Sprite>(item.icon_path);
-                if (sprite != null) sprites.Add(sprite);
+                sprites.Add(sprite);
             }
             itemsView.Show(vo, sprites);
             currencyView.Init(currency);

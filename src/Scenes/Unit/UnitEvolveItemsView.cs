@@ -71,8 +71,7 @@ namespace Scenes.Unit
           var found = itemVOs.Find(vo => vo.code == evolveItemVOs[i].code);
           int num = found == null ? 0 : found.num;
           requireItems[i].SetActive(true);
-          // Icons are matched by index, so a missing sprite shifts later icons onto the wrong
-          // items.
+          // Icons are matched by index; a missing one is null in its own slot.
           requireItems[i].PutItem(evolveItemVOs[i], itemIcons[i], scene, num);
         }
         else

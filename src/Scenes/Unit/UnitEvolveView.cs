@@ -67,12 +67,8 @@ namespace Scenes.Unit
       var icons = new List<Sprite>();
       foreach (ItemVO v in vo.evolve_items)
       {
-        var sprite = assets.Find<Sprite>(v.icon_path);
-        // Items without a loaded icon are skipped, so the list can be shorter than the item list.
-        if (sprite != null)
-        {
-          icons.Add(sprite);
-        }
+        // An item without a loaded icon keeps its slot as null, so the list stays in step.
+        icons.Add(assets.Find<Sprite>(v.icon_path));
       }
       itemsView.PutUnit(vo, icons, prefab);
     }

@@ -251,11 +251,9 @@ namespace Scenes.Weapon
                 // 素材表示
                 foreach (ItemVO item in master.item_infos)
                 {
+                    // A missing icon stays as null in its slot, so the icons keep in step with the items.
                     Sprite itemIcon = sceneAssets.Find<Sprite>(item.icon_path);
-                    if (itemIcon != null)
-                    {
-                        spriteList.Add(itemIcon);
-                    }
+                    spriteList.Add(itemIcon);
                 }
 
                 // 所持アイテム数表示
