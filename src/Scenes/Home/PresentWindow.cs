@@ -259,10 +259,11 @@ namespace Scenes.Home {
 		void ShowResult(PresentsResVO vo, PresentVO present) {
 			App.layer.modal.OpenConfirmWindow("受取", present.title + "を受け取りました。", w => {
 				w.Close(() => {
-					SetData(vo);
 					UpdatePlayerInfo(vo);
 					App.layer.modal.HideLoading();
+					// The list is built once the reward icons of the presents it now holds are loaded.
 					LoadAssets(vo, () => {
+						SetData(vo);
 						UpdateTabsAlert(vo);
 					});
 				});
@@ -285,10 +286,11 @@ namespace Scenes.Home {
 
 			App.layer.modal.OpenConfirmWindow("一括受取", text, w => {
 				w.Close(() => {
-					SetData(vo);
 					UpdatePlayerInfo(vo);
 					App.layer.modal.HideLoading();
+					// The list is built once the reward icons of the presents it now holds are loaded.
 					LoadAssets(vo, () => {
+						SetData(vo);
 						UpdateTabsAlert(vo);
 					});
 				});
