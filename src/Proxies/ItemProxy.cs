@@ -24,8 +24,7 @@ namespace Proxies
         }
 
         /// <summary>
-        /// Unwraps the items list. Only Done is attached, so a failed request never settles the
-        /// returned promise.
+        /// Unwraps the items list; a failed request rejects the returned promise.
         /// </summary>
         public Promise<List<ItemMasterVO>> Masters()
         {
@@ -34,12 +33,12 @@ namespace Proxies
                 "/api/items/masters", null, true
             ).Done((vo) => {
                 promise.Resolve(vo.items);
-            });
+            }).Catch(promise.Reject);
 			return promise;
 		}
 
 		/// <summary>
-		/// itemCode goes in the query as item_code. The new promise settles only on success.
+		/// itemCode goes in the query as item_code. A failed request rejects the new promise.
 		/// </summary>
 		public Promise<List<Core.VO.DungeonVO>> DungeonList(int itemCode) {
 			Dictionary<string, string> param = new Dictionary<string, string> ();
@@ -49,7 +48,7 @@ namespace Proxies
 			orgPromise.Done((Core.VO.DungeonsVO vo)=>{
 				newPromise.Resolve(vo.dungeons);
 
-			});
+			}).Catch(newPromise.Reject);
 			return newPromise;
 		}
 
