@@ -291,8 +291,7 @@ namespace Scenes.Dungeon
 
         /// <summary>
         /// Does nothing when reward.num is 0 or less, leaving the cell hidden from the reset. A gem
-        /// clear reward hides its icon cell but still gets the background, number and Show calls.
-        /// Activate is passed true while the dungeon is uncleared.
+        /// clear reward hides the cell. Activate is passed true while the dungeon is uncleared.
         /// </summary>
         private void ShowRewardCell(Core.VO.RewardVO reward, Sprite rewardIcon, bool activete)
         {
@@ -302,7 +301,7 @@ namespace Scenes.Dungeon
                 {
                     case Core.RewardType.QuestClearRewardGem:
                         rewardCell.Hide();
-                        break;
+                        return;
                     case Core.RewardType.Unit:
                     case Core.RewardType.Item:
                     case Core.RewardType.Armor:
