@@ -21,6 +21,8 @@ namespace Scenes.Garden
         {
             this.unitVO = unitVO;
             this.vos = vos;
+            // A choice left from an earlier opening is cleared, so no slot shows as picked.
+            vos.ForEach(vo => vo.selected = false);
             this.colNum = colNum;
             this.assets = assets;
             this.onClick = onClick;
