@@ -436,6 +436,7 @@ namespace Scenes.Weapon
 					selectView.UpdateWeaponVO(weaponVO);
 					selectView.RemoveMaterailWeapons();
 					putExpView.UpdateWeaponVO(weaponVO);
+					putBodyView.Init(weaponVO, OnClickShowConfirmButton);
 					putBodyView.UpdateSelectedWeapons();
 				});
 		}
