@@ -30,10 +30,13 @@ namespace Game.Tests
             var received = new List<JsonData>();
             var subscription = App.proxy.faye.client.Subscribe(Channel, received.Add);
             Assert.True(Player.PumpUntil(() => subscription.subscribed));
+            // A second listener on the subscribed channel is added beside the first.
+            var alsoReceived = new List<JsonData>();
+            App.proxy.faye.client.Subscribe(Channel, alsoReceived.Add);
 
             Assert.True(PublishFromAnotherClient("hello"));
 
-            Assert.True(Player.PumpUntil(() => received.Count > 0));
+            Assert.True(Player.PumpUntil(() => received.Count > 0 && alsoReceived.Count > 0));
             Assert.Equal(Channel, (string)received[0]["channel"]);
             Assert.Equal("hello", (string)received[0]["data"]["text"]);
 

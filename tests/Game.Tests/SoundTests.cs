@@ -173,7 +173,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ASecondLoaderThatIsRefusedLeavesTheFirstInPlace()
+        public void ASecondLoaderOrManagerThatIsRefusedLeavesTheFirstInPlace()
         {
             game.SignIn();
             var first = CriJalrirenLoader.Instance;
@@ -181,6 +181,14 @@ namespace Game.Tests
             new CriJalrirenLoader().Dispose();
 
             Assert.Same(first, CriJalrirenLoader.Instance);
+
+            Assert.True(Player.Run(App.cri.WaitForIdle()));
+            var second = new GameObject("SecondCri");
+            second.AddComponent<CriJalrirenManager>();
+            Object.Destroy(second);
+            Assert.True(Player.PumpUntil(() => second == null));
+
+            Assert.True(CriJalrirenManager.IsInitialized);
         }
     }
 }
