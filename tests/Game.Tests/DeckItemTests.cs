@@ -123,6 +123,10 @@ namespace Game.Tests
             Assert.Equal(DungeonVO.DungeonType.Main, dungeons[0].dungeon_type);
             Assert.Equal(AttrType.Green, dungeons[1].enemy_attribute_type);
             Assert.Equal(15, dungeons[1].stamina);
+
+            // An item the server has no dungeon list for reaches the caller as an error.
+            var error = Assert.ThrowsAny<Exception>(() => GameFixture.Await(App.proxy.item.DungeonList(999)));
+            Assert.Equal("アイテムが見つかりません。", error.Message);
         }
 
         [Fact]
@@ -217,6 +221,52 @@ namespace Game.Tests
             {
                 UnityEngine.Object.Destroy(go);
                 UnityEngine.Object.Destroy(scene.gameObject);
+            }
+        }
+
+        [Fact]
+        public void TheSubUnitButtonOfASlotWithAMainUnitOpensTheSubUnitPicker()
+        {
+            game.SignIn();
+            var decks = GameFixture.Await(App.proxy.deck.Get());
+            var go = GameFixture.Prefab(typeof(DeckScene));
+            var deck = GameFixture.Prefab(typeof(DeckView), typeof(DeckAssets), typeof(UnitIconAssets));
+            try
+            {
+                // The scene as its prefab holds it: the header under the screen area, the unit
+                // pickers' lists with their scroll content and row, their sort dialogs with labels.
+                var scene = go.GetComponent<DeckScene>();
+                scene.deckView = deck.GetComponent<DeckView>();
+                var screen = new GameObject("ScreenArea");
+                screen.transform.SetParent(go.transform, false);
+                var header = GameFixture.Prefab(typeof(SceneHeaderView));
+                header.name = "SceneHeader";
+                header.transform.SetParent(screen.transform, false);
+                foreach (var list in go.GetComponentsInChildren<UnitListParentView>())
+                {
+                    var content = new GameObject("Content");
+                    content.transform.SetParent(list.transform, false);
+                    list.gameObject.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
+                    GameFixture.SetField(typeof(UnitListChildView), list.gameObject.FindDeep("cellBase").AddComponent<UnitListChildView>(), "cells", new List<UnitCellView>());
+                }
+                foreach (var sort in go.GetComponentsInChildren<UnitListSortDialogView>())
+                {
+                    GameFixture.SetField(typeof(UnitSortLabelAssets), sort.gameObject.AddComponent<UnitSortLabelAssets>(), "unitSortButtonLabels", Enumerable.Range(0, 10).Select(_ => new Sprite()).ToList());
+                }
+                scene.Init(decks);
+
+                // The third slot holds 雫 and no sub unit; its sub unit button.
+                deck.FindDeep("deckUnitCells2").FindDeep<Button>("subUnitButton").onClick.Invoke();
+                Assert.True(Player.PumpUntil(() => !deck.activeSelf));
+                Assert.Equal("式姫を選択", header.FindDeep<Text>("pageTitle").text);
+                // The sub unit picker lists the eleven units, five to a row.
+                var picker = go.GetComponentInChildren<DeckSubUnitSelector>();
+                Assert.Equal(3, picker.gameObject.FindDeep("Content").GetComponentsInChildren<UnitListChildView>().Length);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(deck);
+                UnityEngine.Object.Destroy(go);
             }
         }
 
