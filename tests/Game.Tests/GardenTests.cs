@@ -8,6 +8,7 @@ using Example;
 using Scenes.Garden;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -317,6 +318,46 @@ namespace Game.Tests
             finally
             {
                 UnityEngine.Object.Destroy(sceneGO);
+            }
+        }
+
+        [Fact]
+        public void ARequiredItemWithoutAnIconLeavesTheNextItemsIconInItsOwnSlot()
+        {
+            game.SignIn();
+            var vo = GameFixture.Await(App.proxy.garden.Get());
+            var rack = vo.garden_objects.Single(o => o.id == 13);
+            // A second required item whose icon is loaded, after the first whose icon is not.
+            var whetstone = new ItemVO { code = 702, name = "砥石", graphic_code = "item_702", required_num = 1 };
+            vo.garden_object_grade_masters[0].require_items_info.Add(whetstone);
+            var sceneGO = GameFixture.Prefab(typeof(GardenAssets));
+            var dialogGO = GameFixture.Prefab(typeof(GardenUpgradableInfoDialogView));
+            try
+            {
+                var scene = sceneGO.AddComponent<GardenScene>();
+                var whetstoneIcon = new Sprite { name = "item_702" };
+                scene.sceneAssets[whetstone.icon_path] = whetstoneIcon;
+                // The first two item slots get item cells with their icon assets, as the prefab holds them.
+                var cells = new List<Scenes.Item.ItemCellView>();
+                foreach (var slot in new[] { "itemView/requireItems0", "itemView/requireItems1" })
+                {
+                    var cell = GameFixture.Prefab(typeof(Scenes.Item.ItemCellView), typeof(Scenes.Item.ItemIconAssets));
+                    cell.transform.SetParent(dialogGO.transform.Find(slot), false);
+                    cells.Add(cell.GetComponent<Scenes.Item.ItemCellView>());
+                    GameFixture.SetField(typeof(GardenUpgradableRequireItemView), dialogGO.transform.Find(slot).GetComponent<GardenUpgradableRequireItemView>(), "itemCellView", cells.Last());
+                }
+                var dialog = dialogGO.GetComponent<GardenUpgradableInfoDialogView>();
+                dialog.Init(scene, vo);
+
+                dialog.Show(rack, sceneGO.GetComponent<GardenAssets>(), _ => { });
+
+                Assert.Null(cells[0].transform.Find("icon").GetComponent<Image>().sprite);
+                Assert.Same(whetstoneIcon, cells[1].transform.Find("icon").GetComponent<Image>().sprite);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(sceneGO);
+                UnityEngine.Object.Destroy(dialogGO);
             }
         }
 

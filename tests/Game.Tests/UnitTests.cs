@@ -106,6 +106,26 @@ namespace Game.Tests
             Assert.Equal(2, page.evolve_items.Single().required_num);
             Assert.True(page.unit.can_evolve);
 
+            // The first required item's icon is not in the assets; the second item keeps its own icon.
+            var go = GameFixture.Prefab(typeof(UnitEvolveView));
+            try
+            {
+                // The rarity marks hold Fill and Glow images, as the prefab does.
+                foreach (var blank in go.GetComponentsInChildren<Image>(true).Where(i => i.name.Contains("EvolveBlanks")))
+                {
+                    new GameObject("Fill").AddComponent<Image>().transform.SetParent(blank.transform, false);
+                    new GameObject("Glow").AddComponent<Image>().transform.SetParent(blank.transform, false);
+                }
+                page.evolve_items.Insert(0, new ItemVO { code = 11, graphic_code = "i11" });
+                var icon = new Sprite { name = "i10" };
+                go.GetComponent<UnitEvolveView>().Init(null, page, new Scenes.SceneAssets { [page.evolve_items[1].icon_path] = icon });
+                Assert.Same(icon, go.transform.Find("itemsView/requireItems1/itemCellView/icon").GetComponent<Image>().sprite);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+
             var vo = GameFixture.Await(App.proxy.unit.Evolve(1));
             Assert.Equal("POST", game.server.LastRequest("/api/units/1/evolve").method);
             Assert.Equal(1, vo.unit.id);
@@ -176,6 +196,46 @@ namespace Game.Tests
             finally
             {
                 game.User.state.Remove("units");
+            }
+        }
+
+        [Fact]
+        public void TheOutfitPickerShownAgainMarksNoOutfitAsPicked()
+        {
+            var go = new GameObject("AvatarList");
+            var row = GameFixture.Prefab(typeof(Scenes.Garden.AvatarListChildView));
+            var assets = new GameObject("GardenAssets").AddComponent<Scenes.Garden.GardenAssets>();
+            try
+            {
+                // Rows of one outfit slot.
+                GameFixture.Prefab(typeof(Scenes.Garden.AvatarSelectItem)).transform.SetParent(row.transform, false);
+                var content = new GameObject("Content").transform;
+                content.SetParent(go.transform, false);
+                go.AddComponent<ScrollRect>().content = content.GetComponent<RectTransform>();
+                var list = go.AddComponent<Scenes.Garden.AvatarListParentView>();
+                GameFixture.SetField(typeof(TableViewController<Scenes.Garden.AvatarListInfo>), list, "cellBase", row);
+                var avatars = new List<GardenAvatarVO> { new GardenAvatarVO { code = 101, default_flg = true }, new GardenAvatarVO { code = 2011 } };
+                var unit = new GardenUnitVO { avatar = avatars[0], available_avatars = avatars };
+                // As AvatarSelector.Show and OnSelect join it; the last row holds the second outfit.
+                Func<Transform> show = () =>
+                {
+                    list.Init(unit, avatars, 1, assets, list.Focus);
+                    list.Show();
+                    return content.Cast<Transform>().Last().Find("AvatarSelectItem");
+                };
+                show().Find("_button").GetComponent<Button>().onClick.Invoke();
+                Assert.True(avatars[1].selected);
+
+                // The picker closed without deciding and opened again for the same unit.
+                var slot = show();
+                Assert.DoesNotContain(avatars, a => a.selected);
+                Assert.False(slot.Find("_focusFrame").gameObject.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+                UnityEngine.Object.Destroy(row);
+                UnityEngine.Object.Destroy(assets.gameObject);
             }
         }
 
