@@ -262,6 +262,33 @@ namespace Game.Tests
             }
         }
 
+        [Fact]
+        public void ADungeonWithAGemClearRewardShowsNoRewardCell()
+        {
+            game.SignIn();
+            var vo = GameFixture.Await(App.proxy.dungeon.DungeonList(1, 1)).dungeons.Single(d => d.code == 101);
+            var go = GameFixture.Prefab(typeof(DungeonButtonCell));
+            try
+            {
+                // The reward cell's number has its "Multi" mark, as in the prefab.
+                var rewardCell = go.transform.Find("rewardCell");
+                new GameObject("Multi").AddComponent<Image>().transform.SetParent(rewardCell.Find("number"), false);
+                var cell = go.GetComponent<DungeonButtonCell>();
+                // The list reuses the cell: first for a dungeon with an item reward, then for one with a gem clear reward.
+                cell.UpdateContent(new DungeonInfo(vo, new SceneAssets(), _ => { }, _ => { }, false));
+                Assert.True(rewardCell.gameObject.activeSelf);
+                vo.reward = RewardVO.Build(RewardType.QuestClearRewardGem, 0, 5, "石");
+
+                cell.UpdateContent(new DungeonInfo(vo, new SceneAssets(), _ => { }, _ => { }, false));
+
+                Assert.False(rewardCell.gameObject.activeSelf);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+        }
+
         /// <summary>A room message as DungeonEntryScene reads it.</summary>
         private static T Message<T>(JsonData msg)
         {
