@@ -321,7 +321,6 @@ namespace UnityEngine
             {
                 var cg = CloneTree(child.gameObject, map);
                 cg.transform.parent = tr;
-                tr.children.Add(cg.transform);
             }
             return go;
         }
