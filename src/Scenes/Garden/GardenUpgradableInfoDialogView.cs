@@ -120,8 +120,9 @@ namespace Scenes.Garden
 			var requireItemImages = new System.Collections.Generic.List<Sprite>();
 			foreach (var item in gradeMaster.require_items_info)
 			{
+				var icon = assets.sceneAssets.Find<Sprite>(item.icon_path);
 				// A missing icon keeps its slot as null, so the icons stay in step with the items.
-				requireItemImages.Add(assets.sceneAssets.Find<Sprite>(item.icon_path));
+				requireItemImages.Add(icon);
 			}
 
 			itemView.Init(scene, gardenVO.upgradable_items, gradeMaster, requireItemImages);

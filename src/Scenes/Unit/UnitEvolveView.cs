@@ -67,8 +67,9 @@ namespace Scenes.Unit
       var icons = new List<Sprite>();
       foreach (ItemVO v in vo.evolve_items)
       {
+        var sprite = assets.Find<Sprite>(v.icon_path);
         // An item without a loaded icon keeps its slot as null, so the list stays in step.
-        icons.Add(assets.Find<Sprite>(v.icon_path));
+        icons.Add(sprite);
       }
       itemsView.PutUnit(vo, icons, prefab);
     }
